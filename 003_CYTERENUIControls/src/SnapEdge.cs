@@ -1,0 +1,9 @@
+namespace CYTEREN.UI.Controls;
+
+/// <summary>
+/// Explicitly zero, so the default value means Top.
+/// </summary>
+public enum SnapEdge
+{
+    Top = 0
+}

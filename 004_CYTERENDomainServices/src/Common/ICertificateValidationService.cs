@@ -1,0 +1,25 @@
+using System.Security.Cryptography.X509Certificates;
+using Microsoft.Web.WebView2.Core;
+
+namespace CYTEREN.Domain.Services.Common;
+
+/// <summary>
+/// One validation hook for each TLS stack the client uses: WebView2, .NET, Java through IKVM, and
+/// SIP.
+/// </summary>
+public interface ICertificateValidationService
+{
+    public bool WebViewCertValidate(CoreWebView2ServerCertificateErrorDetectedEventArgs eventArgs);
+
+    /// <summary>
+    /// Matches the signature of the .NET RemoteCertificateValidationCallback.
+    /// </summary>
+    public bool RestCertValidate(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors);
+
+    /// <summary>
+    /// The chain arrives as a Java certificate array.
+    /// </summary>
+    public bool JavaCertValidate(java.security.cert.X509Certificate[] chain, string authType);
+
+    public bool SipCertValidate(string rawPem, string host);
+}

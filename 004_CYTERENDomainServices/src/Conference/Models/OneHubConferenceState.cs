@@ -1,0 +1,12 @@
+namespace CYTEREN.Domain.Services.Conference.Models;
+
+public enum OneHubConferenceState
+{
+    Unspecified,
+
+    Planned,
+
+    Active,
+
+    Concluded,
+}

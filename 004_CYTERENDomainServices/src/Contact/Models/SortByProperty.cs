@@ -1,0 +1,10 @@
+namespace CYTEREN.Domain.Services.Contact.Models;
+
+public enum SortByProperty
+{
+    LastName,
+
+    FirstName,
+
+    Company,
+}

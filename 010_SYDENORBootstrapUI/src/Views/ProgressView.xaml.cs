@@ -1,0 +1,16 @@
+using System.Windows.Controls;
+
+namespace SYDENOR.Bootstrap.UI.Views
+{
+
+    public partial class ProgressView : UserControl
+    {
+        /// <summary>
+        /// Visual tree only; the state comes from the bound view model.
+        /// </summary>
+        public ProgressView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace SYDENOR.Bootstrap.UI.Views
+{
+    public partial class SelectFeaturesView : UserControl
+    {
+        /// <summary>
+        /// Visual tree only; the state comes from the bound view model.
+        /// </summary>
+        public SelectFeaturesView()
+        {
+            InitializeComponent();
+        }
+    }
+}
