@@ -9,12 +9,9 @@ using System.Windows.Media;
 using NLog;
 using SolvaRia.Utils.Utils;
 using CYTEREN.Localization;
-using CYTEREN.UI.Controls.Actions;
-using CYTEREN.UI.Controls.Actions.GridExFrameActions;
 using CYTEREN.Utils;
 using CYTEREN.Utils.DragDrop;
 using CYTEREN.Utils.Extensions;
-using CYTEREN.Utils.Media;
 using SVGImage.SVG;
 
 namespace CYTEREN.UI.Controls

@@ -114,6 +114,12 @@ public class RevealPasswordBox : Control, IDisposable
 
     private void OnHiddenPasswordChanged(string hiddenPassword)
     {
+        // The hidden password is the one in the password box, which has no bindable property.
+        if (Editor != null && Editor.Password != hiddenPassword)
+        {
+            Editor.Password = hiddenPassword;
+        }
+
         Password = hiddenPassword;
     }
 
@@ -176,9 +182,16 @@ public class RevealPasswordBox : Control, IDisposable
             return;
         }
 
+        Editor.Password = HiddenPassword;
+        Editor.PasswordChanged += OnEditorPasswordChanged;
         Editor.GotMouseCapture += OnEditorGotMouseCapture;
         Editor.LostMouseCapture += OnEditorLostMouseCapture;
         Editor.GotKeyboardFocus += OnEditorGotKeyboardFocus;
+    }
+
+    private void OnEditorPasswordChanged(object sender, RoutedEventArgs e)
+    {
+        HiddenPassword = Editor.Password;
     }
 
     private void CreateEditorReveal()
@@ -221,6 +234,7 @@ public class RevealPasswordBox : Control, IDisposable
     {
         if (Editor != null)
         {
+            Editor.PasswordChanged -= OnEditorPasswordChanged;
             Editor.GotMouseCapture -= OnEditorGotMouseCapture;
             Editor.LostMouseCapture -= OnEditorLostMouseCapture;
             Editor.GotKeyboardFocus -= OnEditorGotKeyboardFocus;

@@ -10,7 +10,7 @@ public static class ViewLocatorEx
 	/// </summary>
 	public static IViewLocator? Current { get; set; }
 
-	public static UIElement? ResolveViewForViewModel(object? viewModel, IViewLocator? customViewLocator = null,
+	public static UIElement? ResolveViewForViewModel(this object? viewModel, IViewLocator? customViewLocator = null,
 		UIElement? defaultContent = null)
 	{
 		if (viewModel is null)
