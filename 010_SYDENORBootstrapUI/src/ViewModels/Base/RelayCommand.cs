@@ -1,0 +1,29 @@
+using System;
+using System.Windows.Input;
+
+namespace SYDENOR.Bootstrap.UI.ViewModels.Base;
+
+/// <summary>
+/// A command over two delegates; WPF asks CanExecute again whenever it requeries commands.
+/// </summary>
+public class RelayCommand : ICommand
+{
+    private readonly Action<object> _execute;
+    private readonly Func<object, bool> _canExecute;
+
+    public RelayCommand(Action<object> execute, Func<object, bool> canExecute)
+    {
+        _execute = execute;
+        _canExecute = canExecute;
+    }
+
+    public event EventHandler CanExecuteChanged
+    {
+        add => CommandManager.RequerySuggested += value;
+        remove => CommandManager.RequerySuggested -= value;
+    }
+
+    public bool CanExecute(object parameter) => _canExecute(parameter);
+
+    public void Execute(object parameter) => _execute(parameter);
+}
