@@ -58,7 +58,8 @@ namespace SYDENOR.Bootstrap.UI
             else
             {
                 // The culture is set before the window is built so its bindings start out in the
-                // chosen language.
+                // chosen language. The App holds the LocalizationResource provider they bind to.
+                new App().InitializeComponent();
                 LocalizationManager.InitializeCulture();
                 var window = GetMainView(_bootstrapperData);
                 if (window != null)
