@@ -43,9 +43,12 @@ public static class NLogConfigurator
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static Logger GetLogger4CurrentClass(string? agentName) => GetLogger(CallingType(), agentName);
 
-    /// <summary>Logger named after <paramref name="type"/>, or after the calling class when it is null.</summary>
+    /// <summary>
+    /// Logger named after <paramref name="type"/>, or after the calling class when it is null. Generic so that a
+    /// plain <c>null</c> argument binds to the agent-name overload instead of being ambiguous.
+    /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static Logger GetLogger4CurrentClass(Type? type) => GetLogger(type ?? CallingType(), null);
+    public static Logger GetLogger4CurrentClass<TType>(TType? type) where TType : Type => GetLogger(type ?? CallingType(), null);
 
     private static Logger GetLogger(Type? type, string? agentName)
     {
