@@ -4,6 +4,7 @@ using WixSharp;
 using WixSharp.CommonTasks;
 using SYDENOR.Bootstrap.Shared;
 using SYDENOR.Bootstrap.Shared.Model;
+using File = System.IO.File;
 
 namespace SYDENOR.Bootstrap.Products
 {
