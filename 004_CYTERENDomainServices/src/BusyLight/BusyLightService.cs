@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using CYTEREN.Domain.Services.Presence.Models;
-using CYTEREN.Domain.Services.Who.Models;
 using NLog;
 using CYTEREN.Domain.Enums;
 using CYTEREN.Domain.Models.Events;
@@ -98,14 +97,14 @@ namespace CYTEREN.Domain.Services.BusyLight
 
         public static BusyLightMode CombinedBusyLightState(PhoneAudioState phoneAudioState, OneHubTelephonyState telephonyUserState, bool telephonyDnd) => phoneAudioState switch
         {
-            PhoneAudioState.Ringing => BusyLightMode.Ringing,
+            PhoneAudioState.Ringing => BusyLightMode.BusyLightRinging,
             _ => telephonyUserState switch
             {
-                OneHubTelephonyState.Available => telephonyDnd ? BusyLightMode.DoNotDisturb : BusyLightMode.Available,
-                OneHubTelephonyState.Ringing => BusyLightMode.RingSignal,
-                OneHubTelephonyState.Active => BusyLightMode.Busy,
-                OneHubTelephonyState.QueuePause => BusyLightMode.Pause,
-                OneHubTelephonyState.Unavailable or _ => BusyLightMode.Off,
+                OneHubTelephonyState.Available => telephonyDnd ? BusyLightMode.BusyLightDnd : BusyLightMode.BusyLightFree,
+                OneHubTelephonyState.Ringing => BusyLightMode.BusyLightRingingSilent,
+                OneHubTelephonyState.Active => BusyLightMode.BusyLightBusy,
+                OneHubTelephonyState.QueuePause => BusyLightMode.BusyLightQueuePause,
+                OneHubTelephonyState.Unavailable or _ => BusyLightMode.BusyLightOff,
             }
         };
 
