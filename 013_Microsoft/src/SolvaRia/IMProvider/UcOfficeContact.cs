@@ -356,11 +356,11 @@ namespace SolvaRia.IMProvider
 
         private ContactCapabilities GetPresenceCapabilities()
         {
-            ContactCapabilities capabilities = ContactCapabilities.ucCapApplicationSharingAttendee |
-                ContactCapabilities.ucCapDataSharingAttendee |
-                ContactCapabilities.ucCapDataSharingUploadDataSharingFile |
-                ContactCapabilities.ucCapDataSharingWebPage |
-                ContactCapabilities.ucCapInstantMessage;
+            // Instant messaging both ways; the sharing capabilities meant (application and data sharing as
+            // attendee) are what the enum names rendering shared content.
+            ContactCapabilities capabilities = ContactCapabilities.ucContactCanRenderAppShare |
+                ContactCapabilities.ucContactCanCaptureInstantMessage |
+                ContactCapabilities.ucContactCanRenderInstantMessage;
             return capabilities;
         }
 
@@ -376,7 +376,7 @@ namespace SolvaRia.IMProvider
             var availability = ucOfficeUser.TelephonyAvailability switch
             {
                 TelephonyAvailability.Busy => ContactAvailability.ucAvailabilityBusy,
-                TelephonyAvailability.Free => ContactAvailability.ucAvailabilityFree,
+                TelephonyAvailability.Available => ContactAvailability.ucAvailabilityFree,
                 _ => ContactAvailability.ucAvailabilityOffline,
             };
             return availability;
@@ -389,7 +389,7 @@ namespace SolvaRia.IMProvider
         {
             var type = ucOfficeUser.ChatAvailability switch
             {
-                ChatAvailability.Free => "Free",
+                ChatAvailability.Available => "Free",
                 ChatAvailability.Away => "Away",
                 ChatAvailability.DoNotDisturb => "DoNotDisturb",
                 _ => "Offline",

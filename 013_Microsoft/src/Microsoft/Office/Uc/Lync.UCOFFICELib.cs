@@ -115,7 +115,13 @@ public enum OIFeature
 	oiFeatureAddPowerPointToConversation = 0x100,
 	oiFeatureAddOneNoteToConversation = 0x200,
 	oiFeatureFreeBusyIntegration = 0x400,
-	oiFeaturePhoneNormalization = 0x800
+	oiFeaturePhoneNormalization = 0x800,
+	// Used by UcOfficeIntegration; free bits chosen here, the type library's values are not in the first commit.
+	oiLyncClientFeature = 0x1000,
+	oiSearchableAddressBookFeature = 0x2000,
+	oiIMFeature = 0x4000,
+	EndUserMyself = 0x8000,
+	EndUserMyselfTeamMode = 0x10000
 }
 [TypeIdentifier("B9AA1F11-F480-4054-A84E-B5D9277E40A8", "Microsoft.Office.Uc.OIInterface")]
 public enum OIInterface
@@ -311,6 +317,7 @@ public interface _IClientSettingsEvents
 [TypeIdentifier("B9AA1F11-F480-4054-A84E-B5D9277E40A8", "Microsoft.Office.Uc._IClientSettingsEvents_Event")]
 [ComEventInterface(typeof(_IClientSettingsEvents), typeof(_IClientSettingsEvents))]
 [ComImport]
+[Guid("9C437A9A-A371-43FD-BFDF-1C60A369E71B")] // generated here: the type library's own is not in the first commit
 public interface _IClientSettingsEvents_Event
 {
 	/// <summary>
@@ -342,6 +349,7 @@ public interface _IContactEvents
 [TypeIdentifier("B9AA1F11-F480-4054-A84E-B5D9277E40A8", "Microsoft.Office.Uc._IContactEvents_Event")]
 [ComEventInterface(typeof(_IContactEvents), typeof(_IContactEvents))]
 [ComImport]
+[Guid("14CD1338-0DED-4CE5-9B89-0E81B87DE47B")] // generated here: the type library's own is not in the first commit
 public interface _IContactEvents_Event
 {
 	/// <summary>
@@ -378,6 +386,7 @@ public interface _IContactManagerEvents
 [TypeIdentifier("B9AA1F11-F480-4054-A84E-B5D9277E40A8", "Microsoft.Office.Uc._IContactManagerEvents_Event")]
 [ComEventInterface(typeof(_IContactManagerEvents), typeof(_IContactManagerEvents))]
 [ComImport]
+[Guid("FBDCE429-7C38-4707-91E1-DCBFF56EE091")] // generated here: the type library's own is not in the first commit
 public interface _IContactManagerEvents_Event
 {
 	/// <summary>
@@ -432,6 +441,7 @@ public interface _IConversationManagerEvents
 [TypeIdentifier("B9AA1F11-F480-4054-A84E-B5D9277E40A8", "Microsoft.Office.Uc._IConversationManagerEvents_Event")]
 [ComEventInterface(typeof(_IConversationManagerEvents), typeof(_IConversationManagerEvents))]
 [ComImport]
+[Guid("12F7FB82-FA65-4E9C-88DF-61B7B31BB4B5")] // generated here: the type library's own is not in the first commit
 public interface _IConversationManagerEvents_Event
 {
 	/// <summary>
