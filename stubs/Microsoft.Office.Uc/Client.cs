@@ -16,7 +16,7 @@ public interface _IUCOfficeIntegrationEvents
 
 public delegate void _IUCOfficeIntegrationEvents_OnShuttingDownEventHandler();
 
-public interface LyncClient : _ILyncClientEvents_Event
+public interface LyncClient
 {
     ClientType Type { get; }
     ClientState State { get; }
@@ -47,11 +47,6 @@ public interface _ILyncClientEvents
     void OnStateChanged(LyncClient _eventSource, ClientStateChangedEventData _eventData);
 }
 
-public interface _ILyncClientEvents_Event
-{
-    event _ILyncClientEvents_OnStateChangedEventHandler OnStateChanged;
-}
-
 public delegate void _ILyncClientEvents_OnStateChangedEventHandler(LyncClient _eventSource, ClientStateChangedEventData _eventData);
 
 // 013 declares these events but never raises them, so they take no arguments here.
@@ -79,7 +74,7 @@ public interface _ISelfEvents
 public delegate void _ISelfEvents_OnPhonesChangedEventHandler();
 public delegate void _ISelfEvents_OnResiliencyModeChangedEventHandler();
 
-public interface ClientSettings : _IClientSettingsEvents_Event
+public interface ClientSettings
 {
     object this[ClientSettingsType settingType] { get; set; }
     bool CanSetValue(ClientSettingsType settingType);

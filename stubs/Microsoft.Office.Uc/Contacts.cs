@@ -7,7 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace Microsoft.Office.Uc;
 
-public interface Contact : _IContactEvents_Event
+public interface Contact
 {
     ContactSettingDictionary Settings { get; }
     ContactManager? ContactManager { get; }
@@ -20,7 +20,7 @@ public interface Contact : _IContactEvents_Event
     bool CanMoveToGroup(Group targetGroup, Group sourceGroup);
 }
 
-public interface ContactManager : _IContactManagerEvents_Event
+public interface ContactManager
 {
     GroupCollection Groups { get; }
     ContactSubscription CreateSubscription();

@@ -16,7 +16,7 @@ public interface IAutomation
     ConversationWindow GetConversationWindow(Conversation conversation);
 }
 
-public interface ConversationManager : _IConversationManagerEvents_Event
+public interface ConversationManager
 {
     ConversationSummarizerStates SummarizerStates { get; }
     ConversationCollection? Conversations { get; }
