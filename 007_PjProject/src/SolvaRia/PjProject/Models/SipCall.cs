@@ -26,12 +26,14 @@ namespace SolvaRia.PjProject.Models
         public enum SipCallState
         {
             None,
+            SipcallNull = None,
             Outgoing,
             Incoming,
             Calling, // Made by C# API
             RingBack, // Made by C# API
             Ringing, // Made by C# API
             Connected,
+            Confirmed = Connected,
             Disconnected // Made by C# API
         }
 

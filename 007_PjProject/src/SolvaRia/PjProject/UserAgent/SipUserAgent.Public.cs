@@ -360,7 +360,7 @@ public sealed class SipUserAgent : SipUserAgentBase,
             Logger.Info($"Enable KI-based noise filtering: {_useKiNoiseFiltering}");
 
             SetEchoCancellationType(_useKiNoiseFiltering
-                ? EchoCancellationType.KiDeNoise
+                ? EchoCancellationType.RnNoise
                 : EchoCancellationType.Speex);
         }
     }
