@@ -37,21 +37,7 @@ public class SipUserAgentConfiguration : SwigProxy
     public int MaxInternalNumberLength { get; set; }
 }
 
-public class SipAudioDevice
-{
-    internal SipAudioDevice(int pjSuaDeviceId, string name, bool hasMicrophone, bool hasSpeaker)
-    {
-        PjSuaDeviceId = pjSuaDeviceId;
-        Name = name;
-        HasMicrophone = hasMicrophone;
-        HasSpeaker = hasSpeaker;
-    }
-
-    public int PjSuaDeviceId { get; }
-    public string Name { get; }
-    public bool HasMicrophone { get; }
-    public bool HasSpeaker { get; }
-}
+public sealed record SipAudioDevice(int PjSuaDeviceId, string Name, bool HasMicrophone, bool HasSpeaker);
 
 /// <summary>SWIG's wrapper of std::vector&lt;SipAudioDevice&gt;; an owning wrapper takes the native list over.</summary>
 public class SipAudioDeviceVector : IEnumerable<SipAudioDevice>, IDisposable

@@ -313,8 +313,8 @@ internal static class Sim
     {
         if (call.State != InviteState.Confirmed || target.State != InviteState.Confirmed || call.Peer is not { } transferee || target.Peer is not { } replaced) return EInvalidOp;
         var result = Place(transferee.Agent, replaced.Agent.Uri, string.Empty, out var next);
-        if (result != Success || next!.Peer is not { } accepted) return result;
-        Respond(accepted, 200);
+        if (result == Success && next!.Peer is { } accepted) Respond(accepted, 200);
+        if (next?.State != InviteState.Confirmed) return result;
         End(call, call.Status, call.StatusText, EndReason.Transferred);
         End(target, target.Status, target.StatusText, EndReason.Transferred);
         End(transferee, transferee.Status, transferee.StatusText, EndReason.RemoteHangup);
