@@ -36,7 +36,7 @@ public static class Program
         serviceController.Stop();
     }
 
-    private static IHostBuilder CreateHostBuilder(string[] args)
+    public static IHostBuilder CreateHostBuilder(string[] args)
     {
         return Host.CreateDefaultBuilder(args)
             .ConfigureWebHostDefaults(b =>

@@ -1,3 +1,5 @@
+using CYTEREN.Updater.Service.Utils;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using NetSparkleUpdater;
 using NetSparkleUpdater.Enums;
@@ -18,13 +20,15 @@ public class SelfUpdateService : NetSparkleUpdater.Interfaces.ILogger
     private const string Arguments = "/quiet";
 
     private readonly ILogger<SelfUpdateService> _logger;
+    private readonly IConfiguration _settings;
     private readonly SparkleUpdater _sparkleUpdater;
 
     private AppCastItem? _newestUpdate;
 
-    public SelfUpdateService(ILogger<SelfUpdateService> logger)
+    public SelfUpdateService(ILogger<SelfUpdateService> logger, IConfiguration settings)
     {
         _logger = logger;
+        _settings = settings;
 
         _sparkleUpdater = new SparkleUpdater(AppCastUrl,
             new Ed25519Checker(SecurityMode.Strict, null, PublicKeyPath, GenerateKeys, ChunkSize), false)
@@ -60,6 +64,8 @@ public class SelfUpdateService : NetSparkleUpdater.Interfaces.ILogger
 
                 break;
         }
+
+        _sparkleUpdater.AppCastUrl = AppCastUtils.Locate(_settings, _sparkleUpdater.AppCastUrl);
 
         var updateInfo = await _sparkleUpdater.CheckForUpdatesQuietly();
 

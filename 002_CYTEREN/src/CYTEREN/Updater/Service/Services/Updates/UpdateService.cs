@@ -12,6 +12,8 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
 using CYTEREN.Updater.Service.Services.Updates.Models;
+using CYTEREN.Updater.Service.Utils;
+using Microsoft.Extensions.Configuration;
 
 namespace CYTEREN.Updater.Service.Services.Updates;
 
@@ -28,6 +30,7 @@ public class UpdateService : NetSparkleUpdater.Interfaces.ILogger
     private const string Arguments = "/silent";
 
     private readonly Microsoft.Extensions.Logging.ILogger _logger;
+    private readonly IConfiguration _settings;
     private AppCastItem? _newestUpdate;
 
     public bool IsDownloadFinished { get; private set; }
@@ -40,9 +43,10 @@ public class UpdateService : NetSparkleUpdater.Interfaces.ILogger
 
     public SparkleUpdater SparkleUpdater { get; }
 
-    public UpdateService(ILogger<UpdateService> logger)
+    public UpdateService(ILogger<UpdateService> logger, IConfiguration settings)
     {
         _logger = logger;
+        _settings = settings;
 
         _exitCodeChanged = new ReplaySubject<int>(1);
 
@@ -94,6 +98,8 @@ public class UpdateService : NetSparkleUpdater.Interfaces.ILogger
 
                 break;
         }
+
+        SparkleUpdater.AppCastUrl = AppCastUtils.Locate(_settings, SparkleUpdater.AppCastUrl);
 
         UpdateInfo updateInfo = await SparkleUpdater.CheckForUpdatesQuietly();
 
