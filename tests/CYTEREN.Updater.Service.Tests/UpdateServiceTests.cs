@@ -66,6 +66,7 @@ public sealed class UpdateServiceTests : IDisposable
     {
         var client = await StartServiceAsync();
 
+        Assert.True((await GetUpdateMetadataAsync(client, "3.5")).IsAvailable);
         Assert.False((await GetUpdateMetadataAsync(client, serverVersion)).IsAvailable);
     }
 
@@ -105,6 +106,11 @@ public sealed class UpdateServiceTests : IDisposable
         Assert.True(last.IsDownloadFinished);
         Assert.True(last.ErrorOccurred);
         Assert.Empty(Directory.GetFiles(_temp));
+
+        // The next download in the same service starts afresh.
+        await GetUpdateMetadataAsync(client, "3.5");
+        await client.DownloadUpdateAsync(new Empty());
+        Assert.False((await LastAsync(client.SubscribeDownloadProgressEvents(new Empty()).ResponseStream)).ErrorOccurred);
     }
 
     [Fact]

@@ -103,14 +103,16 @@ public class UpdateService : NetSparkleUpdater.Interfaces.ILogger
 
         UpdateInfo updateInfo = await SparkleUpdater.CheckForUpdatesQuietly();
 
-        if (updateInfo.Status is UpdateStatus.UpdateAvailable)
-            _newestUpdate = updateInfo.Updates.First();
+        _newestUpdate = updateInfo.Status is UpdateStatus.UpdateAvailable ? updateInfo.Updates.First() : null;
 
         return _newestUpdate;
     }
 
     public async Task DownloadUpdateAsync()
     {
+        IsDownloadFinished = false;
+        ErrorOccured = false;
+
         await SparkleUpdater.InitAndBeginDownload(_newestUpdate);
     }
 
