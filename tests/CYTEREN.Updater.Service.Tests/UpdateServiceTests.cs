@@ -74,13 +74,8 @@ public sealed class UpdateServiceTests : IDisposable
     public async Task DownloadUpdate_reports_progress_until_finished()
     {
         var client = await StartServiceAsync();
-        await GetUpdateMetadataAsync(client, "3.5");
-        _feed.HoldInstallers = true;
 
-        await client.DownloadUpdateAsync(new Empty());
-        var progress = client.SubscribeDownloadProgressEvents(new Empty()).ResponseStream;
-        Assert.True(await progress.MoveNext());
-        Assert.False(progress.Current.IsDownloadFinished);
+        var progress = await BeginDownloadAsync(client, "3.5", held: true);
         _feed.Release();
         var last = await LastAsync(progress);
 
@@ -98,30 +93,22 @@ public sealed class UpdateServiceTests : IDisposable
     public async Task DownloadUpdate_that_fails_ends_with_an_error(string serverVersion)
     {
         var client = await StartServiceAsync();
-        await GetUpdateMetadataAsync(client, serverVersion);
 
-        await client.DownloadUpdateAsync(new Empty());
-        var last = await LastAsync(client.SubscribeDownloadProgressEvents(new Empty()).ResponseStream);
+        var last = await LastAsync(await BeginDownloadAsync(client, serverVersion));
 
         Assert.True(last.IsDownloadFinished);
         Assert.True(last.ErrorOccurred);
         Assert.Empty(Directory.GetFiles(_temp));
 
         // The next download in the same service starts afresh.
-        await GetUpdateMetadataAsync(client, "3.5");
-        await client.DownloadUpdateAsync(new Empty());
-        Assert.False((await LastAsync(client.SubscribeDownloadProgressEvents(new Empty()).ResponseStream)).ErrorOccurred);
+        Assert.False((await LastAsync(await BeginDownloadAsync(client, "3.5"))).ErrorOccurred);
     }
 
     [Fact]
     public async Task CancelUpdateDownload_ends_the_running_download()
     {
         var client = await StartServiceAsync();
-        await GetUpdateMetadataAsync(client, "3.5");
-        _feed.HoldInstallers = true;
-        await client.DownloadUpdateAsync(new Empty());
-        var progress = client.SubscribeDownloadProgressEvents(new Empty()).ResponseStream;
-        Assert.True(await progress.MoveNext());
+        var progress = await BeginDownloadAsync(client, "3.5", held: true);
 
         Assert.True((await client.CancelUpdateDownloadAsync(new Empty())).IsCanceled);
         var last = await LastAsync(progress);
@@ -135,9 +122,7 @@ public sealed class UpdateServiceTests : IDisposable
     public async Task InstallUpdate_then_GetInstallationInfo_gives_the_installers_exit_code()
     {
         var client = await StartServiceAsync();
-        await GetUpdateMetadataAsync(client, "3.5");
-        await client.DownloadUpdateAsync(new Empty());
-        await LastAsync(client.SubscribeDownloadProgressEvents(new Empty()).ResponseStream);
+        await LastAsync(await BeginDownloadAsync(client, "3.5"));
 
         await client.InstallUpdateAsync(new Empty());
 
@@ -201,6 +186,27 @@ public sealed class UpdateServiceTests : IDisposable
     private static async Task<GetUpdateMetadataResponse> GetUpdateMetadataAsync(Update.UpdateClient client,
         string serverVersion, ReleaseChannel channel = ReleaseChannel.Public) =>
         await client.GetUpdateMetadataAsync(new GetUpdateMetadataRequest { ServerVersion = serverVersion, ReleaseChannel = channel });
+
+    /// <summary>
+    /// Looks for the update for the server version, downloads it and subscribes to the progress. When the feed holds
+    /// the file back (<paramref name="held"/>), the first progress, unfinished, is read while it waits.
+    /// </summary>
+    private async Task<IAsyncStreamReader<DownloadProgressResponse>> BeginDownloadAsync(Update.UpdateClient client,
+        string serverVersion, bool held = false)
+    {
+        await GetUpdateMetadataAsync(client, serverVersion);
+        _feed.HoldInstallers = held;
+        await client.DownloadUpdateAsync(new Empty());
+        var progress = client.SubscribeDownloadProgressEvents(new Empty()).ResponseStream;
+
+        if (held)
+        {
+            Assert.True(await progress.MoveNext());
+            Assert.False(progress.Current.IsDownloadFinished);
+        }
+
+        return progress;
+    }
 
     private static async Task<DownloadProgressResponse> LastAsync(IAsyncStreamReader<DownloadProgressResponse> progress)
     {
