@@ -144,9 +144,7 @@ public sealed class UpdateServiceTests : IDisposable
         Assert.True(response.UpdateStarted);
         Assert.Contains(appCast, _feed.Requests);
         // The feed's updater installer leaves this file beside itself.
-        var installed = Path.Combine(_temp, "updater-installed.txt");
-        for (var i = 0; i < 100 && !File.Exists(installed); i++) await Task.Delay(100);
-        Assert.True(File.Exists(installed));
+        Assert.True(await WaitUntilAsync(() => File.Exists(Path.Combine(_temp, "updater-installed.txt"))));
     }
 
     [Fact]
@@ -170,13 +168,18 @@ public sealed class UpdateServiceTests : IDisposable
 
         await StartServiceAsync();
 
+        Assert.True(await WaitUntilAsync(() => Directory.GetFiles(_temp).Length == 1));
         Assert.Equal(["CYTEREN_notes.txt"], Directory.GetFiles(_temp).Select(Path.GetFileName));
     }
 
     private async Task<Update.UpdateClient> StartServiceAsync()
     {
+        // Its start removes old setup files in the background: this one tells when, so that no download is removed.
+        var oldSetup = Path.Combine(_temp, "CYTEREN_Setup_0.bat");
+        File.WriteAllText(oldSetup, string.Empty);
         _host = Program.CreateHostBuilder([$"--UpdateServer={_feed.Url}", "--Logging:LogLevel:Default=Warning"]).Build();
         await _host.StartAsync();
+        Assert.True(await WaitUntilAsync(() => !File.Exists(oldSetup)));
 
         var address = _host.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
 
@@ -206,6 +209,13 @@ public sealed class UpdateServiceTests : IDisposable
         }
 
         return progress;
+    }
+
+    private static async Task<bool> WaitUntilAsync(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(100);
+
+        return condition();
     }
 
     private static async Task<DownloadProgressResponse> LastAsync(IAsyncStreamReader<DownloadProgressResponse> progress)
