@@ -1,0 +1,15 @@
+namespace SolvaRia.Headsets.Headsets
+{
+    /// <summary>
+    /// What a headset button asks the soft phone to do.
+    /// </summary>
+    public enum HeadsetAction
+    {
+        AnswerCall,
+        EndCall,
+        RejectCall,
+        Redial,
+        DialNumber,
+        DialDtmf
+    }
+}
