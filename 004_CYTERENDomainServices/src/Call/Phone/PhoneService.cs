@@ -1,7 +1,7 @@
 using DynamicData;
 using NLog;
 using OneHub.Client.Csharp.Internal;
-using SolvaRia.Headsets;
+using SolvaRia.Headsets.Headsets;
 using SolvaRia.PjProject;
 using SolvaRia.PjProject.Enums;
 using SolvaRia.PjProject.Models;
@@ -1631,7 +1631,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
 
                 switch (headsetActionEvent.HeadsetAction)
                 {
-                    case HeadsetAction.Answer:
+                    case HeadsetAction.AnswerCall:
                         // Headset answer, reject and hang-up act only when the event's SIP call id
                         // matches the tracked ringing or connected call. Stale headset events are
                         // ignored.
@@ -1642,14 +1642,14 @@ namespace CYTEREN.Domain.Services.Call.Phone
                         }
                         break;
 
-                    case HeadsetAction.Reject:
+                    case HeadsetAction.RejectCall:
                         if (headsetActionEvent.PjCallId == _ringingSipCall?.PjCallId)
                         {
                             _sipService.HangupCall(_ringingSipCall, 486);
                         }
                         break;
 
-                    case HeadsetAction.Hangup:
+                    case HeadsetAction.EndCall:
                         if (headsetActionEvent.PjCallId == _connectedSipCall?.PjCallId)
                         {
                             _sipService.HangupCall(_connectedSipCall);
@@ -1673,7 +1673,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
                         });
 
                         break;
-                    case HeadsetAction.PlaceCall:
+                    case HeadsetAction.DialNumber:
                         Tracking.TrackMetrics("PlaceCall", "Headset");
 
                         _ = Task.Run(async () =>
@@ -1682,7 +1682,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
                         });
                         break;
 
-                    case HeadsetAction.SendDigits:
+                    case HeadsetAction.DialDtmf:
                         if (headsetActionEvent.PjCallId == _connectedSipCall?.PjCallId)
                         {
                             _sipService.DialDtmf(_connectedSipCall, headsetActionEvent.Digits);

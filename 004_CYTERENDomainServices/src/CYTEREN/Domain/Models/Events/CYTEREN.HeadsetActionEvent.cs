@@ -1,6 +1,6 @@
 #region Usings
 
-using SolvaRia.Headsets;
+using Headsets = SolvaRia.Headsets.Headsets;
 
 #endregion
 
