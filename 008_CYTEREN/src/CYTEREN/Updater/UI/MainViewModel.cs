@@ -5,7 +5,7 @@ using SolvaRia.Utils.Utils;
 using System.Reactive.Linq;
 using System.Windows.Input;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using System.IO;
 using CYTEREN.Utils;
 using CYTEREN.Updater.UI.Utils.Extensions;
@@ -17,7 +17,7 @@ namespace CYTEREN.Updater.UI
     /// Drives the updater window: self-update check, update search, download with progress,
     /// install, then shutdown on success.
     /// </summary>
-    public class MainViewModel : ReactiveObject
+    public partial class MainViewModel : ReactiveObject
     {
         #region Member
 
@@ -29,23 +29,23 @@ namespace CYTEREN.Updater.UI
 
         #region Public Properties
 
-        [Reactive] public State State { get; set; }
+        [Reactive] public partial State State { get; set; }
 
-        [Reactive] public string? Title { get; set; }
+        [Reactive] public partial string? Title { get; set; }
 
-        [Reactive] public string? Version { get; set; }
+        [Reactive] public partial string? Version { get; set; }
 
-        [Reactive] public string? StatusText { get; set; }
+        [Reactive] public partial string? StatusText { get; set; }
 
-        [Reactive] public bool IsInitialized { get; set; }
+        [Reactive] public partial bool IsInitialized { get; set; }
 
-        [Reactive] public bool IsSelfUpdating { get; set; }
+        [Reactive] public partial bool IsSelfUpdating { get; set; }
 
-        [Reactive] public bool IsInstalling { get; set; }
+        [Reactive] public partial bool IsInstalling { get; set; }
 
-        [Reactive] public bool ErrorOccured { get; set; }
+        [Reactive] public partial bool ErrorOccured { get; set; }
 
-        [Reactive] public int Progress { get; set; }
+        [Reactive] public partial int Progress { get; set; }
 
         public ICommand CommandOpenCurrentVersion { get; }
 
