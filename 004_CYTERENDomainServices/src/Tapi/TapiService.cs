@@ -147,7 +147,7 @@ public class TapiService : TspClientApi, ITapiService
                                 var clientCall = ClientCallFromParticipant(participant);
                                 // Unknown states are never pushed, so the line keeps its last
                                 // known state.
-                                if (clientCall.ClientCallState == Model.ClientCallState.Unknown)
+                                if (clientCall.ClientCallState == Model.ClientCallState.CallStateNone)
                                 {
                                     return;
                                 }
@@ -221,14 +221,14 @@ public class TapiService : TspClientApi, ITapiService
         clientCall.ForwardType = callParticipant.ForwardType switch
         {
             Services.Call.Models.OneHubForwardType.Interactive => Model.CallForwardType.Interactive,
-            Services.Call.Models.OneHubForwardType.Unconditional => Model.CallForwardType.Unconditional,
+            Services.Call.Models.OneHubForwardType.Unconditional => Model.CallForwardType.Unconditionally,
             Services.Call.Models.OneHubForwardType.Busy => Model.CallForwardType.Busy,
-            Services.Call.Models.OneHubForwardType.NoReply => Model.CallForwardType.NoReply,
+            Services.Call.Models.OneHubForwardType.NoReply => Model.CallForwardType.Timeout,
             Services.Call.Models.OneHubForwardType.Pickup => Model.CallForwardType.Pickup,
             Services.Call.Models.OneHubForwardType.BlindTransfer => Model.CallForwardType.BlindTransfer,
             Services.Call.Models.OneHubForwardType.Transfer => Model.CallForwardType.Transfer,
-            Services.Call.Models.OneHubForwardType.BlindTransferNoReply => Model.CallForwardType.BlindTransferNoReply,
-            _ => Model.CallForwardType.Unspecified
+            Services.Call.Models.OneHubForwardType.BlindTransferNoReply => Model.CallForwardType.BlindTransferTimeout,
+            _ => Model.CallForwardType.None
         };
 
         // Callback on busy overrides the SIP status with 486, the SIP code for Busy Here, so TAPI
@@ -246,15 +246,15 @@ public class TapiService : TspClientApi, ITapiService
                 {
                     if (callParticipant.CallDirection == Services.Call.Models.OneHubCallDirection.Inbound)
                     {
-                        clientCall.ClientCallState = Model.ClientCallState.Offering;
+                        clientCall.ClientCallState = Model.ClientCallState.CallStateIncoming;
                     }
                     else if (callParticipant.CallDirection == Services.Call.Models.OneHubCallDirection.Outbound)
                     {
-                        clientCall.ClientCallState = Model.ClientCallState.Dialing;
+                        clientCall.ClientCallState = Model.ClientCallState.CallStateOutgoing;
                     }
                     else
                     {
-                        clientCall.ClientCallState = Model.ClientCallState.Unknown;
+                        clientCall.ClientCallState = Model.ClientCallState.CallStateNone;
                     }
 
                     break;
@@ -262,61 +262,61 @@ public class TapiService : TspClientApi, ITapiService
 
             case Services.Call.Models.OneHubCallState.Ringing:
                 {
-                    clientCall.ClientCallState = Model.ClientCallState.Ringing;
+                    clientCall.ClientCallState = Model.ClientCallState.CallStateRinging;
                     break;
                 }
 
             case Services.Call.Models.OneHubCallState.RingBack:
                 {
-                    clientCall.ClientCallState = Model.ClientCallState.RingBackHeard;
+                    clientCall.ClientCallState = Model.ClientCallState.CallStateRingBack;
                     break;
                 }
 
             case Services.Call.Models.OneHubCallState.Connected:
                 {
-                    clientCall.ClientCallState = Model.ClientCallState.Connected;
+                    clientCall.ClientCallState = Model.ClientCallState.CallStateConnected;
                     break;
                 }
 
             case Services.Call.Models.OneHubCallState.Parked:
                 {
-                    clientCall.ClientCallState = Model.ClientCallState.OnHold;
+                    clientCall.ClientCallState = Model.ClientCallState.CallStateParked;
                     break;
                 }
 
             case Services.Call.Models.OneHubCallState.Disconnected:
                 {
-                    clientCall.ClientCallState = Model.ClientCallState.Disconnected;
+                    clientCall.ClientCallState = Model.ClientCallState.CallStateHangup;
                     break;
                 }
 
             case Services.Call.Models.OneHubCallState.Consult:
                 {
-                    clientCall.ClientCallState = Model.ClientCallState.OnHoldPendingTransfer;
+                    clientCall.ClientCallState = Model.ClientCallState.CallStateConsult;
                     break;
                 }
 
             case Services.Call.Models.OneHubCallState.ConferenceActive:
                 {
-                    clientCall.ClientCallState = Model.ClientCallState.Conferenced;
+                    clientCall.ClientCallState = Model.ClientCallState.CallStateConferenceActive;
                     break;
                 }
 
             case Services.Call.Models.OneHubCallState.ConferenceConsult:
                 {
-                    clientCall.ClientCallState = Model.ClientCallState.OnHoldPendingConference;
+                    clientCall.ClientCallState = Model.ClientCallState.CallStateConferenceConsult;
                     break;
                 }
 
             case Services.Call.Models.OneHubCallState.ConferenceInactive:
                 {
-                    clientCall.ClientCallState = Model.ClientCallState.OnHoldConferenced;
+                    clientCall.ClientCallState = Model.ClientCallState.CallStateConferenceInactive;
                     break;
                 }
 
             default:
                 {
-                    clientCall.ClientCallState = Model.ClientCallState.Unknown;
+                    clientCall.ClientCallState = Model.ClientCallState.CallStateNone;
                     break;
                 }
         }
