@@ -41,14 +41,14 @@ public sealed class TspRegistryService : IDisposable
     /// <summary>The registered applications by the port the service reaches each one on.</summary>
     public IReadOnlyDictionary<int, Registration> Registrations => _registrations;
 
-    /// <summary>The next request or event content an application sent whose name is <paramref name="name"/>; earlier ones of other names are passed over.</summary>
-    public async Task<XElement> ReceiveAsync(string name)
+    /// <summary>The next request or event content an application sent (named <paramref name="name"/>, when given: others are passed over).</summary>
+    public async Task<XElement> ReceiveAsync(string? name = null)
     {
         using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(15));
         while (true)
         {
             var content = await _received.Reader.ReadAsync(timeout.Token);
-            if (content.Name.LocalName == name)
+            if (name == null || content.Name.LocalName == name)
                 return content;
         }
     }
