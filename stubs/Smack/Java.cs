@@ -98,8 +98,6 @@ namespace java.util
     /// <summary>A point in time as milliseconds since 1970-01-01 UTC.</summary>
     public class Date(long time)
     {
-        public long getTime() => time;
-
         internal DateTime ToUtc() => DateTime.UnixEpoch.AddMilliseconds(time);
     }
 }
@@ -192,6 +190,7 @@ namespace javax.net.ssl
 
 namespace javax.xml.@namespace
 {
+    /// <summary>An element's namespace and name, as 004's extensions give them.</summary>
     public class QName(string namespaceUri, string localPart)
     {
         public override string ToString() => $"{{{namespaceUri}}}{localPart}";

@@ -150,7 +150,7 @@ namespace org.jivesoftware.smackx.muc
                 foreach (var listener in listeners)
                 {
                     _connection.Dispatch(() => listener.invitationReceived(_connection, chat, inviter, reason, password, message,
-                        new packet.MUCUser.Invite(inviter, reason)));
+                        new packet.MUCUser.Invite()));
                 }
 
                 return;
@@ -295,8 +295,6 @@ namespace org.jivesoftware.smackx.muc
 
         public void removeSubjectUpdatedListener(SubjectUpdatedListener listener) => Change(() => _subjectListeners.Remove(listener));
 
-        public override string ToString() => $"MUC: {_room} ({(_joined ? "joined" : "not joined")})";
-
         internal static XElement UserData(Stanza stanza) =>
             (stanza.getExtension(MucUser.NamespaceName) as XmlExtension)?.Element is { Name.LocalName: "x" } x ? x : null;
 
@@ -432,11 +430,10 @@ namespace org.jivesoftware.smackx.muc.packet
 {
     public static class MUCUser
     {
-        public sealed class Invite(EntityJid from, string reason)
+        /// <summary>The invitation element; the listener gets its inviter and reason as arguments.</summary>
+        public sealed class Invite
         {
-            public EntityJid getFrom() => from;
-
-            public string getReason() => reason;
+            internal Invite() { }
         }
     }
 }
