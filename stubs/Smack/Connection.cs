@@ -105,6 +105,41 @@ namespace org.jivesoftware.smack
     {
         internal static XMPPTCPConnection Tcp(this XMPPConnection connection) => (XMPPTCPConnection)connection;
     }
+
+    /// <summary>Listeners of one kind, added and removed from any thread; a notification goes to those there when it
+    /// starts, through the connection's callback queue.</summary>
+    internal sealed class Listeners<T>
+    {
+        private readonly Lock _lock = new();
+        private List<T> _items = [];
+
+        internal IReadOnlyList<T> Items => _items;
+
+        internal void Add(T item)
+        {
+            lock (_lock) _items = [.. _items, item];
+        }
+
+        internal void Remove(T item) => RemoveAll(existing => Equals(existing, item));
+
+        internal void RemoveAll(Predicate<T> match)
+        {
+            lock (_lock)
+            {
+                var items = new List<T>(_items);
+                items.RemoveAll(match);
+                _items = items;
+            }
+        }
+
+        internal void Notify(XMPPTCPConnection connection, Action<T> notify)
+        {
+            foreach (var item in _items)
+            {
+                connection.Dispatch(() => notify(item));
+            }
+        }
+    }
 }
 
 namespace org.jivesoftware.smack.filter
@@ -176,8 +211,9 @@ namespace org.jivesoftware.smack.tcp
         private static readonly XNamespace Bind = "urn:ietf:params:xml:ns:xmpp-bind";
 
         private readonly XMPPTCPConnectionConfiguration _configuration;
-        private readonly List<ConnectionListener> _connectionListeners = [];
-        private readonly List<(StanzaListener Listener, StanzaFilter Filter)> _stanzaListeners = [];
+        private readonly Listeners<ConnectionListener> _connectionListeners = new();
+        private readonly Listeners<(StanzaListener Listener, StanzaFilter Filter)> _stanzaListeners = new();
+        private readonly Dictionary<Type, object> _managers = [];
         private readonly ConcurrentDictionary<string, Action<IQ>> _pendingReplies = new();
         private readonly ConcurrentDictionary<XName, Func<IQ, IQ>> _requestHandlers = new();
         private readonly Lock _writeLock = new();
@@ -194,16 +230,8 @@ namespace org.jivesoftware.smack.tcp
         {
             _configuration = configuration;
             // As in Smack, every connection has its roster from the start, so the roster comes with the login.
-            Roster = new roster.Roster(this);
+            Manager(connection => new roster.Roster(connection));
         }
-
-        internal roster.Roster Roster { get; }
-
-        internal chat2.ChatManager ChatManager { get; set; }
-
-        internal smackx.muc.MultiUserChatManager MultiUserChatManager { get; set; }
-
-        internal smackx.filetransfer.FileTransferManager FileTransferManager { get; set; }
 
         /// <summary>The address the server bound this session to.</summary>
         internal EntityFullJid User { get; private set; }
@@ -211,24 +239,26 @@ namespace org.jivesoftware.smack.tcp
         /// <summary>Every stanza read, on the reader thread, before the stanza listeners get it.</summary>
         internal event Action<Stanza> StanzaReceived;
 
-        public void addConnectionListener(ConnectionListener listener)
-        {
-            lock (_connectionListeners) _connectionListeners.Add(listener);
-        }
+        public void addConnectionListener(ConnectionListener listener) => _connectionListeners.Add(listener);
 
-        public void removeConnectionListener(ConnectionListener listener)
-        {
-            lock (_connectionListeners) _connectionListeners.Remove(listener);
-        }
+        public void removeConnectionListener(ConnectionListener listener) => _connectionListeners.Remove(listener);
 
-        public void addStanzaListener(StanzaListener listener, StanzaFilter filter)
-        {
-            lock (_stanzaListeners) _stanzaListeners.Add((listener, filter));
-        }
+        public void addStanzaListener(StanzaListener listener, StanzaFilter filter) => _stanzaListeners.Add((listener, filter));
 
-        public void removeStanzaListener(StanzaListener listener)
+        public void removeStanzaListener(StanzaListener listener) => _stanzaListeners.RemoveAll(entry => entry.Listener == listener);
+
+        /// <summary>The connection's one manager of this kind (roster, chats, rooms, file transfer).</summary>
+        internal T Manager<T>(Func<XMPPTCPConnection, T> create)
         {
-            lock (_stanzaListeners) _stanzaListeners.RemoveAll(entry => entry.Listener == listener);
+            lock (_managers)
+            {
+                if (!_managers.TryGetValue(typeof(T), out var manager))
+                {
+                    _managers[typeof(T)] = manager = create(this);
+                }
+
+                return (T)manager;
+            }
         }
 
         public DomainBareJid getXMPPServiceDomain() => (DomainBareJid)JidCreate.bareFrom(_configuration.XmppDomain);
@@ -340,7 +370,7 @@ namespace org.jivesoftware.smack.tcp
 
             new Thread(ReadStanzas) { IsBackground = true, Name = "XMPP reader " + User }.Start();
             NotifyConnectionListeners(listener => listener.authenticated(this, false));
-            Roster.Reload();
+            roster.Roster.getInstanceFor(this).Reload();
             sendStanza(new Presence());
         }
 
@@ -464,26 +494,18 @@ namespace org.jivesoftware.smack.tcp
                 // a stanza a manager can't take is dropped, the stream goes on
             }
 
-            lock (_stanzaListeners)
+            _stanzaListeners.Notify(this, entry =>
             {
-                foreach (var (listener, filter) in _stanzaListeners)
+                if (entry.Filter?.accept(stanza) != false)
                 {
-                    Dispatch(() =>
-                    {
-                        if (filter?.accept(stanza) != false)
-                        {
-                            listener.processStanza(stanza);
-                        }
-                    });
+                    entry.Listener.processStanza(stanza);
                 }
-            }
+            });
         }
 
         private void NotifyConnectionListeners(Action<ConnectionListener> notify)
         {
-            List<ConnectionListener> listeners;
-            lock (_connectionListeners) listeners = [.. _connectionListeners];
-            foreach (var listener in listeners)
+            foreach (var listener in _connectionListeners.Items)
             {
                 try
                 {

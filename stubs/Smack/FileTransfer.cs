@@ -278,7 +278,7 @@ namespace org.jivesoftware.smackx.filetransfer
         internal static readonly XNamespace FeatureNeg = "http://jabber.org/protocol/feature-neg";
         internal static readonly XNamespace Data = "jabber:x:data";
 
-        private readonly List<FileTransferListener> _listeners = [];
+        private readonly Listeners<FileTransferListener> _listeners = new();
         private readonly ConcurrentDictionary<string, IncomingFileTransfer> _receiving = new();
 
         private FileTransferManager(XMPPTCPConnection connection)
@@ -293,21 +293,11 @@ namespace org.jivesoftware.smackx.filetransfer
 
         internal XMPPTCPConnection Connection { get; }
 
-        public static FileTransferManager getInstanceFor(XMPPConnection connection)
-        {
-            var tcp = connection.Tcp();
-            lock (tcp) return tcp.FileTransferManager ??= new FileTransferManager(tcp);
-        }
+        public static FileTransferManager getInstanceFor(XMPPConnection connection) => connection.Tcp().Manager(tcp => new FileTransferManager(tcp));
 
-        public void addFileTransferListener(FileTransferListener listener)
-        {
-            lock (_listeners) _listeners.Add(listener);
-        }
+        public void addFileTransferListener(FileTransferListener listener) => _listeners.Add(listener);
 
-        public void removeFileTransferListener(FileTransferListener listener)
-        {
-            lock (_listeners) _listeners.Remove(listener);
-        }
+        public void removeFileTransferListener(FileTransferListener listener) => _listeners.Remove(listener);
 
         public OutgoingFileTransfer createOutgoingFileTransfer(EntityFullJid userId) =>
             new(this, userId ?? throw new ArgumentException("A full JID is needed to send a file"));
@@ -337,17 +327,12 @@ namespace org.jivesoftware.smackx.filetransfer
         private IQ OnOffer(IQ offer)
         {
             var request = new FileTransferRequest(this, offer, ((RawIQ)offer).Child);
-            List<FileTransferListener> listeners;
-            lock (_listeners) listeners = [.. _listeners];
-            if (listeners.Count == 0)
+            if (_listeners.Items.Count == 0)
             {
                 request.reject();
             }
 
-            foreach (var listener in listeners)
-            {
-                Connection.Dispatch(() => listener.fileTransferRequest(request));
-            }
+            _listeners.Notify(Connection, listener => listener.fileTransferRequest(request));
 
             return null;
         }

@@ -60,31 +60,21 @@ namespace org.jivesoftware.smackx.muc
 
             internal Builder(Resourcepart nickname) => _configuration = new MucEnterConfiguration { Nickname = nickname };
 
-            public Builder requestHistorySince(java.util.Date since)
-            {
-                _configuration.HistorySince = since;
-                return this;
-            }
+            public Builder requestHistorySince(java.util.Date since) => Set(() => _configuration.HistorySince = since);
 
-            public Builder requestMaxStanzasHistory(int maxStanzas)
-            {
-                _configuration.MaxStanzas = maxStanzas;
-                return this;
-            }
+            public Builder requestMaxStanzasHistory(int maxStanzas) => Set(() => _configuration.MaxStanzas = maxStanzas);
 
-            public Builder timeoutAfter(long milliseconds)
-            {
-                _configuration.Timeout = milliseconds;
-                return this;
-            }
+            public Builder timeoutAfter(long milliseconds) => Set(() => _configuration.Timeout = milliseconds);
 
-            internal Builder withPassword(string password)
-            {
-                _configuration.Password = password;
-                return this;
-            }
+            internal Builder withPassword(string password) => Set(() => _configuration.Password = password);
 
             public MucEnterConfiguration build() => _configuration;
+
+            private Builder Set(Action set)
+            {
+                set();
+                return this;
+            }
         }
     }
 
@@ -92,7 +82,7 @@ namespace org.jivesoftware.smackx.muc
     {
         private readonly XMPPTCPConnection _connection;
         private readonly Dictionary<EntityBareJid, MultiUserChat> _rooms = [];
-        private readonly List<InvitationListener> _invitationListeners = [];
+        private readonly Listeners<InvitationListener> _invitationListeners = new();
 
         private MultiUserChatManager(XMPPTCPConnection connection)
         {
@@ -100,11 +90,7 @@ namespace org.jivesoftware.smackx.muc
             connection.StanzaReceived += OnStanza;
         }
 
-        public static MultiUserChatManager getInstanceFor(XMPPConnection connection)
-        {
-            var tcp = connection.Tcp();
-            lock (tcp) return tcp.MultiUserChatManager ??= new MultiUserChatManager(tcp);
-        }
+        public static MultiUserChatManager getInstanceFor(XMPPConnection connection) => connection.Tcp().Manager(tcp => new MultiUserChatManager(tcp));
 
         /// <summary>The one MultiUserChat of this connection for the room.</summary>
         public MultiUserChat getMultiUserChat(EntityBareJid room)
@@ -120,15 +106,9 @@ namespace org.jivesoftware.smackx.muc
             }
         }
 
-        public void addInvitationListener(InvitationListener listener)
-        {
-            lock (_rooms) _invitationListeners.Add(listener);
-        }
+        public void addInvitationListener(InvitationListener listener) => _invitationListeners.Add(listener);
 
-        public void removeInvitationListener(InvitationListener listener)
-        {
-            lock (_rooms) _invitationListeners.Remove(listener);
-        }
+        public void removeInvitationListener(InvitationListener listener) => _invitationListeners.Remove(listener);
 
         private void OnStanza(Stanza stanza)
         {
@@ -145,13 +125,8 @@ namespace org.jivesoftware.smackx.muc
                 string reason = (string)invite.Element(MultiUserChat.MucUser + "reason");
                 string password = (string)MultiUserChat.UserData(stanza).Element(MultiUserChat.MucUser + "password");
                 var chat = getMultiUserChat(room);
-                List<InvitationListener> listeners;
-                lock (_rooms) listeners = [.. _invitationListeners];
-                foreach (var listener in listeners)
-                {
-                    _connection.Dispatch(() => listener.invitationReceived(_connection, chat, inviter, reason, password, message,
-                        new packet.MUCUser.Invite()));
-                }
+                _invitationListeners.Notify(_connection, listener =>
+                    listener.invitationReceived(_connection, chat, inviter, reason, password, message, new packet.MUCUser.Invite()));
 
                 return;
             }
@@ -172,10 +147,10 @@ namespace org.jivesoftware.smackx.muc
         private readonly EntityBareJid _room;
         private readonly Lock _lock = new();
         private readonly Dictionary<EntityFullJid, Occupant> _occupants = [];
-        private readonly List<MessageListener> _messageListeners = [];
-        private readonly List<ParticipantStatusListener> _participantListeners = [];
-        private readonly List<SubjectUpdatedListener> _subjectListeners = [];
-        private readonly List<(Func<Stanza, bool> Matches, TaskCompletionSource<Stanza> Result)> _collectors = [];
+        private readonly Listeners<MessageListener> _messageListeners = new();
+        private readonly Listeners<ParticipantStatusListener> _participantListeners = new();
+        private readonly Listeners<SubjectUpdatedListener> _subjectListeners = new();
+        private readonly Listeners<(Func<Stanza, bool> Matches, TaskCompletionSource<Stanza> Result)> _collectors = new();
         private string _nickname;
         private string _subject;
         private volatile bool _joined;
@@ -283,17 +258,17 @@ namespace org.jivesoftware.smackx.muc
             lock (_lock) return user == null ? null : _occupants.GetValueOrDefault(user);
         }
 
-        public void addMessageListener(MessageListener listener) => Change(() => _messageListeners.Add(listener));
+        public void addMessageListener(MessageListener listener) => _messageListeners.Add(listener);
 
-        public void removeMessageListener(MessageListener listener) => Change(() => _messageListeners.Remove(listener));
+        public void removeMessageListener(MessageListener listener) => _messageListeners.Remove(listener);
 
-        public void addParticipantStatusListener(ParticipantStatusListener listener) => Change(() => _participantListeners.Add(listener));
+        public void addParticipantStatusListener(ParticipantStatusListener listener) => _participantListeners.Add(listener);
 
-        public void removeParticipantStatusListener(ParticipantStatusListener listener) => Change(() => _participantListeners.Remove(listener));
+        public void removeParticipantStatusListener(ParticipantStatusListener listener) => _participantListeners.Remove(listener);
 
-        public void addSubjectUpdatedListener(SubjectUpdatedListener listener) => Change(() => _subjectListeners.Add(listener));
+        public void addSubjectUpdatedListener(SubjectUpdatedListener listener) => _subjectListeners.Add(listener);
 
-        public void removeSubjectUpdatedListener(SubjectUpdatedListener listener) => Change(() => _subjectListeners.Remove(listener));
+        public void removeSubjectUpdatedListener(SubjectUpdatedListener listener) => _subjectListeners.Remove(listener);
 
         internal static XElement UserData(Stanza stanza) =>
             (stanza.getExtension(MucUser.NamespaceName) as XmlExtension)?.Element is { Name.LocalName: "x" } x ? x : null;
@@ -301,12 +276,9 @@ namespace org.jivesoftware.smackx.muc
         /// <summary>Takes a stanza from the room or one of its occupants, on the reader thread.</summary>
         internal void Process(Stanza stanza)
         {
-            lock (_lock)
+            foreach (var collector in _collectors.Items.Where(collector => collector.Matches(stanza)))
             {
-                foreach (var collector in _collectors.Where(collector => collector.Matches(stanza)))
-                {
-                    collector.Result.TrySetResult(stanza);
-                }
+                collector.Result.TrySetResult(stanza);
             }
 
             var from = stanza.getFrom().asEntityFullJidIfPossible();
@@ -319,10 +291,10 @@ namespace org.jivesoftware.smackx.muc
                 if (message.Subject != null && message.Body == null)
                 {
                     _subject = message.Subject;
-                    Notify(_subjectListeners, listener => listener.subjectUpdated(message.Subject, from));
+                    _subjectListeners.Notify(_connection, listener => listener.subjectUpdated(message.Subject, from));
                 }
 
-                Notify(_messageListeners, listener => listener.processMessage(message));
+                _messageListeners.Notify(_connection, listener => listener.processMessage(message));
             }
         }
 
@@ -338,7 +310,7 @@ namespace org.jivesoftware.smackx.muc
                 }
                 else if (wasOccupant)
                 {
-                    Notify(_participantListeners, listener => listener.left(from));
+                    _participantListeners.Notify(_connection, listener => listener.left(from));
                 }
             }
             else if (presence.PresenceType == Presence.Type.available)
@@ -353,7 +325,7 @@ namespace org.jivesoftware.smackx.muc
 
                 if (isNew && !IsSelf(presence))
                 {
-                    Notify(_participantListeners, listener => listener.joined(from));
+                    _participantListeners.Notify(_connection, listener => listener.joined(from));
                 }
             }
         }
@@ -385,7 +357,7 @@ namespace org.jivesoftware.smackx.muc
         private Stanza SendAndCollect(Stanza request, Func<Stanza, bool> matches, long timeout)
         {
             var collector = (matches, new TaskCompletionSource<Stanza>(TaskCreationOptions.RunContinuationsAsynchronously));
-            Change(() => _collectors.Add(collector));
+            _collectors.Add(collector);
             try
             {
                 _connection.sendStanza(request);
@@ -396,7 +368,7 @@ namespace org.jivesoftware.smackx.muc
             }
             finally
             {
-                Change(() => _collectors.Remove(collector));
+                _collectors.Remove(collector);
             }
 
             var answer = collector.Item2.Task.Result;
@@ -409,20 +381,6 @@ namespace org.jivesoftware.smackx.muc
             lock (_lock) _occupants.Clear();
         }
 
-        private void Change(Action change)
-        {
-            lock (_lock) change();
-        }
-
-        private void Notify<T>(List<T> listeners, Action<T> notify)
-        {
-            List<T> snapshot;
-            lock (_lock) snapshot = [.. listeners];
-            foreach (var listener in snapshot)
-            {
-                _connection.Dispatch(() => notify(listener));
-            }
-        }
     }
 }
 

@@ -312,32 +312,22 @@ namespace org.jivesoftware.smack.packet
 
         internal MessageBuilder(Message message) => _message = message;
 
-        public MessageBuilder ofType(Message.Type type)
-        {
-            _message.MessageType = type;
-            return this;
-        }
+        public MessageBuilder ofType(Message.Type type) => Set(() => _message.MessageType = type);
 
-        public MessageBuilder setBody(string body)
-        {
-            _message.Body = body;
-            return this;
-        }
+        public MessageBuilder setBody(string body) => Set(() => _message.Body = body);
 
-        public MessageBuilder setThread(string thread)
-        {
-            _message.Thread = thread;
-            return this;
-        }
+        public MessageBuilder setThread(string thread) => Set(() => _message.Thread = thread);
 
-        internal MessageBuilder to(Jid to)
-        {
-            _message.setTo(to);
-            return this;
-        }
+        internal MessageBuilder to(Jid to) => Set(() => _message.setTo(to));
 
         /// <summary>A new message each time, with what was set so far.</summary>
         public Message build() => (Message)_message.CopyStanza();
+
+        private MessageBuilder Set(Action set)
+        {
+            set();
+            return this;
+        }
     }
 
     public sealed class PresenceBuilder
@@ -346,31 +336,21 @@ namespace org.jivesoftware.smack.packet
 
         internal PresenceBuilder(Presence presence) => _presence = presence;
 
-        public PresenceBuilder ofType(Presence.Type type)
-        {
-            _presence.PresenceType = type;
-            return this;
-        }
+        public PresenceBuilder ofType(Presence.Type type) => Set(() => _presence.PresenceType = type);
 
-        public PresenceBuilder setMode(Presence.Mode mode)
-        {
-            _presence.PresenceMode = mode;
-            return this;
-        }
+        public PresenceBuilder setMode(Presence.Mode mode) => Set(() => _presence.PresenceMode = mode);
 
-        public PresenceBuilder setStatus(string status)
-        {
-            _presence.Status = string.IsNullOrEmpty(status) ? null : status;
-            return this;
-        }
+        public PresenceBuilder setStatus(string status) => Set(() => _presence.Status = string.IsNullOrEmpty(status) ? null : status);
 
-        public PresenceBuilder setPriority(int priority)
-        {
-            _presence.Priority = priority;
-            return this;
-        }
+        public PresenceBuilder setPriority(int priority) => Set(() => _presence.Priority = priority);
 
         public Presence build() => (Presence)_presence.CopyStanza();
+
+        private PresenceBuilder Set(Action set)
+        {
+            set();
+            return this;
+        }
     }
 
     public static class StanzaBuilder

@@ -62,8 +62,8 @@ namespace org.jivesoftware.smack.roster
         private readonly Lock _lock = new();
         private readonly Dictionary<BareJid, RosterEntry> _entries = [];
         private readonly Dictionary<BareJid, Dictionary<string, Presence>> _presences = [];
-        private readonly List<RosterListener> _listeners = [];
-        private readonly List<RosterLoadedListener> _loadedListeners = [];
+        private readonly Listeners<RosterListener> _listeners = new();
+        private readonly Listeners<RosterLoadedListener> _loadedListeners = new();
         private bool _loaded;
 
         internal Roster(XMPPTCPConnection connection)
@@ -79,27 +79,15 @@ namespace org.jivesoftware.smack.roster
             connection.SetRequestHandler(RosterNs + "query", OnRosterPush);
         }
 
-        public static Roster getInstanceFor(XMPPConnection connection) => connection.Tcp().Roster;
+        public static Roster getInstanceFor(XMPPConnection connection) => connection.Tcp().Manager(tcp => new Roster(tcp));
 
-        public void addRosterListener(RosterListener listener)
-        {
-            lock (_lock) _listeners.Add(listener);
-        }
+        public void addRosterListener(RosterListener listener) => _listeners.Add(listener);
 
-        public void removeRosterListener(RosterListener listener)
-        {
-            lock (_lock) _listeners.Remove(listener);
-        }
+        public void removeRosterListener(RosterListener listener) => _listeners.Remove(listener);
 
-        public void addRosterLoadedListener(RosterLoadedListener listener)
-        {
-            lock (_lock) _loadedListeners.Add(listener);
-        }
+        public void addRosterLoadedListener(RosterLoadedListener listener) => _loadedListeners.Add(listener);
 
-        public void removeRosterLoadedListener(RosterLoadedListener listener)
-        {
-            lock (_lock) _loadedListeners.Remove(listener);
-        }
+        public void removeRosterLoadedListener(RosterLoadedListener listener) => _loadedListeners.Remove(listener);
 
         public bool isLoaded()
         {
@@ -157,7 +145,7 @@ namespace org.jivesoftware.smack.roster
                 java.lang.Exception error = reply == null
                     ? new SmackException.NoResponseException("No roster")
                     : new XMPPException.XMPPErrorException(reply, reply.getError());
-                Notify(_loadedListeners, listener => listener.onRosterLoadingFailed(error));
+                _loadedListeners.Notify(_connection, listener => listener.onRosterLoadingFailed(error));
                 return;
             }
 
@@ -189,7 +177,7 @@ namespace org.jivesoftware.smack.roster
             }
 
             NotifyEntries(added, updated, deleted);
-            Notify(_loadedListeners, listener => listener.onRosterLoaded(this));
+            _loadedListeners.Notify(_connection, listener => listener.onRosterLoaded(this));
         }
 
         private IQ OnRosterPush(IQ push)
@@ -258,7 +246,7 @@ namespace org.jivesoftware.smack.roster
 
             if (isContact)
             {
-                Notify(_listeners, listener => listener.presenceChanged(presence));
+                _listeners.Notify(_connection, listener => listener.presenceChanged(presence));
             }
         }
 
@@ -268,27 +256,17 @@ namespace org.jivesoftware.smack.roster
         {
             if (added.Count > 0)
             {
-                Notify(_listeners, listener => listener.entriesAdded(new java.util.LinkedList(added)));
+                _listeners.Notify(_connection, listener => listener.entriesAdded(new java.util.LinkedList(added)));
             }
 
             if (updated.Count > 0)
             {
-                Notify(_listeners, listener => listener.entriesUpdated(new java.util.LinkedList(updated)));
+                _listeners.Notify(_connection, listener => listener.entriesUpdated(new java.util.LinkedList(updated)));
             }
 
             if (deleted.Count > 0)
             {
-                Notify(_listeners, listener => listener.entriesDeleted(new java.util.LinkedList(deleted)));
-            }
-        }
-
-        private void Notify<T>(List<T> listeners, Action<T> notify)
-        {
-            List<T> snapshot;
-            lock (_lock) snapshot = [.. listeners];
-            foreach (var listener in snapshot)
-            {
-                _connection.Dispatch(() => notify(listener));
+                _listeners.Notify(_connection, listener => listener.entriesDeleted(new java.util.LinkedList(deleted)));
             }
         }
     }
@@ -335,8 +313,8 @@ namespace org.jivesoftware.smack.chat2
 
     public sealed class ChatManager
     {
-        private readonly List<IncomingChatMessageListener> _incomingListeners = [];
-        private readonly List<OutgoingChatMessageListener> _outgoingListeners = [];
+        private readonly Listeners<IncomingChatMessageListener> _incomingListeners = new();
+        private readonly Listeners<OutgoingChatMessageListener> _outgoingListeners = new();
         private readonly Dictionary<EntityBareJid, Chat> _chats = [];
 
         private ChatManager(XMPPTCPConnection connection)
@@ -353,31 +331,15 @@ namespace org.jivesoftware.smack.chat2
 
         internal XMPPTCPConnection Connection { get; }
 
-        public static ChatManager getInstanceFor(XMPPConnection connection)
-        {
-            var tcp = connection.Tcp();
-            lock (tcp) return tcp.ChatManager ??= new ChatManager(tcp);
-        }
+        public static ChatManager getInstanceFor(XMPPConnection connection) => connection.Tcp().Manager(tcp => new ChatManager(tcp));
 
-        public void addIncomingListener(IncomingChatMessageListener listener)
-        {
-            lock (_chats) _incomingListeners.Add(listener);
-        }
+        public void addIncomingListener(IncomingChatMessageListener listener) => _incomingListeners.Add(listener);
 
-        public void removeIncomingListener(IncomingChatMessageListener listener)
-        {
-            lock (_chats) _incomingListeners.Remove(listener);
-        }
+        public void removeIncomingListener(IncomingChatMessageListener listener) => _incomingListeners.Remove(listener);
 
-        public void addOutgoingListener(OutgoingChatMessageListener listener)
-        {
-            lock (_chats) _outgoingListeners.Add(listener);
-        }
+        public void addOutgoingListener(OutgoingChatMessageListener listener) => _outgoingListeners.Add(listener);
 
-        public void removeOutgoingListener(OutgoingChatMessageListener listener)
-        {
-            lock (_chats) _outgoingListeners.Remove(listener);
-        }
+        public void removeOutgoingListener(OutgoingChatMessageListener listener) => _outgoingListeners.Remove(listener);
 
         public Chat chatWith(EntityBareJid jid)
         {
@@ -392,11 +354,13 @@ namespace org.jivesoftware.smack.chat2
             }
         }
 
+        /// <summary>At once, before the message goes out, so that listeners can still change it.</summary>
         internal void NotifyOutgoing(EntityBareJid to, MessageBuilder builder, Chat chat)
         {
-            List<OutgoingChatMessageListener> listeners;
-            lock (_chats) listeners = [.. _outgoingListeners];
-            listeners.ForEach(listener => listener.newOutgoingMessage(to, builder, chat));
+            foreach (var listener in _outgoingListeners.Items)
+            {
+                listener.newOutgoingMessage(to, builder, chat);
+            }
         }
 
         /// <summary>Chat and normal messages with a body from a user's address.</summary>
@@ -415,12 +379,7 @@ namespace org.jivesoftware.smack.chat2
                 chat.LockedResource = fullFrom;
             }
 
-            List<IncomingChatMessageListener> listeners;
-            lock (_chats) listeners = [.. _incomingListeners];
-            foreach (var listener in listeners)
-            {
-                Connection.Dispatch(() => listener.newIncomingMessage(from, message, chat));
-            }
+            _incomingListeners.Notify(Connection, listener => listener.newIncomingMessage(from, message, chat));
         }
     }
 }
