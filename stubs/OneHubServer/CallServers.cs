@@ -20,10 +20,11 @@ public sealed class CallServer(OneHubState state) : CallService.CallServiceBase
 
     public override Task<GrabCallResponse> GrabCall(GrabCallRequest request, ServerCallContext context) => state.ReplyAsync(() =>
     {
-        var ringing = state.Legs.FirstOrDefault(l => l.Call.CallState == CallState.Ringing && l.Call.CallDirection == CallDirection.Inbound
+        var me = Me(context);
+        var ringing = state.Legs.FirstOrDefault(l => l.Call.CallState == CallState.Ringing && l.Call.CallDirection == CallDirection.Inbound && l.UserId != me.User.UserId.Id
                                                      && (request.TargetCase == GrabCallRequest.TargetOneofCase.UserId ? l.UserId == request.UserId.Id : l.Call.GroupId.Id == request.GroupId?.Id))
                       ?? throw NotFound("ringing call");
-        return new GrabCallResponse { CallId = state.Grab(Me(context), ringing, request.PhoneId?.Id).Call.CallId };
+        return new GrabCallResponse { CallId = state.Grab(me, ringing, request.PhoneId?.Id).Call.CallId };
     });
 
     public override Task<Empty> HangupCall(HangupCallRequest request, ServerCallContext context) =>

@@ -57,6 +57,23 @@ public sealed class OneHubServer : IAsyncDisposable
         app.MapGrpcService<CallServer>();
         app.MapGrpcService<CallBackOnBusyServer>();
         app.MapGrpcService<ConferenceCallServer>();
+        app.MapGrpcService<UserServer>();
+        app.MapGrpcService<MeServer>();
+        app.MapGrpcService<GroupServer>();
+        app.MapGrpcService<PresenceServer>();
+        app.MapGrpcService<ContactServer>();
+        app.MapGrpcService<FavoriteServer>();
+        app.MapGrpcService<JournalServer>();
+        app.MapGrpcService<VoicemailServer>();
+        app.MapGrpcService<FaxServer>();
+        app.MapGrpcService<AudioRecordServer>();
+        app.MapGrpcService<TranscriptionServer>();
+        app.MapGrpcService<SummaryTaskServer>();
+        app.MapGrpcService<TranscriptionSessionServer>();
+        app.MapGrpcService<RedirectServer>();
+        app.MapGrpcService<FmcPhoneServer>();
+        app.MapGrpcService<QueueServer>();
+        app.MapGrpcService<ConferenceServer>();
         await app.StartAsync();
         return new OneHubServer(app, app.Urls.First());
     }

@@ -8,6 +8,7 @@ using Jalvotro.Onehub.Api.V1.Call;
 using Jalvotro.Onehub.Api.V1.Journal;
 using Jalvotro.Onehub.Api.V1.Presence;
 using Jalvotro.Onehub.Api.V1.Types;
+using Jalvotro.Onehub.Api.V1.Voicemail;
 
 namespace OneHub.StandIn;
 
@@ -41,8 +42,12 @@ public sealed partial class OneHubState
         return (user, user == null ? Seed.Groups.FirstOrDefault(g => g.PhoneNumbers.Any(n => Reaches(number, n))) : null);
     }
 
-    /// <summary>Rings what a number reaches for a caller's leg: a user (unless busy), or a group's logged-on members; an outside number answers.</summary>
-    private void Route(CallLeg caller, string number)
+    /// <summary>
+    /// Rings what a number reaches for a caller's leg: a user, or a group's logged-on members; an outside number
+    /// answers. A user's enabled redirect (always, or busy when busy or on do-not-disturb) leads on to its target;
+    /// a busy user without one offers call back on busy.
+    /// </summary>
+    private void Route(CallLeg caller, string number, int hops = 0)
     {
         var (user, group) = Reach(number);
         if (user == null && group == null)
@@ -51,7 +56,15 @@ public sealed partial class OneHubState
             return;
         }
 
-        if (user != null && !user.CallWaitingIndication && user.Calls.Any(l => l.Call.ConnectedTimestamp != null))
+        var busy = user != null && (user.DoNotDisturb || !user.CallWaitingIndication && user.Calls.Any(l => l.Call.ConnectedTimestamp != null));
+        if (user?.Redirects.Select(r => r.Redirect).FirstOrDefault(r => r.Enabled && (r.RedirectType == RedirectType.Always || busy && r.RedirectType == RedirectType.Busy)) is { } redirect && hops < 5)
+        {
+            if (redirect.RedirectTarget.RedirectTargetCase == RedirectTarget.RedirectTargetOneofCase.Mailbox) ToMailbox(caller, redirect.RedirectTarget.Mailbox);
+            else Route(caller, redirect.RedirectTarget.PhoneNumber, hops + 1);
+            return;
+        }
+
+        if (busy)
         {
             Send(caller, new CallEventResponse { CallBackOnBusyStateChanged = new() { CallId = caller.Call.CallId, CallBackOnBusyState = CallBackOnBusyState.Available } });
             return;
@@ -66,6 +79,16 @@ public sealed partial class OneHubState
             if (group != null) leg.Call.GroupId = group.GroupId.Clone();
             Created(leg);
         }
+    }
+
+    /// <summary>The caller's leg goes to a mailbox (the legs ringing for it end); when it ends, a voicemail is left there.</summary>
+    public void ToMailbox(CallLeg caller, Mailbox mailbox)
+    {
+        foreach (var other in Legs.Where(l => l.PeerCallId == caller.Call.CallId.Id).ToList()) End(other);
+        caller.PeerCallId = "";
+        caller.MailboxId = mailbox.MailboxId.Id;
+        caller.Call.ConnectedTimestamp = Now();
+        SetState(caller, CallState.VoicemailLinked);
     }
 
     private CallLeg NewLeg(Account owner, CallDirection direction, CallState state, string remoteName, string remoteNumber, string remoteUserId, string? phoneId)
@@ -179,8 +202,30 @@ public sealed partial class OneHubState
             Publish(owner.User.UserId.Id, new AudioRecordEventResponse { AudioRecordCreated = new() { AudioRecord = record } });
         }
 
+        if (Accounts.FirstOrDefault(a => a.Mailboxes.Any(m => leg.MailboxId != "" && m.MailboxId.Id == leg.MailboxId)) is { } box)
+        {
+            var voicemail = new StoredVoicemail
+            {
+                Voicemail = new Voicemail
+                {
+                    VoicemailId = new VoicemailId { Id = NewId() }, VoicemailFolder = VoicemailFolder.Inbox,
+                    LocalParticipant = new LocalParticipant { Name = Name(box.User), Number = MainNumber(box.User) },
+                    RemoteParticipant = new RemoteParticipant { Name = Name(owner.User), Number = MainNumber(owner.User), UserId = owner.User.UserId.Clone() }
+                },
+                MailboxId = leg.MailboxId, Time = call.ConnectedTimestamp, Duration = talk
+            };
+            Files["voicemail:" + voicemail.Voicemail.VoicemailId.Id] = Wav(talk.ToTimeSpan());
+            box.Voicemails.Add(voicemail);
+            Publish(box.User.UserId.Id, new VoicemailEventResponse { VoicemailCreated = new() { Voicemail = voicemail.Voicemail } });
+        }
+
         foreach (var session in owner.TranscriptionSessions.Where(s => s.CallId == call.CallId.Id && s.State is AiTranscriptionState.Running or AiTranscriptionState.Paused))
+        {
             session.State = AiTranscriptionState.TranscriptionReady;
+            foreach (var transcription in owner.Transcriptions.Where(t => t.SessionId?.Id == session.SessionId.Id))
+                transcription.State = Jalvotro.Onehub.Api.V1.Ai.Transcription.TranscriptionState.Ready;
+        }
+
         UpdatePresence(owner);
     }
 
@@ -217,19 +262,15 @@ public sealed partial class OneHubState
     public CallLeg Grab(Account me, CallLeg ringing, string? phoneId)
     {
         End(ringing);
-        var remote = ringing.Call.RemoteParticipant;
-        var leg = NewLeg(me, CallDirection.Inbound, CallState.Ringing, remote.Name, remote.Number, remote.UserId.Id, phoneId);
-        leg.PeerCallId = ringing.PeerCallId;
-        leg.Call.GroupId = ringing.Call.GroupId.Clone();
-        Created(leg);
-        Connect(leg);
-        return leg;
+        return Incoming(me, ringing.Call.RemoteParticipant.Name, ringing.Call.RemoteParticipant.Number, phoneId, ringing.PeerCallId, ringing.Call.GroupId);
     }
 
-    /// <summary>A call from outside that reaches me already connected (e.g. one taken from a queue).</summary>
-    public CallLeg Incoming(Account me, string name, string number, string? phoneId)
+    /// <summary>A call that reaches me answered (from a queue, the voicemail system, or the caller leg named), connected to that caller.</summary>
+    public CallLeg Incoming(Account me, string name, string number, string? phoneId, string peerCallId = "", GroupId? group = null)
     {
-        var leg = NewLeg(me, CallDirection.Inbound, CallState.Ringing, name, number, "", phoneId);
+        var leg = NewLeg(me, CallDirection.Inbound, CallState.Ringing, name, number, FindLeg(peerCallId)?.UserId ?? "", phoneId);
+        leg.PeerCallId = peerCallId;
+        leg.Call.GroupId = group?.Clone() ?? new GroupId();
         Created(leg);
         Connect(leg);
         return leg;
