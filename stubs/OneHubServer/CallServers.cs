@@ -183,7 +183,7 @@ public sealed class ConferenceCallServer(OneHubState state) : ConferenceCallServ
     {
         var room = Room(request.ConferenceCallRoomId);
         if (!room.ConferenceCallParticipants.Any(p => p.UserId.Id == Me(context).User.UserId.Id && p.IsModerator)) throw new RpcException(new Status(StatusCode.PermissionDenied, "not the moderator"));
-        foreach (var participant in room.ConferenceCallParticipants.ToList()) Remove(room, participant);
+        foreach (var participant in room.ConferenceCallParticipants) Send(room, Disconnected(room, participant));
         foreach (var leg in state.Legs.Where(l => l.Call.ConferenceCallRoomId.Id == room.ConferenceCallRoomId.Id).ToList()) state.End(leg);
         state.Seed.ConferenceCalls.Remove(room);
     });
@@ -287,9 +287,12 @@ public sealed class ConferenceCallServer(OneHubState state) : ConferenceCallServ
 
     private void Remove(ConferenceCall room, ConferenceCallParticipant participant)
     {
-        Send(room, new() { ConferenceCallParticipantDisconnected = new() { ConferenceCallRoomId = room.ConferenceCallRoomId, ConferenceCallParticipantCallId = participant.CallId } });
+        Send(room, Disconnected(room, participant));
         room.ConferenceCallParticipants.Remove(participant);
     }
+
+    private static ConferenceCallEventResponse Disconnected(ConferenceCall room, ConferenceCallParticipant participant) =>
+        new() { ConferenceCallParticipantDisconnected = new() { ConferenceCallRoomId = room.ConferenceCallRoomId, ConferenceCallParticipantCallId = participant.CallId } };
 
     private Task<Empty> Flag(CallId participantCallId, Func<ConferenceCallParticipant, ConferenceCallEventResponse> change) => state.ChangeAsync(() =>
     {
