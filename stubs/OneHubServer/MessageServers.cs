@@ -2,7 +2,6 @@
 // transcriptions (Transcription, SummaryTask, TranscriptionSession). Lists honour the request's filter, order,
 // offset and limit; changes go out on the matching event stream; downloads stream the stored files.
 using System.Text.RegularExpressions;
-using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using Jalvotro.Onehub.Api.V1.Ai.Audio;
@@ -74,7 +73,7 @@ public sealed class JournalServer(OneHubState state) : JournalService.JournalSer
     {
         var me = Me(context);
         var entry = me.Journal.FirstOrDefault(e => e.JournalEntryId.Id == id.Id) ?? throw NotFound("journal entry " + id.Id);
-        state.Publish(me.User.UserId.Id, change(me, entry));
+        state.Publish(me, change(me, entry));
     });
 
     private static void Drop(JournalEntry entry, JournalEntryExtension.ExtensionOneofCase kind)
@@ -120,14 +119,14 @@ public sealed class VoicemailServer(OneHubState state) : VoiceMailService.VoiceM
         var me = Me(context);
         me.Voicemails.Remove(Find(me, request.VoicemailId));
         state.Files.Remove("voicemail:" + request.VoicemailId.Id);
-        state.Publish(me.User.UserId.Id, new VoicemailEventResponse { VoicemailDeleted = new() { VoicemailId = request.VoicemailId } });
+        state.Publish(me, new VoicemailEventResponse { VoicemailDeleted = new() { VoicemailId = request.VoicemailId } });
     });
 
     public override Task<Empty> MoveVoicemail(MoveVoicemailRequest request, ServerCallContext context) => state.ChangeAsync(() =>
     {
         var me = Me(context);
         Find(me, request.VoicemailId).Voicemail.VoicemailFolder = request.DestinationFolder;
-        state.Publish(me.User.UserId.Id, new VoicemailEventResponse { VoicemailMoved = new() { VoicemailId = request.VoicemailId, NewFolder = request.DestinationFolder } });
+        state.Publish(me, new VoicemailEventResponse { VoicemailMoved = new() { VoicemailId = request.VoicemailId, NewFolder = request.DestinationFolder } });
     });
 
     public override Task DownloadVoicemailFile(DownloadVoicemailRequest request, IServerStreamWriter<FileChunkResponse> responseStream, ServerCallContext context)
@@ -230,7 +229,7 @@ public sealed class FaxServer(OneHubState state) : FaxService.FaxServiceBase
                 outgoing.OutgoingFaxState = step;
                 outgoing.StateChanged = Now();
                 outgoing.SentPages = step == OutgoingFaxState.Sent ? pages : 0;
-                state.Publish(me.User.UserId.Id, new OutgoingFaxEventResponse { OutgoingFaxUpdated = new() { OutgoingFaxId = id, OutgoingFaxState = step, SentPages = outgoing.SentPages, TotalPages = pages } });
+                state.Publish(me, new OutgoingFaxEventResponse { OutgoingFaxUpdated = new() { OutgoingFaxId = id, OutgoingFaxState = step, SentPages = outgoing.SentPages, TotalPages = pages } });
             }
 
             if (data.Length == 0) return new SendFaxResponse { FaxId = id };
@@ -251,7 +250,7 @@ public sealed class FaxServer(OneHubState state) : FaxService.FaxServiceBase
     {
         state.Files["fax:" + fax.FaxId.Id] = data.ToArray();
         owner.Faxes.Add(fax);
-        state.Publish(owner.User.UserId.Id, new FaxEventResponse { FaxCreated = new() { Fax = fax } });
+        state.Publish(owner, new FaxEventResponse { FaxCreated = new() { Fax = fax } });
     }
 
     public override Task DownloadFaxFile(DownloadFaxFileRequest request, IServerStreamWriter<FileChunkResponse> responseStream, ServerCallContext context)
@@ -265,14 +264,14 @@ public sealed class FaxServer(OneHubState state) : FaxService.FaxServiceBase
         var me = Me(context);
         me.Faxes.Remove(Find(me, request.FaxId));
         state.Files.Remove("fax:" + request.FaxId.Id);
-        state.Publish(me.User.UserId.Id, new FaxEventResponse { FaxDeleted = new() { FaxId = request.FaxId } });
+        state.Publish(me, new FaxEventResponse { FaxDeleted = new() { FaxId = request.FaxId } });
     });
 
     public override Task<Empty> MoveFax(MoveFaxRequest request, ServerCallContext context) => state.ChangeAsync(() =>
     {
         var me = Me(context);
         Find(me, request.FaxId).Folder = request.FaxFolder;
-        state.Publish(me.User.UserId.Id, new FaxEventResponse { FaxMoved = new() { FaxId = request.FaxId, FaxFolder = request.FaxFolder } });
+        state.Publish(me, new FaxEventResponse { FaxMoved = new() { FaxId = request.FaxId, FaxFolder = request.FaxFolder } });
     });
 
     public override Task SubscribeFaxEvents(Empty request, IServerStreamWriter<FaxEventResponse> responseStream, ServerCallContext context) =>
@@ -307,7 +306,7 @@ public sealed class AudioRecordServer(OneHubState state) : AudioRecordService.Au
         var me = Me(context);
         me.AudioRecords.Remove(Find(me, request.AudioRecordId));
         state.Files.Remove("audiorecord:" + request.AudioRecordId.Id);
-        state.Publish(me.User.UserId.Id, new AudioRecordEventResponse { AudioRecordDeleted = new() { AudioRecordId = request.AudioRecordId } });
+        state.Publish(me, new AudioRecordEventResponse { AudioRecordDeleted = new() { AudioRecordId = request.AudioRecordId } });
     });
 
     public override Task DownloadAudioRecordFile(DownloadAudioRecordRequest request, IServerStreamWriter<FileChunkResponse> responseStream, ServerCallContext context)

@@ -1,7 +1,6 @@
 // OneHub server stand-in: people and how to reach them: User, Me, Group, Presence, Contact and Favorite services,
 // over the seed's accounts, groups, contacts and each account's own settings.
 using System.Security.Cryptography;
-using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using Jalvotro.Onehub.Api.V1.Call;
@@ -121,7 +120,7 @@ public sealed class MeServer(OneHubState state) : MeService.MeServiceBase
         return SetAvatar(context, data.Length == 0 ? null : data.ToArray());
     }
 
-    public override Task<Empty> DeleteAvatar(Empty request, ServerCallContext context) => System.Threading.Tasks.Task.FromResult(SetAvatar(context, null));
+    public override Task<Empty> DeleteAvatar(Empty request, ServerCallContext context) => Task.FromResult(SetAvatar(context, null));
 
     private Empty SetAvatar(ServerCallContext context, byte[]? data) => state.Change(() =>
     {
@@ -130,7 +129,7 @@ public sealed class MeServer(OneHubState state) : MeService.MeServiceBase
         if (data == null) state.Files.Remove("avatar:" + me.User.UserId.Id);
         else state.Files["avatar:" + me.User.UserId.Id] = data;
         me.User.AvatarHash = hash;
-        state.Publish(me.User.UserId.Id, new MeEventResponse { AvatarChanged = new() { AvatarHash = hash } });
+        state.Publish(me, new MeEventResponse { AvatarChanged = new() { AvatarHash = hash } });
         state.PublishAll(new UserEventResponse { UserAvatarChanged = new() { UserId = me.User.UserId, AvatarHash = hash } });
     });
 
@@ -160,7 +159,7 @@ public sealed class MeServer(OneHubState state) : MeService.MeServiceBase
     private Task<Empty> Change(ServerCallContext context, Func<Account, MeEventResponse> change) => state.ChangeAsync(() =>
     {
         var me = Me(context);
-        state.Publish(me.User.UserId.Id, change(me));
+        state.Publish(me, change(me));
     });
 
     private static Phone Phone(Account me, string id) => me.Phones.FirstOrDefault(p => p.PhoneId.Id == id) ?? throw NotFound("phone " + id);
@@ -197,7 +196,7 @@ public sealed class GroupServer(OneHubState state) : GroupService.GroupServiceBa
         var membership = me.GroupMemberships.FirstOrDefault(m => m.GroupId.Id == id.Id) ?? throw NotFound("membership in group " + id.Id);
         if (membership.ReadOnly) throw Invalid("membership is read-only");
         membership.LoggedOn = on;
-        state.Publish(me.User.UserId.Id, on ? new GroupEventResponse { LoggedOn = new() { GroupId = id } } : new GroupEventResponse { LoggedOff = new() { GroupId = id } });
+        state.Publish(me, on ? new GroupEventResponse { LoggedOn = new() { GroupId = id } } : new GroupEventResponse { LoggedOff = new() { GroupId = id } });
     });
 
     public override Task SubscribeGroupEvents(Empty request, IServerStreamWriter<GroupEventResponse> responseStream, ServerCallContext context) =>
@@ -219,7 +218,7 @@ public sealed class PresenceServer(OneHubState state) : PresenceService.Presence
             var presence = State(id, request.PresenceIdsCase == SubscribePresenceStatesRequest.PresenceIdsOneofCase.UserIdList);
             if (!me.PresenceSubscriptions.Contains(id)) me.PresenceSubscriptions.Add(id);
             if (request.ReturnPresenceStates) response.PresenceStates.Add(presence);
-            else state.Publish(me.User.UserId.Id, new PresenceEventResponse { PresenceStateSubscribed = new() { PresenceState = presence } });
+            else state.Publish(me, new PresenceEventResponse { PresenceStateSubscribed = new() { PresenceState = presence } });
         }
 
         return response;
@@ -230,7 +229,7 @@ public sealed class PresenceServer(OneHubState state) : PresenceService.Presence
         var me = Me(context);
         var users = request.PresenceIdsCase == UnsubscribePresenceStatesRequest.PresenceIdsOneofCase.UserIdList;
         foreach (var id in Ids(request.UserIdList, request.GroupIdList).Where(me.PresenceSubscriptions.Remove))
-            state.Publish(me.User.UserId.Id, new PresenceEventResponse
+            state.Publish(me, new PresenceEventResponse
             {
                 PresenceStateUnsubscribed = users ? new() { UserId = new UserId { Id = id } } : new() { GroupId = new GroupId { Id = id } }
             });
@@ -432,7 +431,7 @@ public sealed class FavoriteServer(OneHubState state) : FavoriteService.Favorite
     private Task<Empty> Change(ServerCallContext context, Func<Account, FavoriteEventResponse> change) => state.ChangeAsync(() =>
     {
         var me = Me(context);
-        state.Publish(me.User.UserId.Id, change(me));
+        state.Publish(me, change(me));
     });
 
     private static Favorite New(NewFavorite favorite) => new()

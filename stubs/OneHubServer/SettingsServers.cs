@@ -61,7 +61,7 @@ public sealed class RedirectServer(OneHubState state) : RedirectService.Redirect
         var me = Me(context);
         var redirect = me.Redirects.FirstOrDefault(r => r.Redirect.RedirectId.Id == id.Id) ?? throw NotFound("redirect " + id.Id);
         if (redirect.ReadOnly) throw Invalid("redirect is read-only");
-        state.Publish(me.User.UserId.Id, change(me, redirect.Redirect));
+        state.Publish(me, change(me, redirect.Redirect));
     });
 }
 
@@ -76,7 +76,7 @@ public sealed class FmcPhoneServer(OneHubState state) : FmcPhoneService.FmcPhone
         var phone = request.FmcPhone.Clone();
         phone.FmcPhoneId = new FmcPhoneId { Id = NewId() };
         me.FmcPhones.Add(phone);
-        state.Publish(me.User.UserId.Id, new FmcPhoneEventResponse { FmcPhoneCreated = new() { FmcPhones = { phone } } });
+        state.Publish(me, new FmcPhoneEventResponse { FmcPhoneCreated = new() { FmcPhones = { phone } } });
     });
 
     public override Task<Empty> UpdateFmcPhone(UpdateFmcPhoneRequest request, ServerCallContext context) => Change(context, request.FmcPhoneId, phone =>
@@ -116,7 +116,7 @@ public sealed class FmcPhoneServer(OneHubState state) : FmcPhoneService.FmcPhone
     private Task<Empty> Change(ServerCallContext context, FmcPhoneId id, Func<FmcPhone, FmcPhoneEventResponse> change) => state.ChangeAsync(() =>
     {
         var me = Me(context);
-        state.Publish(me.User.UserId.Id, change(me.FmcPhones.FirstOrDefault(p => p.FmcPhoneId.Id == id.Id) ?? throw NotFound("FMC phone " + id.Id)));
+        state.Publish(me, change(me.FmcPhones.FirstOrDefault(p => p.FmcPhoneId.Id == id.Id) ?? throw NotFound("FMC phone " + id.Id)));
     });
 }
 

@@ -182,7 +182,7 @@ public sealed partial class OneHubState
             entry.GroupCallInfo = new JournalEntryGroupCallInfo { GroupId = group.GroupId.Clone(), GroupName = group.Name, GroupCallAnsweredBy = call.ConnectedTimestamp == null ? "" : Name(owner.User) };
         Fill(entry);
         owner.Journal.Add(entry);
-        Publish(owner.User.UserId.Id, new JournalEventResponse { JournalEntryCreated = new() { JournalEntry = entry } });
+        Publish(owner, new JournalEventResponse { JournalEntryCreated = new() { JournalEntry = entry } });
 
         if (call.IsRecordOwner)
         {
@@ -199,7 +199,7 @@ public sealed partial class OneHubState
             };
             Files["audiorecord:" + record.AudioRecordId.Id] = Wav(talk.ToTimeSpan());
             owner.AudioRecords.Add(record);
-            Publish(owner.User.UserId.Id, new AudioRecordEventResponse { AudioRecordCreated = new() { AudioRecord = record } });
+            Publish(owner, new AudioRecordEventResponse { AudioRecordCreated = new() { AudioRecord = record } });
         }
 
         if (Accounts.FirstOrDefault(a => a.Mailboxes.Any(m => leg.MailboxId != "" && m.MailboxId.Id == leg.MailboxId)) is { } box)
@@ -216,7 +216,7 @@ public sealed partial class OneHubState
             };
             Files["voicemail:" + voicemail.Voicemail.VoicemailId.Id] = Wav(talk.ToTimeSpan());
             box.Voicemails.Add(voicemail);
-            Publish(box.User.UserId.Id, new VoicemailEventResponse { VoicemailCreated = new() { Voicemail = voicemail.Voicemail } });
+            Publish(box, new VoicemailEventResponse { VoicemailCreated = new() { Voicemail = voicemail.Voicemail } });
         }
 
         foreach (var session in owner.TranscriptionSessions.Where(s => s.CallId == call.CallId.Id && s.State is AiTranscriptionState.Running or AiTranscriptionState.Paused))
@@ -288,7 +288,7 @@ public sealed partial class OneHubState
     /// <summary>Sends a presence event about a user or group to the users who subscribed to it.</summary>
     public void PublishPresence(string targetId, PresenceEventResponse message)
     {
-        foreach (var account in Accounts.Where(a => a.PresenceSubscriptions.Contains(targetId))) Publish(account.User.UserId.Id, message);
+        foreach (var account in Accounts.Where(a => a.PresenceSubscriptions.Contains(targetId))) Publish(account, message);
     }
 
     /// <summary>A WAV file of silence (8 kHz, 8 bit, mono) of the given length, at least 0.1 s.</summary>

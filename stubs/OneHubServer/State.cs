@@ -6,6 +6,7 @@ using Google.Protobuf;
 using Google.Protobuf.Reflection;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
+using Jalvotro.Onehub.Api.V1.Presence;
 using Jalvotro.Onehub.Api.V1.Types;
 
 namespace OneHub.StandIn;
@@ -21,8 +22,8 @@ public sealed partial class OneHubState
         var folder = Path.GetDirectoryName(Path.GetFullPath(seedFile))!;
         foreach (var (key, path) in Seed.Files) Files[key] = File.ReadAllBytes(Path.Combine(folder, path));
         Fill(Seed);
-        foreach (var account in Accounts.Where(a => a.TelephonyState == Jalvotro.Onehub.Api.V1.Presence.TelephonyState.Unspecified))
-            account.TelephonyState = Jalvotro.Onehub.Api.V1.Presence.TelephonyState.Available;
+        foreach (var account in Accounts.Where(a => a.TelephonyState == TelephonyState.Unspecified))
+            account.TelephonyState = TelephonyState.Available;
         _stopping = stopping;
     }
 
@@ -51,9 +52,9 @@ public sealed partial class OneHubState
         return new Empty();
     }
 
-    public Task<T> ReplyAsync<T>(Func<T> build) where T : IMessage<T> => System.Threading.Tasks.Task.FromResult(Reply(build));
+    public Task<T> ReplyAsync<T>(Func<T> build) where T : IMessage<T> => Task.FromResult(Reply(build));
 
-    public Task<Empty> ChangeAsync(Action change) => System.Threading.Tasks.Task.FromResult(Change(change));
+    public Task<Empty> ChangeAsync(Action change) => Task.FromResult(Change(change));
 
     /// <summary>Sends an event to the given user's open streams of its type.</summary>
     public void Publish<T>(string userId, T message) where T : IMessage<T>
@@ -63,9 +64,11 @@ public sealed partial class OneHubState
                 stream.Channel.Writer.TryWrite(message.Clone());
     }
 
+    public void Publish<T>(Account account, T message) where T : IMessage<T> => Publish(account.User.UserId.Id, message);
+
     public void PublishAll<T>(T message) where T : IMessage<T>
     {
-        foreach (var account in Accounts) Publish(account.User.UserId.Id, message);
+        foreach (var account in Accounts) Publish(account, message);
     }
 
     /// <summary>

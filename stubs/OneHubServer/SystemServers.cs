@@ -50,7 +50,7 @@ public sealed class ModuleServer(OneHubState state) : ModuleService.ModuleServic
         var module = me.Modules.FirstOrDefault(m => m.ModuleId.Id == id.Id) ?? throw NotFound("module " + id.Id);
         if (module.ReadOnly) throw Invalid("module " + id.Id + " is read-only");
         module.Active = active;
-        state.Publish(me.User.UserId.Id, new ModuleEventResponse { ModuleChanged = new() { Modules = { module } } });
+        state.Publish(me, new ModuleEventResponse { ModuleChanged = new() { Modules = { module } } });
     });
 
     public override Task SubscribeModuleEvents(Empty request, IServerStreamWriter<ModuleEventResponse> responseStream, ServerCallContext context) =>
@@ -64,7 +64,7 @@ public sealed class SipDeviceServer(OneHubState state) : SipDeviceService.SipDev
     {
         var me = Me(context);
         if (me.SipDevice.SipUserId.Id == "") throw NotFound("SIP account of " + me.Login);
-        state.Publish(me.User.UserId.Id, new SipDeviceEventResponse { SipDeviceRegistered = new() { SipUserId = me.SipDevice.SipUserId } });
+        state.Publish(me, new SipDeviceEventResponse { SipDeviceRegistered = new() { SipUserId = me.SipDevice.SipUserId } });
         return new RegisterSipDeviceResponse { SipDeviceConfig = me.SipDevice };
     });
 
