@@ -1,3 +1,5 @@
+using NAudio.Wave;
+
 namespace CYTEREN.Domain.Services.Audio;
 
 public class NotificationPlayerService(IAudioDeviceService? audioDeviceService = null) : AudioPlayer(audioDeviceService), INotificationPlayerService

@@ -1,4 +1,11 @@
 using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using NAudio.Wave;
+using CYTEREN.Domain.Services.Audio.Models;
+using CYTEREN.Domain.Services.Connection;
+using CYTEREN.Domain.Utils;
+using CYTEREN.Utils;
 using DynamicData;
 using CYTEREN.Domain.Models.Events;
 using CYTEREN.Utils.Extensions;

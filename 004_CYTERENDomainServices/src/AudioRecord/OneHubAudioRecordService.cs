@@ -72,8 +72,8 @@ namespace CYTEREN.Domain.Services.AudioRecord
                 {
                     FilterFrom = Timestamp.FromDateTime(filterFrom.ToUniversalTime()),
                     FilterUntil = Timestamp.FromDateTime(filterUntil.ToUniversalTime()),
-                    OrderBy = orderBy,
-                    OrderDirection = orderDirection,
+                    OrderBy = (AudioRecordOrderBy)orderBy,
+                    OrderDirection = (OrderDirection)orderDirection,
                     Limit = limit,
                     Offset = offset,
                 };

@@ -121,7 +121,7 @@ namespace CYTEREN.Domain.Services.AutoProv
             IPAddress? sipMulticastAddress = IPAddress.Parse(AutoProvSipMulticastAddress);
             IPEndPoint? localIpEndpoint = (IPEndPoint?)socket.LocalEndPoint;
             string? messageToSend = string.Format(AutoProvRequestFormat, HttpClientFactoryService.UserAgent, autoProvInfo.IpAddress, autoProvInfo.MacAddress, localIpEndpoint?.Port, AutoProvSipMulticastAddress);
-            byte[] dataStream = System.Text.Encoding.ASCII.GetBytes(messageToSend);
+            byte[] dataStream = global::System.Text.Encoding.ASCII.GetBytes(messageToSend);
             await socket.SendToAsync(dataStream, SocketFlags.None, new IPEndPoint(sipMulticastAddress, AutoProvSipPort));
         }
 
@@ -192,7 +192,7 @@ namespace CYTEREN.Domain.Services.AutoProv
             return urlPosition;
         }
 
-        private string DecodeReceivedData(byte[] buffer, int countReceived) => countReceived != 0 ? System.Text.Encoding.ASCII.GetString(buffer, 0, countReceived) : string.Empty;
+        private string DecodeReceivedData(byte[] buffer, int countReceived) => countReceived != 0 ? global::System.Text.Encoding.ASCII.GetString(buffer, 0, countReceived) : string.Empty;
 
         private bool IsReceivedMessageValid(string receivedMessage) => !string.IsNullOrEmpty(receivedMessage) && receivedMessage.StartsWith("NOTIFY");
 

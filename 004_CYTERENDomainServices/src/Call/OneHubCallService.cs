@@ -783,7 +783,7 @@ namespace CYTEREN.Domain.Services.Call
                   // An Update on an unknown callId yields a null updatedCall, and the event is
                   // then dropped without being published. The other field-update handlers below
                   // behave the same way.
-                  oneHubCall.ForwardType = e.ForwardingDetails.ForwardType;
+                  oneHubCall.ForwardType = (OneHubForwardType)e.ForwardingDetails.ForwardType;
                   oneHubCall.ForwarderName = e.ForwardingDetails.ForwarderName;
                   oneHubCall.ForwarderNumber = e.ForwardingDetails.ForwarderNumber;
               }, out var updatedCall);
@@ -830,7 +830,7 @@ namespace CYTEREN.Domain.Services.Call
             _callCache.Update(callId,
               oneHubCall =>
               {
-                  oneHubCall.CallState = e.CallState;
+                  oneHubCall.CallState = (OneHubCallState)e.CallState;
                   // The timestamp is overwritten on every state change, not only when the call
                   // connects.
                   oneHubCall.ConnectedTimestamp = TimeUtils.ConvertFromGrpcTimestamp(e.ConnectedTimestamp);
@@ -852,7 +852,7 @@ namespace CYTEREN.Domain.Services.Call
             _callCache.Update(callId,
               oneHubCall =>
               {
-                  oneHubCall.RecordBy = e.RecordBy;
+                  oneHubCall.RecordBy = (OneHubRecordBy)e.RecordBy;
                   oneHubCall.IsRecordOwner = e.IsRecordOwner;
               }, out var updatedCall);
 
@@ -1022,7 +1022,7 @@ namespace CYTEREN.Domain.Services.Call
             Logger.Debug($"Call of id {callId} call back on busy state changed to {e.CallBackOnBusyState}");
             // Callback-on-busy changes bypass the cache and are sent straight on, even if callId
             // is unknown.
-            _callBackOnBusyRequestChangedSubject.OnNext(new OneHubCallBackOnBusyRequest(callId, e.CallBackOnBusyState));
+            _callBackOnBusyRequestChangedSubject.OnNext(new OneHubCallBackOnBusyRequest(callId, (OneHubCallBackOnBusyState)e.CallBackOnBusyState));
         }
 
         /// <summary>
@@ -1037,7 +1037,7 @@ namespace CYTEREN.Domain.Services.Call
               {
                   Logger.Debug($"Update call {callId}");
 
-                  oneHubCall.CallState = call.CallState;
+                  oneHubCall.CallState = (OneHubCallState)call.CallState;
                   oneHubCall.GroupId = call.GroupId.Id;
                   oneHubCall.ConnectedTimestamp = TimeUtils.ConvertFromGrpcTimestamp(call.ConnectedTimestamp);
                   oneHubCall.IsInternalCall = call.IsInternalCall;
@@ -1061,7 +1061,7 @@ namespace CYTEREN.Domain.Services.Call
         private bool TryAddCall(string callId, Jalvotro.Onehub.Api.V1.Call.Call call, out OneHubCall? clone)
         {
             Logger.Debug($"Add call {callId}");
-            var hasCallBeenAdded = _callCache.TryAddCall(new OneHubCall(callId, call.CallState, call.CallDirection)
+            var hasCallBeenAdded = _callCache.TryAddCall(new OneHubCall(callId, (OneHubCallState)call.CallState, (OneHubCallDirection)call.CallDirection)
             {
                 ConsultationCallId = call.ConsultationCallId.Id,
                 GroupId = call.GroupId.Id,
@@ -1070,7 +1070,7 @@ namespace CYTEREN.Domain.Services.Call
                 LocalParticipant = OneHubUtils.ConvertToGrpcParticipant(call.LocalParticipant),
                 RemoteParticipant = OneHubUtils.ConvertToGrpcParticipant(call.RemoteParticipant),
                 AvatarHash = call.AvatarHash,
-                ForwardType = call.ForwardingDetails?.ForwardType ?? default,
+                ForwardType = (OneHubForwardType)(call.ForwardingDetails?.ForwardType ?? default),
                 ForwarderName = call.ForwardingDetails?.ForwarderName,
                 ForwarderNumber = call.ForwardingDetails?.ForwarderNumber,
                 DoorLineCamUrl = call.DoorLineCamUrl,

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using Enum = System.Enum;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -83,7 +84,7 @@ public class OneHubCapabilityService : OneHubService<Jalvotro.Onehub.Api.V1.Capa
                 // a listed service count as supported.
                 var value = Array.Empty<Enum>();
                 // TryAdd keeps the first entry when a service type appears twice.
-                Capabilities.TryAdd(key, value);
+                Capabilities.TryAdd((OneHubServiceCapability)key, value);
             }
         }
         catch (Exception ex)

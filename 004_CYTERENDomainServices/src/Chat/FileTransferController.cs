@@ -97,7 +97,7 @@ namespace CYTEREN.Domain.Services.Chat
             if (fileTransferInfo.FullJabberId == null || !fileTransferInfo.FullJabberId.hasResource())
                 return Fail(FileTransferStatus.NoDestinationWithResource, "No full jabberId for session " + chatSession.PeerName);
             
-            if (!System.IO.File.Exists(localFileFullPath))
+            if (!global::System.IO.File.Exists(localFileFullPath))
                 return Fail(FileTransferStatus.FileNotFound, "File not found. Ignore file transfer request.");
 
             SendFile(chatSession, fileTransferInfo);
@@ -357,7 +357,7 @@ namespace CYTEREN.Domain.Services.Chat
                     localFileFullPath = Path.Combine(destinationFolder, fileName);
                 }
 
-                if (!System.IO.File.Exists(localFileFullPath))
+                if (!global::System.IO.File.Exists(localFileFullPath))
                 {
                     break;
                 }

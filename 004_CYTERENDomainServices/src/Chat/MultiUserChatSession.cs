@@ -266,9 +266,9 @@ namespace CYTEREN.Domain.Services.Chat {
         /// A single occupant that fails is skipped without logging so it doesn't stop the rest of
         /// the list.
         /// </summary>
-        public async Task<System.Collections.Generic.List<ChatParticipant>> GetMultiUserChatParticipantsAsync() {
+        public async Task<global::System.Collections.Generic.List<ChatParticipant>> GetMultiUserChatParticipantsAsync() {
             _logger.Trace("");
-            System.Collections.Generic.List<ChatParticipant> result = new();
+            global::System.Collections.Generic.List<ChatParticipant> result = new();
             if (_multiUserChat == null) return result;
 
             await Task.Run(() => {
@@ -361,7 +361,7 @@ namespace CYTEREN.Domain.Services.Chat {
         /// ", ", and sends one subject change to the room. Duplicates are not filtered, and a null
         /// name joins as an empty entry.
         /// </summary>
-        public async Task UpdateTemporaryMultiUserChatSubject(System.Collections.Generic.IEnumerable<string> jabberIds) {
+        public async Task UpdateTemporaryMultiUserChatSubject(global::System.Collections.Generic.IEnumerable<string> jabberIds) {
             await Task.Run(() => {
                 string newSubject = Subject;
                 foreach (string nextDisplayName in jabberIds.Select(ChatService.GetDisplayNameForJabberIdFromRoster))

@@ -20,13 +20,13 @@ namespace CYTEREN.Domain.Services.Chat
     {
         #region Fields
 
-        private readonly System.Collections.Concurrent.ConcurrentDictionary<string, string>
+        private readonly global::System.Collections.Concurrent.ConcurrentDictionary<string, string>
             _chatIdToUserId =
-                new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+                new global::System.Collections.Concurrent.ConcurrentDictionary<string, string>();
 
-        private readonly System.Collections.Concurrent.ConcurrentDictionary<string, string>
+        private readonly global::System.Collections.Concurrent.ConcurrentDictionary<string, string>
             _userIdToChatId =
-                new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+                new global::System.Collections.Concurrent.ConcurrentDictionary<string, string>();
 
         #endregion
 
@@ -36,7 +36,7 @@ namespace CYTEREN.Domain.Services.Chat
 
         public async Task<string> GetChatIdAsync(string userId)
         {
-            if (string.IsNullOrEmpty(userId)) throw new System.ArgumentNullException(nameof(userId));
+            if (string.IsNullOrEmpty(userId)) throw new global::System.ArgumentNullException(nameof(userId));
 
             // Entries are never evicted, so a cached mapping lasts for the life of the service.
             if (_userIdToChatId.TryGetValue(userId, out string result)) return result;
@@ -61,7 +61,7 @@ namespace CYTEREN.Domain.Services.Chat
                 _userIdToChatId.TryAdd(userId, result);
                 return result;
             }
-            catch (System.Exception e)
+            catch (global::System.Exception e)
             {
                 Logger.Error(e);
                 return null;
@@ -71,7 +71,7 @@ namespace CYTEREN.Domain.Services.Chat
         public async Task<string> GetUserIdAsync(string chatId)
         {
             // An empty id throws ArgumentNullException, not ArgumentException, just as null does.
-            if (string.IsNullOrEmpty(chatId)) throw new System.ArgumentNullException(nameof(chatId));
+            if (string.IsNullOrEmpty(chatId)) throw new global::System.ArgumentNullException(nameof(chatId));
 
             if (_chatIdToUserId.TryGetValue(chatId, out string result)) return result;
 
@@ -99,7 +99,7 @@ namespace CYTEREN.Domain.Services.Chat
                 Logger.Debug(ex.Message);
                 return null;
             }
-            catch (System.Exception e)
+            catch (global::System.Exception e)
             {
                 Logger.Error(e);
                 return null;

@@ -29,7 +29,7 @@ public class RosterController : AsyncQueue<Func<Task>>, org.jivesoftware.smack.r
     /// Replays the last value, so a subscriber that arrives after the roster loaded still receives
     /// true.
     /// </summary>
-    private static readonly System.Reactive.Subjects.ISubject<bool> _rosterLoaded = new System.Reactive.Subjects.ReplaySubject<bool>(1);
+    private static readonly global::System.Reactive.Subjects.ISubject<bool> _rosterLoaded = new global::System.Reactive.Subjects.ReplaySubject<bool>(1);
     private static bool _isRosterInitialized;
     private static org.jivesoftware.smack.roster.Roster _roster;
 

@@ -29,9 +29,9 @@ public class CertificateValidationService : ICertificateValidationService
     return Validate(Convert(eventArgs.ServerCertificate!), eventArgs.RequestUri, "webview");
   }
 
-  public bool RestCertValidate(object sender, System.Security.Cryptography.X509Certificates.X509Certificate? certificate, X509Chain? chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+  public bool RestCertValidate(object sender, global::System.Security.Cryptography.X509Certificates.X509Certificate? certificate, X509Chain? chain, global::System.Net.Security.SslPolicyErrors sslPolicyErrors)
   {
-    if (!_trustAny && sslPolicyErrors != System.Net.Security.SslPolicyErrors.None)
+    if (!_trustAny && sslPolicyErrors != global::System.Net.Security.SslPolicyErrors.None)
     {
       _logger.Error($"Rejected cert (rest): {sslPolicyErrors}");
       return false;
@@ -67,7 +67,7 @@ public class CertificateValidationService : ICertificateValidationService
     }
   }
 
-  private X509Certificate2? Convert(System.Security.Cryptography.X509Certificates.X509Certificate certificate)
+  private X509Certificate2? Convert(global::System.Security.Cryptography.X509Certificates.X509Certificate certificate)
   {
     try
     {

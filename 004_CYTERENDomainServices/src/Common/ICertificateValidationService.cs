@@ -14,7 +14,7 @@ public interface ICertificateValidationService
     /// <summary>
     /// Matches the signature of the .NET RemoteCertificateValidationCallback.
     /// </summary>
-    public bool RestCertValidate(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors);
+    public bool RestCertValidate(object sender, X509Certificate certificate, X509Chain chain, global::System.Net.Security.SslPolicyErrors sslPolicyErrors);
 
     /// <summary>
     /// The chain arrives as a Java certificate array.

@@ -54,7 +54,7 @@ public class LoggingHttpMessageHandler : DelegatingHandler
         HttpRequestMessage request,
         string requestId)
     {
-        var message = new System.Text.StringBuilder();
+        var message = new global::System.Text.StringBuilder();
 
         message.AppendLine($"[{requestId}] HTTP Request:");
         message.AppendLine($"{request.Method} {request.RequestUri}");
@@ -84,7 +84,7 @@ public class LoggingHttpMessageHandler : DelegatingHandler
         HttpResponseMessage response,
         string requestId)
     {
-        var message = new System.Text.StringBuilder();
+        var message = new global::System.Text.StringBuilder();
 
         message.AppendLine($"[{requestId}] HTTP Response:");
         message.AppendLine($"StatusCode: {(int)response.StatusCode} {response.StatusCode}");

@@ -59,7 +59,7 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
             .Select(permission => permission.Granted)
             .Subscribe(OnPermissionChanged);
 
-        _cleanUp = System.Reactive.Disposables.Disposable.Create(() =>
+        _cleanUp = global::System.Reactive.Disposables.Disposable.Create(() =>
         {
             conferenceEventsSubscribe.Dispose();
             permissionChangedSubscribe.Dispose();
@@ -261,7 +261,7 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
 
         conference.SetStartTime(e.StartTime.ConvertFromGrpcTimestamp());
         // A hub value of None is stored as a one-off schedule.
-        conference.Recurrence = e.Recurrence == Recurrence.None ? OneHubRecurrence.Once : e.Recurrence;
+        conference.Recurrence = e.Recurrence == Recurrence.None ? OneHubRecurrence.Once : (OneHubRecurrence)e.Recurrence;
     }
 
     private async Task OnConferenceParticipantsChangedAsync(ConferenceParticipantsChangedEvent e)

@@ -68,8 +68,8 @@ namespace CYTEREN.Domain.Services.Conference
                 Logger.Trace("Try get conferences");
                 var request = new GetConferencesRequest
                 {
-                    OrderBy = orderBy,
-                    OrderDirection = orderDirection,
+                    OrderBy = (ConferenceOrderBy)orderBy,
+                    OrderDirection = (OrderDirection)orderDirection,
                     Offset = offset,
                     Limit = limit
                 };
@@ -128,7 +128,7 @@ namespace CYTEREN.Domain.Services.Conference
             {
                 Name = name,
                 StartTime = Timestamp.FromDateTime(startTime.ToUniversalTime()),
-                Recurrence = recurrence,
+                Recurrence = (Recurrence)recurrence,
             };
             request.ConferenceParticipants.AddRange(participants.Select(OneHubUtils.ConvertToGrpcConferenceParticipant));
             // Unlike start and delete, create has no try/catch, so server errors propagate to the
@@ -168,7 +168,7 @@ namespace CYTEREN.Domain.Services.Conference
                 ConferenceId = new ConferenceId { Id = conferenceId },
                 Name = name,
                 StartTime = Timestamp.FromDateTime(startTime.ToUniversalTime()),
-                Recurrence = recurrence,
+                Recurrence = (Recurrence)recurrence,
             };
             request.ConferenceParticipants.AddRange(participants.Select(OneHubUtils.ConvertToGrpcConferenceParticipant));
             // As with create, server errors propagate to the caller here.

@@ -79,7 +79,7 @@ public class OneHubContactService : OneHubService<ContactService.ContactServiceC
                     OneHubContactDisplayType.Company => ContactOrderBy.Company,
                     _ => ContactOrderBy.Unspecified
                 },
-                OrderDirection = orderDirection,
+                OrderDirection = (OrderDirection)orderDirection,
                 Limit = pageSize,
                 Offset = page
             };

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Jalvotro.Onehub.Api.V1;
 using Jalvotro.Onehub.Api.V1.Favorite;
 using DynamicData;
-using Jalvotro.Onehub.Api.V1.Favorite.FavoriteService;
+using static Jalvotro.Onehub.Api.V1.Favorite.FavoriteService;
 using Grpc.Core;
 using Google.Protobuf.WellKnownTypes;
 using CYTEREN.Domain.Services.Common;

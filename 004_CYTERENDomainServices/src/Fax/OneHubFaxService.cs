@@ -2,7 +2,7 @@ using System.IO;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Jalvotro.Onehub.Api.V1.Fax;
-using Jalvotro.Onehub.Api.V1.Fax.FaxService;
+using static Jalvotro.Onehub.Api.V1.Fax.FaxService;
 using Jalvotro.Onehub.Api.V1.Types;
 using Google.Protobuf;
 using Grpc.Core;
@@ -84,9 +84,9 @@ public class OneHubFaxService : OneHubService<FaxServiceClient>, IOneHubFaxServi
             {
                 FilterFrom = Google.Protobuf.WellKnownTypes.Timestamp.FromDateTime(filterFrom.ToUniversalTime()),
                 FilterUntil = Google.Protobuf.WellKnownTypes.Timestamp.FromDateTime(filterUntil.ToUniversalTime()),
-                FolderFilter = faxFolder,
-                FaxOrderBy = orderBy,
-                OrderDirection = orderDirection,
+                FolderFilter = (Jalvotro.Onehub.Api.V1.Fax.FaxFolder)faxFolder,
+                FaxOrderBy = (FaxOrderBy)orderBy,
+                OrderDirection = (OrderDirection)orderDirection,
                 Limit = limit,
                 Offset = offset
             };
@@ -165,7 +165,7 @@ public class OneHubFaxService : OneHubService<FaxServiceClient>, IOneHubFaxServi
             var request = new MoveFaxRequest()
             {
                 FaxId = new FaxId { Id = id },
-                FaxFolder = faxFolder
+                FaxFolder = (Jalvotro.Onehub.Api.V1.Fax.FaxFolder)faxFolder
             };
 
             await ExecuteWithRetryAsync<Google.Protobuf.WellKnownTypes.Empty>(async (service, cancelToken) => await service.MoveFaxAsync(request, cancellationToken: cancelToken).ResponseAsync);
@@ -320,7 +320,7 @@ public class OneHubFaxService : OneHubService<FaxServiceClient>, IOneHubFaxServi
     {
         var faxId = e.FaxId.Id;
         Logger.Debug($"Fax of id {faxId} moved");
-        _faxEntryMovedSubject.OnNext((faxId, e.FaxFolder));
+        _faxEntryMovedSubject.OnNext((faxId, (OneHubFaxFolder)e.FaxFolder));
     }
 
     private void OnFaxDeleted(FaxDeletedEvent e)
@@ -335,6 +335,6 @@ public class OneHubFaxService : OneHubService<FaxServiceClient>, IOneHubFaxServi
         var id = e.OutgoingFaxId.Id;
         Logger.Debug($"Outgoing fax of id {id} changed");
         // The timestamp is the local receive time of the event, not a time sent by the server.
-        _outgoingFaxChangedSubject.OnNext(new OneHubOutgoingFax(id, e.OutgoingFaxState, e.SentPages, e.TotalPages, DateTime.Now));
+        _outgoingFaxChangedSubject.OnNext(new OneHubOutgoingFax(id, (OneHubOutgoingFaxState)e.OutgoingFaxState, e.SentPages, e.TotalPages, DateTime.Now));
     }
 }

@@ -99,13 +99,13 @@ namespace CYTEREN.Domain.Services.Journal
                 {
                     JournalFilter = new JournalFilter()
                     {
-                        CallDirectionFilter = callDirection,
-                        AnswerTypeFilter = entryAnswerType,
+                        CallDirectionFilter = (Jalvotro.Onehub.Api.V1.Types.CallDirection)callDirection,
+                        AnswerTypeFilter = (AnswerType)entryAnswerType,
                         FilterFrom = Timestamp.FromDateTime(filterFrom.ToUniversalTime()),
                         FilterUntil = Timestamp.FromDateTime(filterUntil.ToUniversalTime())
                     },
-                    JournalEntryOrderBy = orderBy,
-                    OrderDirection = orderDirection,
+                    JournalEntryOrderBy = (JournalEntryOrderBy)orderBy,
+                    OrderDirection = (Jalvotro.Onehub.Api.V1.Types.OrderDirection)orderDirection,
                     Limit = limit,
                     Offset = offset
                 };

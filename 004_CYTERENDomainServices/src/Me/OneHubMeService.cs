@@ -5,7 +5,7 @@ using System.Reactive.Subjects;
 using DynamicData;
 using DynamicData.Binding;
 using Jalvotro.Onehub.Api.V1.Me;
-using Jalvotro.Onehub.Api.V1.Me.MeService;
+using static Jalvotro.Onehub.Api.V1.Me.MeService;
 using Jalvotro.Onehub.Api.V1.Types;
 using Google.Protobuf;
 using Grpc.Core;

@@ -28,7 +28,7 @@ namespace CYTEREN.Domain.Services.Outlook
         /// <summary>
         /// The search can be cancelled so that stale lookups stop when the term changes.
         /// </summary>
-        Task<List<Contact>> SearchContactsAsync(string searchTerm, CancellationToken cancellationToken);
+        Task<List<Microsoft.Graph.Models.Contact>> SearchContactsAsync(string searchTerm, CancellationToken cancellationToken);
 
         /// <summary>
         /// Resolves names from the cached contacts and returns a plain string.

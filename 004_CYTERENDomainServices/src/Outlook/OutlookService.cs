@@ -202,7 +202,7 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 			return null;
 		}
 		try {
-			User? me = await _graphClient.Me.GetAsync(requestConfiguration => {
+			Microsoft.Graph.Models.User? me = await _graphClient.Me.GetAsync(requestConfiguration => {
 				requestConfiguration.QueryParameters.Select = ["mail", "userPrincipalName", "displayName"];
 			});
 			return me?.Mail ?? me?.UserPrincipalName ?? me?.DisplayName;
@@ -246,7 +246,7 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 			// loop below reads them.
 			await CacheContactFoldersAsync();
 			// Root contacts.
-			List<Contact> contacts = [];
+			List<Microsoft.Graph.Models.Contact> contacts = [];
 			ContactCollectionResponse? response = await _graphClient.Me.Contacts.GetAsync(request => {
 				request.QueryParameters.Select = ContactCacheSelectFields;
 				request.QueryParameters.Expand = SingleValueExtendedPropertiesFaxFilter;
@@ -268,7 +268,7 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 			if (contacts.Count == 0) {
 				return;
 			}
-			foreach (Contact contact in contacts) {
+			foreach (Microsoft.Graph.Models.Contact contact in contacts) {
 				List<string> phoneNumbers = [];
 				if (contact.BusinessPhones is not null) {
 					phoneNumbers.AddRange(contact.BusinessPhones);
@@ -309,8 +309,8 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 		}
 	}
 
-	public async Task<List<Contact>> SearchContactsAsync(string searchTerm, CancellationToken cancellationToken) {
-		List<Contact> contacts = [];
+	public async Task<List<Microsoft.Graph.Models.Contact>> SearchContactsAsync(string searchTerm, CancellationToken cancellationToken) {
+		List<Microsoft.Graph.Models.Contact> contacts = [];
 		if (!IsConnected || _graphClient is null || string.IsNullOrEmpty(searchTerm)) {
 			return contacts;
 		}
@@ -347,7 +347,7 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 		return contacts;
 	}
 
-	private async Task<List<Contact>> SearchContactsByNumberAsync(string searchTerm, CancellationToken cancellationToken) {
+	private async Task<List<Microsoft.Graph.Models.Contact>> SearchContactsByNumberAsync(string searchTerm, CancellationToken cancellationToken) {
 		List<Contact> contacts = [];
 		if (!IsConnected || _graphClient is null || string.IsNullOrEmpty(searchTerm)) {
 			return contacts;

@@ -430,10 +430,10 @@ namespace CYTEREN.Domain.Services.Presence
                     // created for them.
                     if (TryGetUserPresenceState(userId, out var oneHubUserPresenceState))
                     {
-                        oneHubUserPresenceState.SetTelephonyState(userState.TelephonyState);
+                        oneHubUserPresenceState.SetTelephonyState((OneHubTelephonyState)userState.TelephonyState);
                         oneHubUserPresenceState.SetDoNotDisturb(userState.DndEnabled);
                         oneHubUserPresenceState.SetRedirectEnabled(userState.RedirectEnabled);
-                        oneHubUserPresenceState.SetChatState(userState.ChatState);
+                        oneHubUserPresenceState.SetChatState((OneHubChatState)userState.ChatState);
                         oneHubUserPresenceState.SetChatStateMessage(userState.ChatStateMessage);
                         _userPresenceStateChanged.OnNext(oneHubUserPresenceState);
                     }
@@ -449,7 +449,7 @@ namespace CYTEREN.Domain.Services.Presence
 
                     if (TryGetGroupPresenceState(groupId, out var oneHubGroupPresenceState))
                     {
-                        oneHubGroupPresenceState.SetTelephonyState(groupState.TelephonyState);
+                        oneHubGroupPresenceState.SetTelephonyState((OneHubTelephonyState)groupState.TelephonyState);
                         oneHubGroupPresenceState.SetRedirectEnabled(groupState.RedirectEnabled);
                         _groupPresenceStateChanged.OnNext(oneHubGroupPresenceState);
                     }
@@ -473,7 +473,7 @@ namespace CYTEREN.Domain.Services.Presence
                     Logger.Debug($"Telephony state for user {userId} ({userName}) changed. TelephonyState={state}.");
                     if (TryGetUserPresenceState(userId, out var oneHubUserPresenceState))
                     {
-                        oneHubUserPresenceState.SetTelephonyState(state);
+                        oneHubUserPresenceState.SetTelephonyState((OneHubTelephonyState)state);
                         _userPresenceStateChanged.OnNext(oneHubUserPresenceState);
                     }
                     break;
@@ -484,7 +484,7 @@ namespace CYTEREN.Domain.Services.Presence
                     Logger.Debug($"Telephony state for group {groupId} ({groupName}) changed. TelephonyState={state}.");
                     if (TryGetGroupPresenceState(groupId, out var oneHubGroupPresenceState))
                     {
-                        oneHubGroupPresenceState.SetTelephonyState(state);
+                        oneHubGroupPresenceState.SetTelephonyState((OneHubTelephonyState)state);
                         _groupPresenceStateChanged.OnNext(oneHubGroupPresenceState);
                     }
                     break;
@@ -510,7 +510,7 @@ namespace CYTEREN.Domain.Services.Presence
                 return;
             }
 
-            oneHubUserPresenceState.SetChatState(chatState);
+            oneHubUserPresenceState.SetChatState((OneHubChatState)chatState);
             _userPresenceStateChanged.OnNext(oneHubUserPresenceState);
         }
 

@@ -3,7 +3,6 @@ using Google.Protobuf.Collections;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using Jalvotro.Onehub.Api.V1.Queue;
-using Jalvotro.Onehub.Api.V1.Queue.Enums;
 using Jalvotro.Onehub.Api.V1.Types;
 using CYTEREN.Domain.Services.Common;
 using CYTEREN.Domain.Services.Connection;
@@ -480,7 +479,7 @@ public class OneHubQueueService : OneHubService<QueueService.QueueServiceClient>
     {
         string queueId = queueCallStateChangedEvent.QueueId.Id;
         string callId = queueCallStateChangedEvent.CallId.Id;
-        OneHubQueueCallState queueCallState = queueCallStateChangedEvent.QueueCallState;
+        OneHubQueueCallState queueCallState = (OneHubQueueCallState)queueCallStateChangedEvent.QueueCallState;
 
         Logger.Debug($"Update queue call {callId} state to {queueCallState} of queue {queueId}");
 

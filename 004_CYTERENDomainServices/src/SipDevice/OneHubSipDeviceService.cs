@@ -22,11 +22,11 @@ public class OneHubSipDeviceService( IOneHubConnectionService oneHubConnectionSe
    /// Buffer of one, so a subscriber arriving after registration still gets the latest credentials
    /// at once.
    /// </summary>
-   private readonly System.Reactive.Subjects.ReplaySubject<OneHubSipDeviceConfig> _sipDeviceConfigChangedSubject = new( 1 );
+   private readonly global::System.Reactive.Subjects.ReplaySubject<OneHubSipDeviceConfig> _sipDeviceConfigChangedSubject = new( 1 );
    /// <summary>
    /// Buffer of one, so a late subscriber still learns that this device was taken over elsewhere.
    /// </summary>
-   private readonly System.Reactive.Subjects.ReplaySubject<Unit> _sipDeviceRegisteredElsewhere = new( 1 );
+   private readonly global::System.Reactive.Subjects.ReplaySubject<Unit> _sipDeviceRegisteredElsewhere = new( 1 );
    public string SoftPhoneName { get; private set; }
    public IObservable<OneHubSipDeviceConfig> SipDeviceConfigChanged => _sipDeviceConfigChangedSubject.AsObservable();
    public IObservable<Unit> SipDeviceRegisteredElsewhere => _sipDeviceRegisteredElsewhere.AsObservable();

@@ -185,7 +185,7 @@ public class OneHubTranscriptionSessionService : OneHubService<TranscriptionSess
 
             // Failures and empty responses map to Unknown, which the poller counts as not ongoing
             // and so drops the session.
-            return response?.AiTranscriptionState ?? OneHubTranscriptionState.Unknown;
+            return (OneHubTranscriptionState?)response?.AiTranscriptionState ?? OneHubTranscriptionState.Unknown;
         }
         catch (Exception exception)
         {

@@ -104,8 +104,8 @@ public class OneHubUserService : OneHubService<UserService>, IOneHubUserService
                 var actualLimit = getAll ? MAX_USERS_PER_REQUEST : Math.Min(MAX_USERS_PER_REQUEST, limit - users.Count);
                 var request = new GetUsersRequest
                               {
-                                  OrderBy = orderBy,
-                                  OrderDirection = orderDirection,
+                                  OrderBy = (UserOrderBy)orderBy,
+                                  OrderDirection = (OrderDirection)orderDirection,
                                   Limit = actualLimit,
                                   Offset = offset
                               };

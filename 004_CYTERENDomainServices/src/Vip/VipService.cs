@@ -7,6 +7,7 @@ using CYTEREN.Domain.Services.Common;
 using CYTEREN.Domain.Services.Common.Models;
 using CYTEREN.Domain.Services.Connection;
 using CYTEREN.Domain.Services.UserIdLookup;
+using CYTEREN.Domain.Services.UserIdLookup.Models;
 using CYTEREN.Domain.Utils;
 using CYTEREN.Utils;
 using Tracking = SolvaRia.Utils.Utils.Tracking;

@@ -1,6 +1,7 @@
 using System.Reactive.Subjects;
 using DynamicData;
 using Jalvotro.Onehub.Api.V1.Types;
+using Jalvotro.Onehub.Api.V1.Voicemail;
 using Google.Protobuf.WellKnownTypes;
 using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Call.Models;
@@ -559,7 +560,7 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
         _voiceMailMovedSubject.OnNext((voiceMailId, e.NewFolder));
     }
     
-    private OneHubVoicemailEntry? ConvertToGrpVoicemailEntry(Voicemail voiceMail)
+    private OneHubVoicemailEntry? ConvertToGrpVoicemailEntry(Jalvotro.Onehub.Api.V1.Voicemail.Voicemail voiceMail)
     {
         var localParticipant = voiceMail.LocalParticipant.ConvertToGrpcParticipant();
         var remoteParticipant = voiceMail.RemoteParticipant.ConvertToGrpcParticipant();

@@ -1,3 +1,7 @@
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using NAudio.CoreAudioApi;
+
 namespace CYTEREN.Domain.Services.Audio.Models;
 
 /// <summary>

@@ -1,3 +1,6 @@
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+
 namespace CYTEREN.Domain.Services.Audio.Models;
 
 /// <summary>

@@ -5,7 +5,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Jalvotro.Onehub.Api.V1.Conference;
-using Jalvotro.Onehub.Api.V1.Conference.ConferenceCallService;
+using static Jalvotro.Onehub.Api.V1.Conference.ConferenceCallService;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
@@ -419,7 +419,7 @@ public class OneHubConferenceCallService(
             Logger.Debug(
                 $"Conference call participant of call id {callId} connected to conference {conferenceRoomId}");
             var conferenceCallParticipant = new OneHubConferenceCallParticipant(conferenceRoomId, callId,
-                participant.CallState)
+                (OneHubCallState)participant.CallState)
             {
                 RemoteParticipant = new OneHubParticipant(participant.Name, participant.Number, participant.UserId?.Id),
                 AvatarHash = participant.AvatarHash,
@@ -452,7 +452,7 @@ public class OneHubConferenceCallService(
         // event is ignored in the same way as a miss.
         if (conferenceCallParticipant == null) return;
         // The call state is copied as received, with no check on which transitions are allowed.
-        conferenceCallParticipant.CallState = e.ConferenceCallParticipantCallState;
+        conferenceCallParticipant.CallState = (OneHubCallState)e.ConferenceCallParticipantCallState;
         _conferenceCallParticipantUpdatedSubject.OnNext(conferenceCallParticipant);
     }
 

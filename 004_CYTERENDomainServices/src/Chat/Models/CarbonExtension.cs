@@ -42,7 +42,7 @@ internal class CarbonExtension(CarbonExtension.Direction direction, Forwarded fo
         var xmlString = string.Empty;
         try
         {
-            var sw = new System.IO.StringWriter();
+            var sw = new global::System.IO.StringWriter();
             sw.Write($"{getElementName()} xmlns='{getNamespace()}'>{_forwarded.toXML()}</{getElementName()}>");
             xmlString = sw.ToString();
         }

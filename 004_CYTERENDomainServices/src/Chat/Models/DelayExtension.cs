@@ -100,7 +100,7 @@ public class DelayExtension : ExtensionBase
         var xmlString = string.Empty;
         try
         {
-            var sw = new System.IO.StringWriter();
+            var sw = new global::System.IO.StringWriter();
             var fromString = string.Empty;
 
             if (!string.IsNullOrEmpty(_from))

@@ -43,9 +43,9 @@ public class OneHubConference : IDisposable
     Id = conference.ConferenceId.Id;
     Name = conference.Name;
     IsModerator = conference.IsModerator;
-    ConferenceState = conference.ConferenceState;
+    ConferenceState = (OneHubConferenceState)conference.ConferenceState;
     StartTime = TimeUtils.ConvertFromGrpcTimestamp(conference.StartTime);
-    Recurrence = conference.Recurrence == default(Jalvotro.Onehub.Api.V1.Types.Recurrence) ? OneHubRecurrence.Once : conference.Recurrence;
+    Recurrence = conference.Recurrence == default(Jalvotro.Onehub.Api.V1.Types.Recurrence) ? OneHubRecurrence.Once : (OneHubRecurrence)conference.Recurrence;
     ConferenceParticipants.AddRange(conference.Participants.Select(OneHubUtils.ConvertFromGrpcConferenceParticipant));
   }
 

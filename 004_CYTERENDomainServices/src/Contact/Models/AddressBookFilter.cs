@@ -1,3 +1,5 @@
+using CYTEREN.Domain.Services.Common;
+
 namespace CYTEREN.Domain.Services.Contact.Models;
 
 /// <summary>

@@ -44,7 +44,7 @@ namespace CYTEREN.Domain.Services.FmcPhone.Models
         private readonly ReplaySubject<string> _numberChangedSubject = new(1);
         private readonly ReplaySubject<bool> _enabledChangedSubject = new(1);
 
-        internal OneHubFmcPhone(FmcPhone fmcPhone)
+        internal OneHubFmcPhone(Jalvotro.Onehub.Api.V1.Fmcphone.FmcPhone fmcPhone)
         {
             Id = fmcPhone.FmcPhoneId.Id;
             Number = fmcPhone.Number;

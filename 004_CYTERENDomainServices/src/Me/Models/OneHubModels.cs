@@ -1,8 +1,8 @@
 namespace CYTEREN.Domain.Services.Me.Models;
 
 using System;
-using System.Reactive.Linq;
-using System.Reactive.Subjects;
+using global::System.Reactive.Linq;
+using global::System.Reactive.Subjects;
 
 public record struct OneHubPermission
     (

@@ -32,7 +32,7 @@ public class OneHubQueueCall
         Number = queueCall.CallerNumber;
         IncomingTime = TimeUtils.ConvertFromGrpcTimestamp(queueCall.IncomingTime);
         ConnectedTime = TimeUtils.ConvertFromGrpcTimestamp(queueCall.ConnectedTime);
-        QueueCallState = queueCall.QueueCallState;
+        QueueCallState = (OneHubQueueCallState)queueCall.QueueCallState;
         // Copies the ids into a new list, so later changes to the protobuf message don't reach
         // this list.
         AssociatedQueueAgentAccountIds = queueCall.UserIds.Select(userId => userId.Id).ToList();

@@ -107,7 +107,7 @@ public class OneHubRedirect
         RedirectId = redirect.RedirectId.Id;
         PhoneNumberId = redirect.CalledNumberId.Id;
         PhoneNumber = redirect.CalledNumber;
-        RedirectType = redirect.RedirectType;
+        RedirectType = (OneHubRedirectType)redirect.RedirectType;
         GroupId = redirect.GroupId.Id;
         // A group redirect is one whose group id is non-empty.
         IsGroupRedirect = !string.IsNullOrEmpty(GroupId);
@@ -159,7 +159,7 @@ public class OneHubRedirect
 
     private void SetRedirectTarget(RedirectTarget redirectTarget)
     {
-        var redirectTargetVm = new OneHubRedirectTarget(redirectTarget.RedirectTargetCase, redirectTarget.PhoneNumber,
+        var redirectTargetVm = new OneHubRedirectTarget((OneHubRedirectTargetType)redirectTarget.RedirectTargetCase, redirectTarget.PhoneNumber,
             redirectTarget.Mailbox is not null ? new OneHubMailbox(redirectTarget.Mailbox.MailboxId.Id, redirectTarget.Mailbox.Name) : null);
         
         // Record struct equality compares type, number and mailbox by value, so re-applying an

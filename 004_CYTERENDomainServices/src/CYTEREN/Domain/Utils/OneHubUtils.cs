@@ -113,7 +113,7 @@ public static class OneHubUtils
     {
         switch (phoneNumber.NumberCase)
         {
-            case PhoneNumber.NumberOneofCase.International:
+            case PhoneNumber.NumberOneofCase.InternationalNumber:
                 // A missing PhoneNumberId yields id "0", which ConvertFromGrpcPhoneNumbers then
                 // filters out.
                 return new OneHubPhoneNumber(
@@ -123,7 +123,7 @@ public static class OneHubUtils
                     phoneNumber.InternationalNumber?.SubscriberNumber,
                     phoneNumber.IsFax,
                     false);
-            case PhoneNumber.NumberOneofCase.Internal:
+            case PhoneNumber.NumberOneofCase.InternalNumber:
                 // Internal numbers carry only an extension; country and destination code are set
                 // to empty strings rather than null, and the last argument marks the number as
                 // internal.
@@ -296,9 +296,9 @@ public static class OneHubUtils
     {
         return new OneHubUserPresenceState(
             presenceState.UserId.Id,
-            presenceState.TelephonyState,
+            (OneHubTelephonyState)presenceState.TelephonyState,
             presenceState.RedirectEnabled,
-            presenceState.ChatState,
+            (OneHubChatState)presenceState.ChatState,
             presenceState.ChatStateMessage,
             presenceState.DndEnabled
         );
@@ -308,7 +308,7 @@ public static class OneHubUtils
     {
         return new OneHubGroupPresenceState(
             presenceState.GroupId.Id,
-            presenceState.TelephonyState,
+            (OneHubTelephonyState)presenceState.TelephonyState,
             presenceState.RedirectEnabled
         );
     }
@@ -342,7 +342,7 @@ public static class OneHubUtils
 
         return new OneHubContactFolder(contactFolder.FolderId.Id,
             oneHubContactFolderName,
-            contactFolder.FolderType,
+            (OneHubContactFolderType)contactFolder.FolderType,
             contactFolder.IsWritable
         );
     }
@@ -351,7 +351,7 @@ public static class OneHubUtils
     {
         return new ContactFolder
         {
-            FolderId = folder.Id.ConvertToGrpcContactFolderId(), FolderName = folder.Name, FolderType = folder.FolderType, IsWritable = folder.IsWritable
+            FolderId = folder.Id.ConvertToGrpcContactFolderId(), FolderName = folder.Name, FolderType = (FolderType)folder.FolderType, IsWritable = folder.IsWritable
         };
     }
 
@@ -361,7 +361,7 @@ public static class OneHubUtils
                 contactBlock.Name,
                 contactBlock.ResourceKey,
                 contactBlock.Attributes.Select(attribute => new OneHubContactAttribute(
-                        attribute.DisplayKey,
+                        (OneHubContactDisplayType)attribute.DisplayKey,
                         attribute.Name,
                         attribute.Value,
                         attribute.I18NDisplayName,
@@ -390,7 +390,7 @@ public static class OneHubUtils
             {
                 contactBlock.ContactAttributes.Select(attribute => new ContactAttribute
                 {
-                    DisplayKey = attribute.ContactDisplayType,
+                    DisplayKey = (ContactDisplayKey)attribute.ContactDisplayType,
                     Name = attribute.Name,
                     Value = attribute.Value,
                     I18NDisplayName = attribute.I18NDisplayName,
@@ -410,8 +410,8 @@ public static class OneHubUtils
             id,
             journalEntry.GroupCallInfo?.GroupId.Id,
             journalEntry.VoicemailId?.Id,
-            journalEntry.CallDirection,
-            journalEntry.AnswerType,
+            (OneHubCallDirection)journalEntry.CallDirection,
+            (OneHubJournalEntryAnswerType)journalEntry.AnswerType,
             ConvertToGrpcParticipant(journalEntry.LocalParticipant),
             ConvertToGrpcParticipant(journalEntry.RemoteParticipant),
             journalEntry.GroupCallInfo?.GroupName,
@@ -462,7 +462,7 @@ public static class OneHubUtils
             fax.GroupFaxInfo?.GroupId.Id,
             ConvertToGrpcParticipant(fax.LocalParticipant),
             ConvertToGrpcParticipant(fax.RemoteParticipant),
-            fax.Folder,
+            (OneHubFaxFolder)fax.Folder,
             fax.FaxTime.ConvertFromGrpcTimestamp(),
             fax.Partial,
             fax.GroupFaxInfo?.GroupName

@@ -11,7 +11,7 @@ public static class ValidateUtils {
   /// </summary>
   /// <param name="parameter"></param>
   /// <param name="parameterName"></param>
-  public static void EnsureNotNull(object parameter, string parameterName) {
+  public static void EnsureNotNull(this object parameter, string parameterName) {
     if (parameter == null) {
       throw new ArgumentNullException(parameterName);
     }
@@ -22,7 +22,7 @@ public static class ValidateUtils {
   /// </summary>
   /// <param name="parameter"></param>
   /// <param name="parameterName"></param>
-  public static void EnsureNotNullOrEmpty(string? parameter, string parameterName) {
+  public static void EnsureNotNullOrEmpty(this string? parameter, string parameterName) {
     // Empty strings are rejected with ArgumentNullException as well, not ArgumentException.
     if (string.IsNullOrEmpty(parameter)) {
       throw new ArgumentNullException(parameterName);
@@ -34,7 +34,7 @@ public static class ValidateUtils {
   /// </summary>
   /// <param name="enumerable"></param>
   /// <param name="enumerableName"></param>
-  public static void EnsureNotNullOrEmpty<T>(IEnumerable<T> enumerable, string enumerableName) {
+  public static void EnsureNotNullOrEmpty<T>(this IEnumerable<T> enumerable, string enumerableName) {
     // Any() may start enumerating the sequence, so a single-pass enumerable loses its first item.
     if (enumerable is null || !enumerable.Any()) {
       throw new ArgumentNullException(enumerableName);
@@ -60,7 +60,7 @@ public static class ValidateUtils {
   ///   Ensure Service != null; throws NullReferenceException
   /// </summary>
   /// <param name="service"></param>
-  public static T EnsureService<T>(T service) {
+  public static T EnsureService<T>(this T service) {
     // The passed instance wins; the Splat locator is asked only when it is null, and the exception
     // text is always the literal "T".
     return service ?? Locator.Current.GetService<T>() ?? throw new NullReferenceException(nameof(T));
