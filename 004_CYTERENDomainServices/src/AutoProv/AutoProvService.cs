@@ -1,3 +1,4 @@
+using Splat;
 using System;
 // ReSharper disable InconsistentNaming
 using System.Collections.Generic;

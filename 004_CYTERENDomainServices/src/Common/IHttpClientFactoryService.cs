@@ -7,7 +7,7 @@ namespace CYTEREN.Domain.Services.Common;
 /// </summary>
 public interface IHttpClientFactoryService
 {
-    public static abstract string UserAgent { get; }
+    public static virtual string UserAgent => HttpClientFactoryService.UserAgent;
     
     /// <summary>
     /// Create a HttpClient instance.

@@ -100,6 +100,11 @@ public abstract class OneHubService<TService> : AsyncQueue<Func<Task>> where TSe
         return await TryActivateServiceAsync(grpcStatus.HasPermission);
     }
 
+    /// <summary>
+    /// A service registered in the Splat locator, or null.
+    /// </summary>
+    protected static T? GetService<T>() => Locator.Current.GetService<T>();
+
     protected override async Task HandleQueuedObjectAsync(Func<Task> queuedObject)
     {
         await queuedObject();

@@ -8,6 +8,7 @@ using CYTEREN.Domain.Services.Common;
 using CYTEREN.Domain.Services.SipDevice.Models;
 using CYTEREN.Domain.Utils;
 using CYTEREN.Utils;
+using SolvaRia.Utils.Utils;
 using System.Reactive;
 using System.Reactive.Linq;
 

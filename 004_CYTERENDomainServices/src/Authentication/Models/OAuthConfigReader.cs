@@ -50,7 +50,7 @@ public class OAuthConfigReader(IHttpClientFactoryService httpClientFactoryServic
             RevocationEndpoint = (string?)configuration["revocation_endpoint"];
             EdgeNodeId = (string?)configuration["edge_node_id"];
             PasswordChangeUrl = (string?)configuration["password_change_url"];
-            GrpcEndpointUrl = (string?)configuration["grpc_endpoint_url"];
+            GrpcEndpointUrl = (string?)configuration["grpc_endpoint"];
             WebViewBaseUrl = (string?)configuration["webview_base_url"];
             return ConnectionStateCode.Ok;
         }

@@ -204,9 +204,9 @@ public sealed class OneHubContact : AbstractNotifyPropertyChanged, IDisposable
     {
         return type switch
         {
-            OneHubContactDisplayType.FaxNumber or OneHubContactDisplayType.PrivateMobilePhoneNumber
-                or OneHubContactDisplayType.BusinessMobilePhoneNumber
-                or OneHubContactDisplayType.BusinessPhoneNumber => true,
+            OneHubContactDisplayType.FaxNumber or OneHubContactDisplayType.PrivatePhoneNumber
+                or OneHubContactDisplayType.MobilePhoneNumber
+                or OneHubContactDisplayType.OfficePhoneNumber => true,
             _ => false
         };
     }

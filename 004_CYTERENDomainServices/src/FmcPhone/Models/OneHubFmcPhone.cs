@@ -114,8 +114,8 @@ namespace CYTEREN.Domain.Services.FmcPhone.Models
         public OneHubFmcPhoneSchedule()
         {
             Weekdays = [];
-            // Unknown is left out so a new schedule lists only real weekdays.
-            Weekdays.AddRange(Enum.GetValues<OneHubDayOfWeek>().Where(weekday => weekday is not OneHubDayOfWeek.Unknown));
+            // Unspecified is left out so a new schedule lists only real weekdays.
+            Weekdays.AddRange(Enum.GetValues<OneHubDayOfWeek>().Where(weekday => weekday is not OneHubDayOfWeek.Unspecified));
             From = new TimeSpan(0, 0, 0);
             // Ends at 23:59, not midnight, so the window stays within one day.
             To = new TimeSpan(23, 59, 0);

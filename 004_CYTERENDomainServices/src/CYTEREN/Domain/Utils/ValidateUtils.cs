@@ -22,7 +22,7 @@ public static class ValidateUtils {
   /// </summary>
   /// <param name="parameter"></param>
   /// <param name="parameterName"></param>
-  public static void EnsureNotNullOrEmpty(this string? parameter, string parameterName) {
+  public static void EnsureNotNullOrEmpty(this string? parameter, [System.Runtime.CompilerServices.CallerArgumentExpression(nameof(parameter))] string parameterName = "") {
     // Empty strings are rejected with ArgumentNullException as well, not ArgumentException.
     if (string.IsNullOrEmpty(parameter)) {
       throw new ArgumentNullException(parameterName);

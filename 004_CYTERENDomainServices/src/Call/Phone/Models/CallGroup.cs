@@ -27,7 +27,7 @@ namespace CYTEREN.Domain.Services.Call.Phone.Models;
 /// </summary>
 public class CallGroup
 {
-    private static readonly Logger Logger = Utils.NLogConfigurator.GetLogger4CurrentClass();
+    private static readonly Logger Logger = SolvaRia.Utils.Utils.NLogConfigurator.GetLogger4CurrentClass();
     private readonly object _lock = new();
 
     /// <summary>
