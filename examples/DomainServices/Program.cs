@@ -1,0 +1,40 @@
+// Signs in to a OneHub server through 004's registered services and prints what the services report:
+//   dotnet run --project examples/DomainServices -- <host> <web port> <login> <password> [--trust-any-certificate]
+using System.Reactive.Linq;
+using System.Security;
+using CYTEREN.Domain.Services;
+using CYTEREN.Domain.Services.Authentication;
+using CYTEREN.Domain.Services.Authentication.Models;
+using CYTEREN.Domain.Services.Connection;
+using CYTEREN.Domain.Services.System;
+using Splat;
+
+if (args.Length < 4)
+{
+    Console.Error.WriteLine("usage: DomainServices <host> <web port> <login> <password> [--trust-any-certificate]");
+    return 2;
+}
+
+DomainServices.Register(trustAnyCertificate: args.Contains("--trust-any-certificate"));
+var authentication = Locator.Current.GetService<IAuthenticationService>()!;
+var connection = Locator.Current.GetService<IOneHubConnectionService>()!;
+var system = Locator.Current.GetService<IOneHubSystemService>()!;
+connection.ServicesConnectionStatusChanged.Subscribe(status => Console.WriteLine($"Connection state: {status.ServicesConnectionState}{(status.ErrorCode is { } error ? $" ({error})" : "")}"));
+
+var password = new SecureString();
+foreach (var c in args[3]) password.AppendChar(c);
+var settings = new ConnectionSettings("example", args[0]) { WebPort = int.Parse(args[1]), LoginId = args[2], Password = password };
+var status = await authentication.LoginAsync(settings, isSilentLogin: true, enableRetry: false);
+Console.WriteLine($"Sign-in: {status.State}{(status.Error is { } code ? $" ({code})" : "")}");
+if (!authentication.IsConnected)
+{
+    return 1;
+}
+
+// The program decides that the signed-in user may use the server's services.
+connection.UpdateHasGrpcPermission(true);
+await system.IsConnectedChanged.Where(connected => connected).FirstAsync().Timeout(TimeSpan.FromSeconds(30));
+Console.WriteLine($"Signed in as {authentication.LoginId}; server version {system.ServerVersion}, web server {system.WebServerConfig?.Protocol}//{authentication.NetworkHost}:{system.WebServerConfig?.Port}");
+
+await authentication.LogoutAsync(revokeToken: true, deleteToken: true);
+return 0;
