@@ -33,7 +33,7 @@ if (!authentication.IsConnected)
 
 // The program decides that the signed-in user may use the server's services.
 connection.UpdateHasGrpcPermission(true);
-await system.IsConnectedChanged.Where(connected => connected).FirstAsync().Timeout(TimeSpan.FromSeconds(30));
+await connection.ServicesConnectionStatusChanged.Where(status => status.Connected).FirstAsync().Timeout(TimeSpan.FromSeconds(30));
 Console.WriteLine($"Signed in as {authentication.LoginId}; server version {system.ServerVersion}, web server {system.WebServerConfig?.Protocol}//{authentication.NetworkHost}:{system.WebServerConfig?.Port}");
 
 await authentication.LogoutAsync(revokeToken: true, deleteToken: true);
