@@ -44,7 +44,7 @@ namespace CYTEREN.Domain.Services.FmcPhone.Models
         private readonly ReplaySubject<string> _numberChangedSubject = new(1);
         private readonly ReplaySubject<bool> _enabledChangedSubject = new(1);
 
-        internal OneHubFmcPhone(FmcPhone fmcPhone)
+        internal OneHubFmcPhone(Jalvotro.Onehub.Api.V1.Fmcphone.FmcPhone fmcPhone)
         {
             Id = fmcPhone.FmcPhoneId.Id;
             Number = fmcPhone.Number;
@@ -114,8 +114,8 @@ namespace CYTEREN.Domain.Services.FmcPhone.Models
         public OneHubFmcPhoneSchedule()
         {
             Weekdays = [];
-            // Unknown is left out so a new schedule lists only real weekdays.
-            Weekdays.AddRange(Enum.GetValues<OneHubDayOfWeek>().Where(weekday => weekday is not OneHubDayOfWeek.Unknown));
+            // Unspecified is left out so a new schedule lists only real weekdays.
+            Weekdays.AddRange(Enum.GetValues<OneHubDayOfWeek>().Where(weekday => weekday is not OneHubDayOfWeek.Unspecified));
             From = new TimeSpan(0, 0, 0);
             // Ends at 23:59, not midnight, so the window stays within one day.
             To = new TimeSpan(23, 59, 0);

@@ -1,0 +1,76 @@
+using CYTEREN.Domain.Services.Authentication;
+using CYTEREN.Domain.Services.AutoProv;
+using CYTEREN.Domain.Services.Call;
+using CYTEREN.Domain.Services.Call.CallBackOnBusy;
+using CYTEREN.Domain.Services.Call.ConferenceCall;
+using CYTEREN.Domain.Services.Capability;
+using CYTEREN.Domain.Services.Chat;
+using CYTEREN.Domain.Services.Common;
+using CYTEREN.Domain.Services.Conference;
+using CYTEREN.Domain.Services.Connection;
+using CYTEREN.Domain.Services.Contact;
+using CYTEREN.Domain.Services.Fax;
+using CYTEREN.Domain.Services.Group;
+using CYTEREN.Domain.Services.Me;
+using CYTEREN.Domain.Services.Module;
+using CYTEREN.Domain.Services.Neon;
+using CYTEREN.Domain.Services.Queue;
+using CYTEREN.Domain.Services.Redirect;
+using CYTEREN.Domain.Services.SipDevice;
+using CYTEREN.Domain.Services.System;
+using CYTEREN.Domain.Services.Transcription;
+using CYTEREN.Domain.Services.User;
+using CYTEREN.Domain.Services.UserIdLookup;
+using Splat;
+
+namespace CYTEREN.Domain.Services;
+
+/// <summary>
+/// The program's start calls <see cref="Register"/> once: it creates the domain services, each after
+/// the services it needs, and registers them in Splat, where the services find each other
+/// (Locator.Current.GetService, ValidateUtils.EnsureService).
+/// </summary>
+public static class DomainServices
+{
+    /// <param name="trustAnyCertificate">Accept server certificates that don't verify (e.g. a server with
+    /// a self-signed certificate).</param>
+    /// <param name="agentName">Name of the agent when several sign in from one process: it names the
+    /// log events and the stored token file.</param>
+    public static void Register(bool trustAnyCertificate = false, string? agentName = null)
+    {
+        Register<ICertificateValidationService>(new CertificateValidationService(trustAnyCertificate));
+        Register<IHttpClientFactoryService>(new HttpClientFactoryService());
+        Register<IAuthenticationService>(new AuthenticationService(agentName: agentName));
+        Register<IOneHubSystemProbeService>(new OneHubSystemProbeService());
+        Register<IOneHubConnectionService>(new OneHubConnectionService());
+
+        Register<IOneHubSystemService>(new OneHubSystemService());
+        Register<IOneHubCapabilityService>(new OneHubCapabilityService());
+        Register<IOneHubSipDeviceService>(new OneHubSipDeviceService());
+        Register<IOneHubNeonService>(new OneHubNeonService());
+        Register<IOneHubUserService>(new OneHubUserService());
+        Register<IOneHubMeService>(new OneHubMeService());
+        Register<IOneHubGroupService>(new OneHubGroupService());
+        Register<IOneHubModuleService>(new OneHubModuleService());
+        Register<IOneHubRedirectService>(new OneHubRedirectService());
+        Register<IOneHubContactService>(new OneHubContactService());
+        Register<IOneHubChatService>(new OneHubChatService());
+        Register<IOneHubUserIdLookupService>(new OneHubUserIdLookupService());
+        Register<IOneHubCallService>(new OneHubCallService());
+        Register<IOneHubCallBackOnBusyService>(new OneHubCallBackOnBusyService());
+        Register<IOneHubConferenceCallService>(new OneHubConferenceCallService());
+        Register<IOneHubConferenceService>(new OneHubConferenceService());
+        Register<IConferencesService>(new ConferencesService());
+        Register<IOneHubQueueService>(new OneHubQueueService());
+        Register<IOneHubTranscriptionService>(new OneHubTranscriptionService());
+        Register<IOneHubSummaryTaskService>(new OneHubSummaryTaskService());
+        Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
+        Register<IWebViewUriBuilder>(new WebViewUriBuilder());
+
+        Register<IAutoProvService>(new AutoProvService());
+        Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
+        Register<IFaxReporterService>(new FaxReporterService());
+    }
+
+    private static void Register<T>(T service) => Locator.CurrentMutable.RegisterConstant(service);
+}
