@@ -8,6 +8,7 @@ using CYTEREN.Domain.Services.Chat;
 using CYTEREN.Domain.Services.Common;
 using CYTEREN.Domain.Services.Conference;
 using CYTEREN.Domain.Services.Connection;
+using CYTEREN.Domain.Services.Connection.Models;
 using CYTEREN.Domain.Services.Contact;
 using CYTEREN.Domain.Services.Fax;
 using CYTEREN.Domain.Services.Group;
@@ -21,6 +22,7 @@ using CYTEREN.Domain.Services.System;
 using CYTEREN.Domain.Services.Transcription;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
+using System.Reactive.Linq;
 using Splat;
 
 namespace CYTEREN.Domain.Services;
@@ -70,6 +72,22 @@ public static class DomainServices
         Register<IAutoProvService>(new AutoProvService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
         Register<IFaxReporterService>(new FaxReporterService());
+    }
+
+    /// <summary>
+    /// The program's step after sign-in: once the services have their gRPC client, it asks the server
+    /// whether the signed-in user may use it (Me: CheckLoginPermission) and grants or withholds the
+    /// services' use of the server accordingly.
+    /// </summary>
+    public static async Task<bool> ApplyLoginPermissionAsync()
+    {
+        var connection = Locator.Current.GetService<IOneHubConnectionService>()!;
+        await connection.ServicesConnectionStatusChanged
+            .FirstAsync(status => status.ServicesConnectionState == OneHubServiceConnectionState.Initialized)
+            .Timeout(TimeSpan.FromSeconds(30));
+        var hasPermission = await Locator.Current.GetService<IOneHubMeService>()!.HasLoginPermissionAsync();
+        connection.UpdateHasGrpcPermission(hasPermission);
+        return hasPermission;
     }
 
     private static void Register<T>(T service) => Locator.CurrentMutable.RegisterConstant(service);

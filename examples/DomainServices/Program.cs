@@ -31,8 +31,11 @@ if (!authentication.IsConnected)
     return 1;
 }
 
-// The program decides that the signed-in user may use the server's services.
-connection.UpdateHasGrpcPermission(true);
+if (!await DomainServices.ApplyLoginPermissionAsync())
+{
+    Console.WriteLine($"{settings.LoginId} may not use the server");
+    return 1;
+}
 await connection.ServicesConnectionStatusChanged.Where(status => status.Connected).FirstAsync().Timeout(TimeSpan.FromSeconds(30));
 Console.WriteLine($"Signed in as {authentication.LoginId}; server version {system.ServerVersion}, web server {system.WebServerConfig?.Protocol}//{authentication.NetworkHost}:{system.WebServerConfig?.Port}");
 

@@ -42,8 +42,7 @@ public sealed class DomainServicesFixture : IAsyncLifetime
         DomainServices.Register(trustAnyCertificate: true);
         var status = await SignInAsync(Get<IAuthenticationService>(), Password);
         Assert.True(status.State == Common.ConnectionState.Connected, $"sign-in: {status}");
-        // The program grants the services' use of the server once the user may use it.
-        Get<IOneHubConnectionService>().UpdateHasGrpcPermission(true);
+        Assert.True(await DomainServices.ApplyLoginPermissionAsync(), "login permission");
         await WaitForAsync(Get<IOneHubSystemService>().IsConnectedChanged, connected => connected);
     }
 
