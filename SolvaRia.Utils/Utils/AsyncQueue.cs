@@ -4,8 +4,9 @@ using NLog;
 namespace SolvaRia.Utils.Utils;
 
 /// <summary>
-/// Hands queued objects to <see cref="HandleQueuedObjectAsync"/> one at a time, in the order they were
-/// enqueued. When the queue holds its capacity, <see cref="Enqueue"/> waits for room. After
+/// Hands queued objects to <see cref="HandleQueuedObjectAsync"/> in the order they were enqueued, one at a time
+/// or, with a concurrency limit above one, up to that many at once. When the queue holds its capacity (none:
+/// unbounded), <see cref="Enqueue"/> waits for room. After
 /// <see cref="Dispose()"/> nothing more is handled, and objects still queued are dropped.
 /// </summary>
 public abstract class AsyncQueue<T> : IDisposable
@@ -14,15 +15,19 @@ public abstract class AsyncQueue<T> : IDisposable
 
     private readonly Channel<T> _channel;
     private readonly CancellationTokenSource _cancellationTokenSource = new();
+    private readonly SemaphoreSlim _handlers;
     private bool _disposed;
 
-    protected AsyncQueue(int capacity)
+    protected AsyncQueue(int? capacity = null, int concurrencyLimit = 1)
     {
-        _channel = Channel.CreateBounded<T>(new BoundedChannelOptions(capacity)
-        {
-            SingleReader = true,
-            FullMode = BoundedChannelFullMode.Wait
-        });
+        _channel = capacity is null
+            ? Channel.CreateUnbounded<T>(new UnboundedChannelOptions { SingleReader = true })
+            : Channel.CreateBounded<T>(new BoundedChannelOptions(capacity.Value)
+            {
+                SingleReader = true,
+                FullMode = BoundedChannelFullMode.Wait
+            });
+        _handlers = new SemaphoreSlim(concurrencyLimit);
         _ = Task.Run(ProcessQueueAsync);
     }
 
@@ -59,20 +64,30 @@ public abstract class AsyncQueue<T> : IDisposable
             {
                 while (!token.IsCancellationRequested && _channel.Reader.TryRead(out var queuedObject))
                 {
-                    try
-                    {
-                        await HandleQueuedObjectAsync(queuedObject).ConfigureAwait(false);
-                    }
-                    catch (Exception ex)
-                    {
-                        Logger.Error(ex, $"Handling a queued {typeof(T).Name} failed");
-                    }
+                    await _handlers.WaitAsync(token).ConfigureAwait(false);
+                    _ = HandleAsync(queuedObject);
                 }
             }
         }
         catch (OperationCanceledException)
         {
             // Disposed.
+        }
+    }
+
+    private async Task HandleAsync(T queuedObject)
+    {
+        try
+        {
+            await HandleQueuedObjectAsync(queuedObject).ConfigureAwait(false);
+        }
+        catch (Exception ex)
+        {
+            Logger.Error(ex, $"Handling a queued {typeof(T).Name} failed");
+        }
+        finally
+        {
+            _handlers.Release();
         }
     }
 

@@ -13,7 +13,7 @@ public interface IOneHubFaxService : IOneHubService
     /// <summary>
     /// The tuple holds the fax id and the folder it was moved to.
     /// </summary>
-    IObservable<(string, OneHubFaxFolder)> FaxEntryMoved { get; }
+    IObservable<(string FaxEntryId, OneHubFaxFolder TargetFolder)> FaxEntryMoved { get; }
 
     IObservable<string> FaxEntryDeleted { get; }
 

@@ -26,11 +26,11 @@ public class CallListService : ListService<OneHubJournalEntry, CallListFilter>, 
     /// Get the default ListFilter
     /// </summary>
     protected override CallListFilter DefaultFilter => new(
-        CallFolder: CallFolder.All,
-        TimeFilter: TimeFilter.LastSeven,
-        GroupId: GroupFilter.Own,
-        OrderBy: ListSort.Newest,
-        SearchTerm: string.Empty);
+        callFolder: CallFolder.All,
+        timeFilter: TimeFilter.LastSeven,
+        groupFilter: GroupFilter.Own,
+        listSort: ListSort.Newest,
+        searchTerm: string.Empty);
 
 
     /// <summary>
@@ -106,15 +106,15 @@ public class CallListService : ListService<OneHubJournalEntry, CallListFilter>, 
 
         Logger.Debug($"Get CallList entries with offset {StartOffset}, count {ListFilter.RequestCount}, order {ListFilter.OrderBy}, direction {ListFilter.OrderDirection}, filter {ListFilter.SearchTerm}");
         return await _oneHubJournalService.GetJournalAsync(
-            startDate: ListFilter.StartDate,
-            endDate: ListFilter.EndDate,
+            filterFrom: ListFilter.StartDate,
+            filterUntil: ListFilter.EndDate,
             callDirection: ListFilter.Direction,
-            answerType: ListFilter.AnswerType,
-            searchOrCondition: ListFilter.SearchTerm,
+            entryAnswerType: ListFilter.AnswerType,
+            searchTerm: ListFilter.SearchTerm,
             orderBy: ListFilter.OrderBy,
             orderDirection: ListFilter.OrderDirection,
             groupId: ListFilter.GroupId,
-            count: ListFilter.RequestCount,
+            limit: ListFilter.RequestCount,
             offset: StartOffset);
     }
 
@@ -231,15 +231,15 @@ public class CallListService : ListService<OneHubJournalEntry, CallListFilter>, 
             var offset = 0;
             
             var newRedialEntries = await _oneHubJournalService.GetJournalAsync(
-                startDate: startDate,
-                endDate: endDate,
+                filterFrom: startDate,
+                filterUntil: endDate,
                 callDirection: OneHubCallDirection.Outbound,
-                answerType: OneHubJournalEntryAnswerType.Unspecified,
-                searchOrCondition: string.Empty,
+                entryAnswerType: OneHubJournalEntryAnswerType.Unspecified,
+                searchTerm: string.Empty,
                 orderBy: OneHubJournalOrderBy.StartTime,
                 orderDirection: OneHubOrderDirection.Descending,
                 groupId: string.Empty,
-                count: 7,
+                limit: 7,
                 offset: offset);
             
             redialList.AddRange(newRedialEntries);

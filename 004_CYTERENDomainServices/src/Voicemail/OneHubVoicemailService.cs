@@ -1,3 +1,6 @@
+using System.Reactive.Linq;
+using Grpc.Core;
+using Splat;
 using System.Reactive.Subjects;
 using DynamicData;
 using Jalvotro.Onehub.Api.V1.Types;
@@ -92,9 +95,9 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
             {
                 FilterFrom = Timestamp.FromDateTime(filterFrom.ToUniversalTime()),
                 FilterUntil = Timestamp.FromDateTime(filterUntil.ToUniversalTime()),
-                VoicemailFolder = folder,
-                OrderBy = orderBy,
-                OrderDirection = orderDirection,
+                VoicemailFolder = (Jalvotro.Onehub.Api.V1.Types.VoicemailFolder)folder,
+                OrderBy = (VoicemailOrderBy)orderBy,
+                OrderDirection = (OrderDirection)orderDirection,
                 Limit = limit,
                 Offset = offset,
             };
@@ -152,7 +155,7 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
         ValidateUtils.EnsureNotNullOrEmpty(voiceMailId);
         // Unknown is rejected before any request is built, so the server never gets a move without
         // a destination folder.
-        if (voicemailFolder == OneHubVoicemailFolder.Unknown)
+        if (voicemailFolder == OneHubVoicemailFolder.Unspecified)
         {
             throw new ArgumentNullException("voicemailFolder must be specified");
         }
@@ -165,7 +168,7 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
                 {
                     Id = voiceMailId
                 },
-                DestinationFolder = voicemailFolder,
+                DestinationFolder = (Jalvotro.Onehub.Api.V1.Types.VoicemailFolder)voicemailFolder,
             };
             
             await ExecuteWithRetryAsync(async (service, cancelToken) =>
@@ -272,7 +275,7 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
 
             // A null result gives null, the same as a failure. A null folder therefore does not
             // tell the caller which of the two happened.
-            return result?.Voicemail.VoicemailFolder;
+            return (OneHubVoicemailFolder?)result?.Voicemail.VoicemailFolder;
         }
         catch (Exception e) {
             Logger.Error(e);
@@ -557,10 +560,10 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
         var voiceMailId = e.VoicemailId.Id;
         Logger.Debug($"Voice mail of id {voiceMailId} moved");
         // Publishes the voicemail id together with its new folder.
-        _voiceMailMovedSubject.OnNext((voiceMailId, e.NewFolder));
+        _voiceMailMovedSubject.OnNext((voiceMailId, (OneHubVoicemailFolder)e.NewFolder));
     }
     
-    private OneHubVoicemailEntry? ConvertToGrpVoicemailEntry(Jalvotro.Onehub.Api.V1.Voicemail.Voicemail voiceMail)
+    private OneHubVoicemailEntry? ConvertToGrpVoicemailEntry(Jalvotro.Onehub.Api.V1.Types.Voicemail voiceMail)
     {
         var localParticipant = voiceMail.LocalParticipant.ConvertToGrpcParticipant();
         var remoteParticipant = voiceMail.RemoteParticipant.ConvertToGrpcParticipant();

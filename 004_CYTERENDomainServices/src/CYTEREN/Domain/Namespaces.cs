@@ -1,7 +1,6 @@
 // Namespaces that files import but whose types, if any, none of them uses: declared so the imports resolve.
 namespace CYTEREN.Domain.Services.Common.Models { }
 namespace CYTEREN.Domain.Extensions { }
-namespace CYTEREN.Domain.Services.Me.Extensions { }
 namespace CYTEREN.Domain.Services.Call.Cache { }
 namespace CYTEREN.Domain.Services.OneHub.Types { }
 namespace CYTEREN.Domain.Enums { }

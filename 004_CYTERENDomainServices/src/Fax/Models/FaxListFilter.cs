@@ -13,9 +13,9 @@ namespace CYTEREN.Domain.Services.Fax.Models;
 /// </summary>
 public record FaxListFilter(
     FaxFolder FaxFolder,
-    TimeFilter? TimeFilter,
+    TimeFilter TimeFilter,
     GroupFilter? GroupFilter,
-    ListSort ListSort) : ListFilter(TimeFilter, ListAsc: ListSort == ListSort.Oldest)
+    ListSort ListSort) : ListFilter(TimeFilter, ListSort == ListSort.Oldest)
 {
     public ListSort ListSort { get; init; } = ListSort;
 

@@ -13,7 +13,7 @@ public record VoicemailsFilter(
     TimeFilter TimeFilter,
     GroupFilter? GroupFilter,
     ListSort ListSort)
-    : ListFilter(TimeFilter, DescendingOrder: ListSort == ListSort.Oldest)
+    : ListFilter(TimeFilter, ListSort == ListSort.Oldest)
 {
     public OneHubVoiceMailOrderBy OrderBy { get; } = OneHubVoiceMailOrderBy.StartTime;
     /// <summary>

@@ -469,14 +469,14 @@ public static class OneHubUtils
         );
     }
 
-    internal static OneHubParticipant ConvertToGrpcParticipant(LocalParticipant localParticipant)
+    internal static OneHubParticipant ConvertToGrpcParticipant(this LocalParticipant localParticipant)
     {
         // A local participant has no user id, so null is passed; only remote participants carry
         // one.
         return new OneHubParticipant(localParticipant.Name, localParticipant.Number, null);
     }
 
-    internal static OneHubParticipant ConvertToGrpcParticipant(RemoteParticipant remoteParticipant)
+    internal static OneHubParticipant ConvertToGrpcParticipant(this RemoteParticipant remoteParticipant)
     {
         return new OneHubParticipant(remoteParticipant.Name, remoteParticipant.Number, remoteParticipant.UserId?.Id);
     }

@@ -29,7 +29,7 @@ public interface IPhoneNumberConverterService
     /// <summary>
     /// Returns the number unchanged unless HideOwnCountryCode is set.
     /// </summary>
-    string StripOwnCountryCodeIfConfigured(string phoneNumber, PhoneNumberSource phoneNumberSource);
+    string StripOwnCountryCodeIfConfigured(string phoneNumber, PhoneNumberSource source);
 
     /// <summary>
     ///     Convert a phone number.
