@@ -4,7 +4,7 @@ namespace SolvaRia.Utils.Tests;
 
 public class AsyncQueueTests
 {
-    private sealed class RecordingQueue(Func<int, Task> handle) : AsyncQueue<int>(50)
+    private sealed class RecordingQueue(Func<int, Task> handle, int concurrencyLimit = 1) : AsyncQueue<int>(50, concurrencyLimit)
     {
         protected override Task HandleQueuedObjectAsync(int queuedObject) => handle(queuedObject);
     }
@@ -30,6 +30,32 @@ public class AsyncQueueTests
         await done.Task.WaitAsync(TimeSpan.FromSeconds(10));
         Assert.Equal(Enumerable.Range(0, 100), handled);
         Assert.False(overlapped);
+    }
+
+    [Fact]
+    public async Task HandlesUpToTheConcurrencyLimitAtOnce()
+    {
+        var running = 0;
+        var most = 0;
+        var started = 0;
+        var threeRunning = new TaskCompletionSource();
+        var done = new CountdownEvent(9);
+        using var queue = new RecordingQueue(async _ =>
+        {
+            var now = Interlocked.Increment(ref running);
+            lock (done) most = Math.Max(most, now);
+            // The first three wait for each other: they only get on when they run at the same time.
+            if (Interlocked.Increment(ref started) == 3) threeRunning.SetResult();
+            await threeRunning.Task;
+            await Task.Delay(10);
+            Interlocked.Decrement(ref running);
+            done.Signal();
+        }, concurrencyLimit: 3);
+
+        for (var i = 0; i < 9; i++) queue.Enqueue(i);
+
+        Assert.True(await Task.Run(() => done.Wait(TimeSpan.FromSeconds(10))));
+        Assert.Equal(3, most);
     }
 
     [Fact]
