@@ -115,8 +115,10 @@ public sealed class CallServer(OneHubState state) : CallService.CallServiceBase
 
     public override Task<Empty> SendDtmf(SendDtmfRequest request, ServerCallContext context) => state.ChangeAsync(() =>
     {
-        if (MyLeg(Me(context), request.CallId).Call.ConnectedTimestamp == null) throw Invalid("call is not connected");
+        var leg = MyLeg(Me(context), request.CallId);
+        if (leg.Call.ConnectedTimestamp == null) throw Invalid("call is not connected");
         if (request.Digits.Any(c => !char.IsDigit(c) && c is not ('*' or '#' or 'A' or 'B' or 'C' or 'D'))) throw new RpcException(new Status(StatusCode.InvalidArgument, "not DTMF digits: " + request.Digits));
+        leg.Dtmf += request.Digits;
     });
 
     /// <summary>Sets a call data entry on both sides of the call.</summary>

@@ -274,7 +274,7 @@ public sealed class PresenceServer(OneHubState state) : PresenceService.Presence
                 GroupPresenceState = new()
                 {
                     GroupId = group.GroupId,
-                    TelephonyState = state.Legs.Any(l => l.Call.GroupId.Id == id && l.Call.CallState == CallState.Ringing) ? TelephonyState.Ringing : TelephonyState.Available,
+                    TelephonyState = state.GroupTelephonyState(id),
                     RedirectEnabled = Redirects(null, id).Any(r => r.Enabled)
                 }
             };

@@ -14,6 +14,8 @@ namespace OneHub.StandIn;
 
 public sealed partial class OneHubState
 {
+    private readonly Dictionary<string, TelephonyState> _groupTelephonyStates = [];
+
     public IEnumerable<CallLeg> Legs => Accounts.SelectMany(a => a.Calls);
 
     public CallLeg? FindLeg(string id) => id == "" ? null : Legs.FirstOrDefault(l => l.Call.CallId.Id == id);
@@ -276,14 +278,26 @@ public sealed partial class OneHubState
         return leg;
     }
 
+    /// <summary>The telephony presence of the account and of the groups (ringing while a group call rings) follows the calls.</summary>
     private void UpdatePresence(Account account)
     {
+        foreach (var group in Seed.Groups)
+        {
+            var groupState = GroupTelephonyState(group.GroupId.Id);
+            if (_groupTelephonyStates.GetValueOrDefault(group.GroupId.Id, TelephonyState.Available) == groupState) continue;
+            _groupTelephonyStates[group.GroupId.Id] = groupState;
+            PublishPresence(group.GroupId.Id, new PresenceEventResponse { TelephonyStateChanged = new() { GroupId = group.GroupId, TelephonyState = groupState } });
+        }
+
         var state = account.Calls.Any(l => l.Call.CallState == CallState.Ringing) ? TelephonyState.Ringing
             : account.Calls.Count > 0 ? TelephonyState.Active : TelephonyState.Available;
         if (state == account.TelephonyState) return;
         account.TelephonyState = state;
         PublishPresence(account.User.UserId.Id, new PresenceEventResponse { TelephonyStateChanged = new() { UserId = account.User.UserId, TelephonyState = state } });
     }
+
+    public TelephonyState GroupTelephonyState(string groupId) =>
+        Legs.Any(l => l.Call.GroupId.Id == groupId && l.Call.CallState == CallState.Ringing) ? TelephonyState.Ringing : TelephonyState.Available;
 
     /// <summary>Sends a presence event about a user or group to the users who subscribed to it.</summary>
     public void PublishPresence(string targetId, PresenceEventResponse message)

@@ -59,12 +59,17 @@ public sealed class ModuleServer(OneHubState state) : ModuleService.ModuleServic
 
 public sealed class SipDeviceServer(OneHubState state) : SipDeviceService.SipDeviceServiceBase
 {
-    /// <summary>Hands out the account's SIP credentials for the device and reports it registered.</summary>
+    /// <summary>
+    /// Hands out the account's SIP credentials for the device; when another device held them, it is told (the account's
+    /// streams get SipDeviceRegistered).
+    /// </summary>
     public override Task<RegisterSipDeviceResponse> RegisterSipDevice(RegisterSipDeviceRequest request, ServerCallContext context) => state.ReplyAsync(() =>
     {
         var me = Me(context);
         if (me.SipDevice.SipUserId.Id == "") throw NotFound("SIP account of " + me.Login);
-        state.Publish(me, new SipDeviceEventResponse { SipDeviceRegistered = new() { SipUserId = me.SipDevice.SipUserId } });
+        if (me.SipDeviceId != "" && me.SipDeviceId != request.SipDeviceId.Id)
+            state.Publish(me, new SipDeviceEventResponse { SipDeviceRegistered = new() { SipUserId = me.SipDevice.SipUserId } });
+        me.SipDeviceId = request.SipDeviceId.Id;
         return new RegisterSipDeviceResponse { SipDeviceConfig = me.SipDevice };
     });
 

@@ -251,7 +251,7 @@ public class OneHubFmcPhoneService : OneHubService<FmcPhoneService.FmcPhoneServi
     /// </summary>
     private async void OnPermissionChanged(Me.Models.OneHubPermission e)
     {
-        if (e.IsPermitted)
+        if (e.Granted)
         {
             await CacheFmcPhonesAsync();
         }

@@ -1066,7 +1066,7 @@ public class CallParticipant
         builder.AppendLine($"Is conference admin:               {IsOwnConferenceAdmin}");
         // Forwarding lines appear only for a defined forward type, which keeps plain calls short
         // in the log.
-        if (ForwardType != OneHubForwardType.Undefined)
+        if (ForwardType != OneHubForwardType.Unspecified)
         {
             builder.AppendLine($"Forward type:                      {ForwardType}, Forwarded by {ForwarderNumber} / {ForwarderName}");
             builder.AppendLine($"Forwarded by                       {ForwarderNumber} / {ForwarderName}");
