@@ -1,4 +1,5 @@
 using CYTEREN.Domain.Services.Authentication;
+using CYTEREN.Domain.Services.AudioRecord;
 using CYTEREN.Domain.Services.AutoProv;
 using CYTEREN.Domain.Services.Call;
 using CYTEREN.Domain.Services.Call.CallBackOnBusy;
@@ -16,6 +17,7 @@ using CYTEREN.Domain.Services.Favorite;
 using CYTEREN.Domain.Services.Fax;
 using CYTEREN.Domain.Services.FmcPhone;
 using CYTEREN.Domain.Services.Group;
+using CYTEREN.Domain.Services.Journal;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Module;
 using CYTEREN.Domain.Services.Neon;
@@ -27,6 +29,7 @@ using CYTEREN.Domain.Services.System;
 using CYTEREN.Domain.Services.Transcription;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
+using CYTEREN.Domain.Services.Voicemail;
 using System.Reactive.Linq;
 using Splat;
 
@@ -72,6 +75,15 @@ public static class DomainServices
         Register<IPhoneNumberConverterService>(new PhoneNumberConverterService(hideOwnCountryCode: false));
         Register<IOneHubPresenceService>(new OneHubPresenceService());
         Register<IOneHubFmcPhoneService>(new OneHubFmcPhoneService());
+        Register<IEntityDetailsFactory>(new EntityDetailsFactory());
+        Register<IOneHubJournalService>(new OneHubJournalService());
+        Register<ICallListService>(new CallListService());
+        Register<IOneHubVoicemailService>(new OneHubVoicemailService());
+        Register<IVoicemailService>(new VoicemailService());
+        Register<IOneHubFaxService>(new OneHubFaxService());
+        Register<IFaxListService>(new FaxListService());
+        Register<IOneHubAudioRecordService>(new OneHubAudioRecordService());
+        Register<IAudioRecordService>(new AudioRecordService());
         Register<IOneHubConferenceService>(new OneHubConferenceService());
         Register<IConferencesService>(new ConferencesService());
         Register<IOneHubQueueService>(new OneHubQueueService());
@@ -83,6 +95,7 @@ public static class DomainServices
         Register<IAutoProvService>(new AutoProvService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
         Register<IFaxReporterService>(new FaxReporterService());
+        Register<IFaxQueueService>(new FaxQueueService());
     }
 
     /// <summary>
