@@ -20,6 +20,9 @@ namespace OneHub.StandIn;
 
 public sealed class JournalServer(OneHubState state) : JournalService.JournalServiceBase
 {
+    /// <summary>The group filter's id for calls of no group (the user's own calls).</summary>
+    private const string NonGroup = "NON_GROUP";
+
     public override Task<GetJournalResponse> GetJournal(GetJournalRequest request, ServerCallContext context) => state.ReplyAsync(() =>
     {
         var filter = request.JournalFilter ?? new JournalFilter();
@@ -28,7 +31,7 @@ public sealed class JournalServer(OneHubState state) : JournalService.JournalSer
                                                    && (filter.AnswerTypeFilter == AnswerType.Unspecified || e.AnswerType == filter.AnswerTypeFilter)
                                                    && (filter.CommentFilter == CommentFilter.Unspecified || Comment(e) != null == (filter.CommentFilter == CommentFilter.WithComment))
                                                    && (filter.CalledBackFilter == CalledBackFilter.Unspecified || (CalledBack(e)?.CalledBack ?? false) == (filter.CalledBackFilter == CalledBackFilter.CalledBack))
-                                                   && (filter.GroupId == null || filter.GroupId.Id == "" || e.GroupCallInfo?.GroupId?.Id == filter.GroupId.Id)
+                                                   && (filter.GroupId == null || filter.GroupId.Id == "" || (e.GroupCallInfo?.GroupId?.Id ?? "") == (filter.GroupId.Id == NonGroup ? "" : filter.GroupId.Id))
                                                    && (Has(e.RemoteParticipant.Name, filter.SearchTerm) || Has(e.RemoteParticipant.Number, filter.SearchTerm))).ToList();
         Func<JournalEntry, IComparable?>? key = request.JournalEntryOrderBy switch
         {
@@ -186,8 +189,8 @@ public sealed class VoicemailServer(OneHubState state) : VoiceMailService.VoiceM
 }
 
 /// <summary>
-/// The account's faxes. A sent fax is queued, sent and kept in the Sent folder, each step on the outgoing-fax
-/// stream; a number that reaches a user's fax number delivers it to that user's New folder.
+/// The account's faxes. A fax to send is transmitted once its upload is answered, each step on the outgoing-fax
+/// stream (see <see cref="Transmit"/>).
 /// </summary>
 public sealed class FaxServer(OneHubState state) : FaxService.FaxServiceBase
 {
@@ -224,26 +227,52 @@ public sealed class FaxServer(OneHubState state) : FaxService.FaxServiceBase
             var pages = (uint)Math.Max(1, Regex.Count(System.Text.Encoding.Latin1.GetString(data.ToArray()), @"/Type\s*/Page\b"));
             var outgoing = new OutgoingFax { FaxId = id, ReceivingNumber = number, TotalPages = pages };
             me.OutgoingFaxes.Add(outgoing);
-            foreach (var step in data.Length == 0 ? [OutgoingFaxState.NoFile] : new[] { OutgoingFaxState.Waiting, OutgoingFaxState.Sending, OutgoingFaxState.Sent })
+            _ = Transmit(me, outgoing, data);
+            return new SendFaxResponse { FaxId = id };
+        });
+    }
+
+    /// <summary>
+    /// Transmits after the upload has been answered, a step each quarter second: waiting, sending, then the result. An
+    /// empty file is no file; a number that reaches a phone (not a fax) is no fax; an internal number no one holds
+    /// does not answer; else the fax is sent, kept in my Sent folder and delivered to the user whose fax number it reaches.
+    /// </summary>
+    private async Task Transmit(Account me, OutgoingFax outgoing, MemoryStream data)
+    {
+        var number = outgoing.ReceivingNumber;
+        OutgoingFaxState result;
+        Account? receiver;
+        lock (state)
+        {
+            receiver = state.Accounts.FirstOrDefault(a => a.User.PhoneNumbers.Any(n => n.IsFax && Reaches(number, n)));
+            var (user, group) = state.Reach(number);
+            result = data.Length == 0 ? OutgoingFaxState.NoFile
+                : receiver == null && (user != null || group != null) ? OutgoingFaxState.NoFax
+                : receiver == null && state.Seed.Server.LineConfiguration.LocalInternalNumberBlocks.Any(b => number.StartsWith(b.Prefix)
+                    && uint.TryParse(number[b.Prefix.Length..], out var n) && n >= b.InternalNumberRangeStart && n <= b.InternalNumberRangeEnd) ? OutgoingFaxState.NoAnswer
+                : OutgoingFaxState.Sent;
+        }
+
+        foreach (var step in result == OutgoingFaxState.NoFile ? [result] : result == OutgoingFaxState.Sent ? [OutgoingFaxState.Waiting, OutgoingFaxState.Sending, result] : new[] { OutgoingFaxState.Waiting, result })
+        {
+            await Task.Delay(250);
+            state.Change(() =>
             {
                 outgoing.OutgoingFaxState = step;
                 outgoing.StateChanged = Now();
-                outgoing.SentPages = step == OutgoingFaxState.Sent ? pages : 0;
-                state.Publish(me, new OutgoingFaxEventResponse { OutgoingFaxUpdated = new() { OutgoingFaxId = id, OutgoingFaxState = step, SentPages = outgoing.SentPages, TotalPages = pages } });
-            }
-
-            if (data.Length == 0) return new SendFaxResponse { FaxId = id };
-            var receiver = state.Accounts.FirstOrDefault(a => a.User.PhoneNumbers.Any(n => n.IsFax && Reaches(number, n)));
-            var local = new LocalParticipant { Name = Name(me.User), Number = me.User.PhoneNumbers.Where(n => n.IsFax).Select(Number).FirstOrDefault() ?? MainNumber(me.User) };
-            Keep(me, new Fax { FaxId = id, Folder = FaxFolder.Sent, FaxTime = Now(), LocalParticipant = local, RemoteParticipant = new() { Name = receiver == null ? "" : Name(receiver.User), Number = number, UserId = receiver?.User.UserId.Clone() ?? new() } }, data);
-            if (receiver != null)
-                Keep(receiver, new Fax
-                {
-                    FaxId = new FaxId { Id = NewId() }, Folder = FaxFolder.New, FaxTime = Now(), LocalParticipant = new() { Name = Name(receiver.User), Number = number },
-                    RemoteParticipant = new() { Name = local.Name, Number = local.Number, UserId = me.User.UserId.Clone() }
-                }, data);
-            return new SendFaxResponse { FaxId = id };
-        });
+                outgoing.SentPages = step == OutgoingFaxState.Sent ? outgoing.TotalPages : 0;
+                state.Publish(me, new OutgoingFaxEventResponse { OutgoingFaxUpdated = new() { OutgoingFaxId = outgoing.FaxId, OutgoingFaxState = step, SentPages = outgoing.SentPages, TotalPages = outgoing.TotalPages } });
+                if (step != OutgoingFaxState.Sent) return;
+                var local = new LocalParticipant { Name = Name(me.User), Number = me.User.PhoneNumbers.Where(n => n.IsFax).Select(Number).FirstOrDefault() ?? MainNumber(me.User) };
+                Keep(me, new Fax { FaxId = outgoing.FaxId.Clone(), Folder = FaxFolder.Sent, FaxTime = Now(), LocalParticipant = local, RemoteParticipant = new() { Name = receiver == null ? "" : Name(receiver.User), Number = number, UserId = receiver?.User.UserId.Clone() ?? new() } }, data);
+                if (receiver != null)
+                    Keep(receiver, new Fax
+                    {
+                        FaxId = new FaxId { Id = NewId() }, Folder = FaxFolder.New, FaxTime = Now(), LocalParticipant = new() { Name = Name(receiver.User), Number = number },
+                        RemoteParticipant = new() { Name = local.Name, Number = local.Number, UserId = me.User.UserId.Clone() }
+                    }, data);
+            });
+        }
     }
 
     private void Keep(Account owner, Fax fax, MemoryStream data)

@@ -6,6 +6,7 @@ using CYTEREN.Domain.Services.Favorite;
 using CYTEREN.Domain.Services.Favorite.Models;
 using DynamicData;
 using static CYTEREN.Domain.Services.Tests.DomainServicesFixture;
+using static CYTEREN.Domain.Services.Tests.Waits;
 
 namespace CYTEREN.Domain.Services.Tests;
 
@@ -18,7 +19,7 @@ public class DirectoryTests
     {
         var contacts = Get<IOneHubContactService>();
         var addressBook = Get<IAddressBookService>();
-        var folders = await WaitForAsync(contacts.ConnectContactFolders().ToCollection(), f => f.Count == 3);
+        var folders = await WaitForAsync(Live(contacts.ConnectContactFolders()), f => f.Count == 3);
         Assert.Equal(["", "cf-public", "cf-users"], folders.Select(f => f.Id));
         var company = folders.Single(f => f.Id == "cf-public");
 
@@ -49,7 +50,7 @@ public class DirectoryTests
     public async Task FavoritesAreGroupedAddedMovedAndRemoved()
     {
         var favorites = Get<IOneHubFavoriteService>();
-        var groups = favorites.Connect().ToCollection();
+        var groups = Live(favorites.Connect());
         var team = (await WaitForAsync(groups, g => g.Any(x => x.Id == "fg-team"))).Single(g => g.Id == "fg-team");
         Assert.Equal(["Bob", "Support", "Dora"], team.Favorites.Select(f => f.Name));
 
@@ -74,7 +75,7 @@ public class DirectoryTests
     }
 
     private static Task Listed(IAddressBookService addressBook, params string[] lastNames) =>
-        WaitForAsync(addressBook.ConnectContacts().ToCollection(), c => c.Select(x => x.LastName).SequenceEqual(lastNames));
+        WaitForAsync(Live(addressBook.ConnectContacts()), c => c.Select(x => x.LastName).SequenceEqual(lastNames));
 
     private static OneHubContactBlock Summary(string firstName, string lastName, string company) => new("Summary", "summary",
     [
@@ -82,11 +83,4 @@ public class DirectoryTests
         new(OneHubContactDisplayType.Surname, "surname", lastName, "Last name", []),
         new(OneHubContactDisplayType.Company, "company", company, "Company", [])
     ]);
-
-    /// <summary>Waits for a condition on a model that reports its change by no observable.</summary>
-    public static async Task Until(Func<bool> condition)
-    {
-        for (var i = 0; i < 200 && !condition(); i++) await Task.Delay(100);
-        Assert.True(condition());
-    }
 }

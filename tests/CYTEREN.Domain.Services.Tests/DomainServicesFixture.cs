@@ -6,7 +6,6 @@ using CYTEREN.Domain.Services;
 using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Authentication.Models;
 using CYTEREN.Domain.Services.Connection;
-using CYTEREN.Domain.Services.System;
 using OneHub.StandIn;
 using Splat;
 
@@ -43,7 +42,8 @@ public sealed class DomainServicesFixture : IAsyncLifetime
         var status = await SignInAsync(Get<IAuthenticationService>(), Password);
         Assert.True(status.State == Common.ConnectionState.Connected, $"sign-in: {status}");
         Assert.True(await DomainServices.ApplyLoginPermissionAsync(), "login permission");
-        await WaitForAsync(Get<IOneHubSystemService>().IsConnectedChanged, connected => connected);
+        // All services connected: the list services load only from then on.
+        await WaitForAsync(Get<IOneHubConnectionService>().ServicesConnectionStatusChanged, status => status.Connected);
     }
 
     public Task<Common.ConnectionStatus> SignInAsync(IAuthenticationService authenticationService, string password) =>

@@ -142,6 +142,9 @@ public class FaxQueueService : AsyncQueue<Func<Task>>, IFaxQueueService
             shouldFinish = queuedFax.RetryCount >= MaximumRetryCount;
             if (!shouldFinish)
             {
+                // The failed attempt's id is dropped so that the retry is sent, not taken for a fax
+                // of an earlier run.
+                queuedFax.FaxId = string.Empty;
                 var currentIndex = _faxQueue.Items.IndexOf(queuedFax);
                 if (currentIndex >= 0)
                 {
