@@ -391,7 +391,8 @@ public sealed class TranscriptionSessionServer(OneHubState state) : Transcriptio
             Type = TranscriptionType.Call, State = TranscriptionState.Pending, EdgeNodeId = new EdgeNodeId { Id = state.Seed.Server.EdgeNodeId }
         };
         me.Transcriptions.Add(transcription);
-        leg.Call.TranscriptionReference = transcription.TranscriptionId.Id;
+        // The call refers to its transcription by the session that makes it (the client polls that session).
+        leg.Call.TranscriptionReference = session.SessionId.Id;
         state.Send(leg, new CallEventResponse { CallTranscriptionReferenceChanged = new() { CallId = leg.Call.CallId, TranscriptionReference = leg.Call.TranscriptionReference } });
         return new StartTranscriptionResponse { AiSessionId = session.SessionId };
     });

@@ -225,7 +225,11 @@ public sealed partial class OneHubState
         {
             session.State = AiTranscriptionState.TranscriptionReady;
             foreach (var transcription in owner.Transcriptions.Where(t => t.SessionId?.Id == session.SessionId.Id))
+            {
                 transcription.State = Jalvotro.Onehub.Api.V1.Ai.Transcription.TranscriptionState.Ready;
+                // What was said is not heard here: the summary of a ready transcription is empty.
+                transcription.Summary ??= new Jalvotro.Onehub.Api.V1.Ai.Transcription.Summary();
+            }
         }
 
         UpdatePresence(owner);
