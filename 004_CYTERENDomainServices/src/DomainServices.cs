@@ -1,4 +1,5 @@
 using CYTEREN.Domain.Services.Authentication;
+using CYTEREN.Domain.Services.Audio;
 using CYTEREN.Domain.Services.AutoProv;
 using CYTEREN.Domain.Services.Call;
 using CYTEREN.Domain.Services.Call.CallBackOnBusy;
@@ -16,7 +17,9 @@ using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Module;
 using CYTEREN.Domain.Services.Neon;
 using CYTEREN.Domain.Services.Queue;
+using CYTEREN.Domain.Services.Presence;
 using CYTEREN.Domain.Services.Redirect;
+using CYTEREN.Domain.Services.SIP;
 using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
 using CYTEREN.Domain.Services.Transcription;
@@ -68,6 +71,10 @@ public static class DomainServices
         Register<IOneHubSummaryTaskService>(new OneHubSummaryTaskService());
         Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
         Register<IWebViewUriBuilder>(new WebViewUriBuilder());
+        Register<IOneHubPresenceService>(new OneHubPresenceService());
+        Register<IAudioDeviceService>(new AudioDeviceService());
+        SipService.InitializeSipStack();
+        Register<ISipService>(new SipService(agentName: agentName));
 
         Register<IAutoProvService>(new AutoProvService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());

@@ -43,7 +43,7 @@ internal sealed class Call(int id, Agent agent, bool incoming, string sipCallId,
     public readonly bool Incoming = incoming;
     public readonly string SipCallId = sipCallId, RemoteInfo = remoteInfo;
     public Call? Peer;
-    public string AssertedIdentity = "", AlertInfo = "", Diversion = "";
+    public string AssertedIdentity = "", AlertInfo = "", Diversion = "", Digits = "";
     public bool HasAnswerAfter, EarlyMedia, OnHold, Muted, InConference;
     public InviteState State;
     public int Status, MicrophoneGain = 100;
@@ -73,6 +73,7 @@ internal static class Sim
     private static readonly Agent?[] Accounts = new Agent?[MaxAccounts];
     private static readonly Call?[] Calls = new Call?[MaxCalls];
     private static readonly Dictionary<int, (Agent Watcher, string Uri, BuddyState? Reported)> Buddies = [];
+    private static readonly Dictionary<string, (int New, int Old)> Mailboxes = [];
     private static int _nextBuddyId;
     private static SipUserAgentConfiguration? _config;
     private static NativeLogger? _logger;
@@ -169,6 +170,7 @@ internal static class Sim
             agent.Registered = register && code == 200;
             Log(3, $"{agent.Uri}: {(register ? "registration" : "unregistration")} {code} {text}");
             Raise(agent.OnRegState, new RegState { AccountId = agent.AccountId, IsRegistered = agent.Registered, IsRenew = renew, SipStatusCode = code, SipStatusText = text });
+            if (agent.Registered && !renew && Mailboxes.ContainsKey(agent.Uri)) NotifyMessageSummary(agent);
             UpdateBuddies();
             return Success;
         }
@@ -329,8 +331,66 @@ internal static class Sim
         return Success;
     }
 
-    public static int SendDtmf(Call call, string digits) =>
-        call.State != InviteState.Confirmed ? EInvalidOp : digits.Length == 0 || digits.Any(digit => !"0123456789*#ABCDabcd".Contains(digit)) ? EInval : Success;
+    /// <summary>RFC 2833 digits: the far end of the call receives them.</summary>
+    public static int SendDtmf(Call call, string digits)
+    {
+        if (call.State != InviteState.Confirmed) return EInvalidOp;
+        if (digits.Length == 0 || digits.Any(digit => !"0123456789*#ABCDabcd".Contains(digit))) return EInval;
+        Log(4, $"Call {call.Id} {call.RemoteInfo}: DTMF {digits}");
+        call.Peer!.Digits += digits;
+        return Success;
+    }
+
+    /// <summary>
+    /// The media an account's established calls carry to it, by the party heard and its level in percent: on each
+    /// call that neither end holds, the far end's microphone (unless muted there) at the far end's gain, and, when the
+    /// far end has the call in its conference, the parties of its other conference calls as they reach it.
+    /// </summary>
+    public static Dictionary<string, int> Heard(string uri)
+    {
+        lock (Gate)
+        {
+            var heard = new Dictionary<string, int>();
+            foreach (var farEnd in Calls.OfType<Call>().Where(call => call.Agent.Uri == uri && Flowing(call)).Select(call => call.Peer!))
+            {
+                if (!farEnd.Muted) heard[farEnd.Agent.Uri] = farEnd.MicrophoneGain;
+                if (!farEnd.InConference) continue;
+                foreach (var member in CallsOf(farEnd.Agent).Where(call => call != farEnd && call.InConference && Flowing(call)).Select(call => call.Peer!).Where(member => !member.Muted))
+                {
+                    heard[member.Agent.Uri] = member.MicrophoneGain;
+                }
+            }
+
+            return heard;
+        }
+    }
+
+    private static bool Flowing(Call call) => call is { State: InviteState.Confirmed, OnHold: false, Peer: { State: InviteState.Confirmed, OnHold: false } };
+
+    public static string ReceivedDigits(string uri)
+    {
+        lock (Gate) return string.Concat(Calls.OfType<Call>().Where(call => call.Agent.Uri == uri).Select(call => call.Digits));
+    }
+
+    /// <summary>
+    /// The voicemail server's side: the account's mailbox now holds these messages. Its registered agents get a
+    /// message-summary NOTIFY (RFC 3842) now, and on each later registration.
+    /// </summary>
+    public static void SetVoiceMessages(string uri, int newMessages, int oldMessages)
+    {
+        lock (Gate)
+        {
+            Mailboxes[uri] = (newMessages, oldMessages);
+            foreach (var agent in Accounts.OfType<Agent>().Where(agent => agent.Registered && agent.Uri == uri)) NotifyMessageSummary(agent);
+        }
+    }
+
+    private static void NotifyMessageSummary(Agent agent)
+    {
+        var (newMessages, oldMessages) = Mailboxes[agent.Uri];
+        Log(4, $"{agent.Uri}: NOTIFY message-summary {newMessages}/{oldMessages}");
+        agent.OnMwi?.Invoke($"Messages-Waiting: {(newMessages > 0 ? "yes" : "no")}\r\nMessage-Account: {agent.Uri}\r\nVoice-Message: {newMessages}/{oldMessages} (0/0)\r\n");
+    }
 
     public static int PlayWaveFile(Call call, string? filePath)
     {

@@ -312,9 +312,9 @@ namespace CYTEREN.Domain.Services.Presence
                         new OneHubTelephonyDetail(
                             t.Description,
                             t.Number,
-                            t.CallState,
+                            (Call.Models.OneHubCallState)t.CallState,
                             t.Duration.ToTimeSpan(),
-                            didRegistered: false)));
+                            Suppressed: false)));
 
                     var telephonyDetailsString = string.Join(", ",
                         telephonyDetails.Select(t =>

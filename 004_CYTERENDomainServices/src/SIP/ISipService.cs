@@ -29,7 +29,7 @@ namespace CYTEREN.Domain.Services.SIP
         /// <summary>
         /// The hang-up reason is an int passed through unchecked.
         /// </summary>
-        void HangupCall(SipCall? sipCall, int callReason);
+        void HangupCall(SipCall? sipCall, int callReason = 0);
 
         void SetMute(SipCall? sipCall, bool muted);
 

@@ -157,7 +157,7 @@ public class SipService : ISipService
             PjLogLevel = _pjLogLevel,
             LogSipMessages = LogSipMessages,
             IsHeadlessClient = isHeadlessClient,
-            SipTransportType = SipTransportType.Tls,
+            SipTransportType = SipTransportType.TLS,
             LocalRecordingBaseDir = Path.Combine(Path.GetTempPath(), "CYTEREN GmbH", "WinApp")
         }, SipLogger);
 
@@ -467,7 +467,7 @@ public class SipService : ISipService
             _recordLocalAudio = recordLocalAudio;
             _logger.Info($"Level: {_pjLogLevel}, log SIP messages: {LogSipMessages}, record local audio: {_recordLocalAudio}");
 
-            SipUserAgentBase.ConfigureLogging(pjLogLevel: _pjLogLevel, logSipMessages: LogSipMessages, recordLocalAudio: _recordLocalAudio);
+            SipUserAgentBase.ConfigureLogging(pj_log_level: _pjLogLevel, log_sip_messages: LogSipMessages, record_audio: _recordLocalAudio);
         }
         catch (Exception e)
         {
@@ -482,7 +482,7 @@ public class SipService : ISipService
             _pjLogLevel = pjLogLevel;
             _logger.Info($"Level: {pjLogLevel}, log SIP messages: {LogSipMessages}, record local audio: {_recordLocalAudio}");
 
-            SipUserAgentBase.ConfigureLogging(pjLogLevel: pjLogLevel, logSipMessages: LogSipMessages, recordLocalAudio: _recordLocalAudio);
+            SipUserAgentBase.ConfigureLogging(pj_log_level: pjLogLevel, log_sip_messages: LogSipMessages, record_audio: _recordLocalAudio);
         }
         catch (Exception e)
         {
@@ -493,7 +493,7 @@ public class SipService : ISipService
     public void ReregisterAccount()
     {
         _logger.Debug("");
-        _sipUserAgent?.SetAccountRegistration(renew: true);
+        _sipUserAgent?.SetAccountRegistration(register: true);
     }
 
     /// <summary>
