@@ -1,3 +1,4 @@
+using SipAdaptorStandIn;
 using SolvaRia.PjProject.Models;
 using SolvaRia.PjProject.UserAgent;
 using SolvaRia.PjProject.UserAgent.Interfaces;
@@ -42,11 +43,18 @@ public sealed class SipUserAgentTests : IDisposable
 
     private (ISipUserAgent Caller, SipCall Call) ConnectedCall()
     {
-        var (caller, callee) = (Agent("100"), Agent("200"));
-        caller.MakeCall("200");
-        callee.Answer(Assert.Single(callee.SipCalls));
-        return (caller, Assert.Single(caller.SipCalls));
+        var caller = Agent("100");
+        return (caller, Connect(caller, Agent("200"), "200"));
     }
+
+    private static SipCall Connect(ISipUserAgent caller, ISipUserAgent callee, string number)
+    {
+        caller.MakeCall(number);
+        callee.Answer(callee.SipCalls.Single(call => call.CallState == SipCall.SipCallState.Ringing));
+        return caller.SipCalls.Single(call => call.RemoteNumber == number);
+    }
+
+    private static IEnumerable<string> Heard(string account) => SipSimulation.Heard(account + "@pbx.test").Keys.Order();
 
     [Fact]
     public void RegistrationIsReportedAndFollowed()
@@ -116,5 +124,103 @@ public sealed class SipUserAgentTests : IDisposable
         Assert.Same(context, completed.Value.CustomContext);
         Assert.Equal("call.wav", completed.Value.FileName);
         Assert.False(caller.IsRecording(call));
+    }
+
+    [Fact]
+    public void BlindTransferHandsTheRemotePartyOn()
+    {
+        var (caller, call) = ConnectedCall();
+        var target = Agent("300");
+
+        Assert.Equal(0, caller.Transfer(call, "300"));
+
+        Assert.Empty(caller.SipCalls);
+        Assert.Equal(SipCallInfo.CallEndReasons.Transferred, call.CallEndReason);
+        var offered = Assert.Single(target.SipCalls);
+        Assert.Equal(("200", SipCall.SipCallState.Ringing), (offered.RemoteNumber, offered.CallState));
+    }
+
+    [Fact]
+    public void AttendedTransferConnectsTheOtherTwoParties()
+    {
+        var (agent, transferee, target) = (Agent("100"), Agent("200"), Agent("300"));
+        var first = Connect(agent, transferee, "200");
+        agent.Hold(first);
+        var second = Connect(agent, target, "300");
+
+        Assert.Equal(0, agent.AttendedTransfer(first, second));
+
+        Assert.Empty(agent.SipCalls);
+        Assert.Equal(SipCallInfo.CallEndReasons.Transferred, second.CallEndReason);
+        var joined = Assert.Single(transferee.SipCalls);
+        Assert.Equal(("300", true), (joined.RemoteNumber, joined.IsConnected));
+    }
+
+    [Fact]
+    public void ConferenceLetsTheOtherPartiesHearEachOther()
+    {
+        var (agent, second, third) = (Agent("100"), Agent("200"), Agent("300"));
+        var (toSecond, toThird) = (Connect(agent, second, "200"), Connect(agent, third, "300"));
+        Assert.Equal(["sip:100@pbx.test"], Heard("200"));
+
+        agent.AddToConference(toSecond);
+        agent.AddToConference(toThird);
+        Assert.Equal(["sip:100@pbx.test", "sip:300@pbx.test"], Heard("200"));
+        Assert.Equal(["sip:100@pbx.test", "sip:200@pbx.test"], Heard("300"));
+
+        agent.RemoveFromConference(toThird);
+        Assert.Equal(["sip:100@pbx.test"], Heard("200"));
+    }
+
+    [Fact]
+    public void MicrophoneGainSetsTheLevelTheFarEndHears()
+    {
+        var (caller, call) = ConnectedCall();
+
+        caller.SetMicrophoneGain(call, 40);
+
+        Assert.Equal(40, SipSimulation.Heard("200@pbx.test")["sip:100@pbx.test"]);
+    }
+
+    [Fact]
+    public void HangupAllEndsEveryCall()
+    {
+        var (agent, second, third) = (Agent("100"), Agent("200"), Agent("300"));
+        Connect(agent, second, "200");
+        Connect(agent, third, "300");
+
+        agent.HangupAllCalls();
+
+        Assert.Empty(agent.SipCalls.Concat(second.SipCalls).Concat(third.SipCalls));
+    }
+
+    [Fact]
+    public void WaitingMessagesAreReportedOnRegistrationAndOnChange()
+    {
+        SipSimulation.SetVoiceMessages("400@pbx.test", 1, 3);
+        var agent = Agent("400");
+        SipMwiEvent? waiting = null;
+        agent.SipMwiEvent.Subscribe(mwiEvent => waiting = mwiEvent);
+        Assert.Equal((1, 3), (waiting!.NewMessages, waiting.OldMessages));
+
+        SipSimulation.SetVoiceMessages("400@pbx.test", 0, 4);
+        Assert.Equal((0, 4), (waiting.NewMessages, waiting.OldMessages));
+    }
+
+    [Fact]
+    public void BusyLampFollowsTheWatchedAccount()
+    {
+        var watcher = Agent("100");
+        var states = new List<SipBlfStatus.SipBuddyStates>();
+        watcher.SipBlfEvent.Subscribe(blfEvent => states.Add(blfEvent.BuddyState));
+
+        var subscription = watcher.SubscribeSipBlf("200");
+        var watched = Agent("200");
+        Agent("300").MakeCall("200");
+        watched.Answer(Assert.Single(watched.SipCalls));
+        watcher.UnSubscribeSipBlf(subscription);
+        watched.HangupAllCalls();
+
+        Assert.Equal([SipBlfStatus.SipBuddyStates.Offline, SipBlfStatus.SipBuddyStates.Online, SipBlfStatus.SipBuddyStates.Ringing, SipBlfStatus.SipBuddyStates.OnPhone], states);
     }
 }
