@@ -71,6 +71,7 @@ public static class DomainServices
 
         Register<IAutoProvService>(new AutoProvService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
+        Register<IChatService>(new ChatService(agentName: agentName));
         Register<IFaxReporterService>(new FaxReporterService());
     }
 

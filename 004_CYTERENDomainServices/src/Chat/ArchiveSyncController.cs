@@ -7,7 +7,6 @@ using LoggerFactor = SolvaRia.Utils.Utils.NLogConfigurator;
 using NLog;
 using org.jivesoftware.smack;
 using org.jivesoftware.smack.packet;
-using CYTEREN_IM.ST.JabberNet;
 using CYTEREN.Domain.Services.Chat.Models;
 using CYTEREN.Utils;
 

@@ -45,6 +45,8 @@ using org.jxmpp.jid.parts;
 
 namespace CYTEREN.Domain.Services.Chat;
 
+using Presence = org.jivesoftware.smack.packet.Presence;
+
 /// <summary>
 /// Provides basic XMPP capabilities for chat.
 /// - peer 2 peer

@@ -140,7 +140,7 @@ namespace CYTEREN.Domain.Services.Chat
                 ProcessMessage(_chat, message, true);
         }
 
-        internal void ProcessMessage(Chat chat, Message message, bool wasCarbonCopy)
+        internal void ProcessMessage(Chat chat, Message message, bool wasCarbonCopy = false)
         {
             if (message != null)
             {
@@ -152,7 +152,7 @@ namespace CYTEREN.Domain.Services.Chat
                 // The reply chat is remembered before the empty-body check, so even bodyless
                 // stanzas redirect later sends.
                 _chatOfLastReceivedMessage = chat;
-                Jid fromJid = message.getFrom();
+                Jid fromJid = LastReceivedJabberId = message.getFrom();
 
                 string body = message.getBody();
                 if (string.IsNullOrEmpty(body)) return;

@@ -20,7 +20,7 @@ namespace CYTEREN.Domain.Services.Chat.Models
         private double _progress;
         private FileTransferStatus _status = FileTransferStatus.Initial;
 
-        internal FileTransferDetails(String localFileFullPath, bool outgoing, string streamId)
+        internal FileTransferDetails(String localFileFullPath, bool outgoing, string streamId = null)
         {
             LocalFileFullPath = localFileFullPath;
             Outgoing = outgoing;

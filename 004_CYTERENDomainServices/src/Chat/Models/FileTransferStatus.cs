@@ -34,4 +34,8 @@ public enum FileTransferStatus
     StreamNotFound = 13,
 
     FolderNotFound = 14,
+
+    Connecting = 15,
+
+    PendingForUpload = 16,
 }
