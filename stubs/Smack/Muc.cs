@@ -153,6 +153,7 @@ namespace org.jivesoftware.smackx.muc
         private readonly Listeners<(Func<Stanza, bool> Matches, TaskCompletionSource<Stanza> Result)> _collectors = new();
         private string _nickname;
         private string _subject;
+        private List<Message> _heldMessages = [];
         private volatile bool _joined;
 
         internal MultiUserChat(XMPPTCPConnection connection, EntityBareJid room)
@@ -258,7 +259,19 @@ namespace org.jivesoftware.smackx.muc
             lock (_lock) return user == null ? null : _occupants.GetValueOrDefault(user);
         }
 
-        public void addMessageListener(MessageListener listener) => _messageListeners.Add(listener);
+        /// <summary>The room's messages that came before any message listener was added (the history sent on joining)
+        /// go to the first one.</summary>
+        public void addMessageListener(MessageListener listener)
+        {
+            List<Message> held;
+            lock (_lock)
+            {
+                _messageListeners.Add(listener);
+                (held, _heldMessages) = (_heldMessages, []);
+            }
+
+            held.ForEach(message => _connection.Dispatch(() => listener.processMessage(message)));
+        }
 
         public void removeMessageListener(MessageListener listener) => _messageListeners.Remove(listener);
 
@@ -292,6 +305,15 @@ namespace org.jivesoftware.smackx.muc
                 {
                     _subject = message.Subject;
                     _subjectListeners.Notify(_connection, listener => listener.subjectUpdated(message.Subject, from));
+                }
+
+                lock (_lock)
+                {
+                    if (_messageListeners.Items.Count == 0)
+                    {
+                        _heldMessages.Add(message);
+                        return;
+                    }
                 }
 
                 _messageListeners.Notify(_connection, listener => listener.processMessage(message));

@@ -62,9 +62,8 @@ namespace CYTEREN.Domain.Services.Chat.Models
             }
             else
             {
-                // TryAdd keeps the first presence stored for a resource; a later presence for the
-                // same JID does not replace it.
-                _presences.TryAdd(presence.Jid, presence);
+                // A later presence of the same resource replaces the one stored for it.
+                _presences[presence.Jid] = presence;
             }
 
             UpdateCombinedPresence();
