@@ -3,6 +3,7 @@ using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Chat;
 using CYTEREN.Domain.Services.Chat.Models;
 using CYTEREN.Domain.Services.Common;
+using CYTEREN.Domain.Services.System;
 using CYTEREN.Utils;
 using org.jivesoftware.smack.chat2;
 using org.jivesoftware.smack.packet;
@@ -101,6 +102,7 @@ public class ChatTests(DomainServicesFixture fixture)
 
         Assert.Empty(chat.GetMessages(BobJid, text, 0, 5));
         await fixture.SignInAsync(authentication, Password);
+        await DomainServicesFixture.WaitForAsync(Get<IOneHubSystemService>().IsConnectedChanged, connected => connected);
         await ChatAsync();
         await WaitUntilAsync(() => chat.GetMessages(BobJid, text, 0, 5).Any(m => !m.Outbound));
     }
