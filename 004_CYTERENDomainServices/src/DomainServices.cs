@@ -1,4 +1,5 @@
 using CYTEREN.Domain.Services.Authentication;
+using CYTEREN.Domain.Services.Audio;
 using CYTEREN.Domain.Services.AudioRecord;
 using CYTEREN.Domain.Services.AutoProv;
 using CYTEREN.Domain.Services.Call;
@@ -24,6 +25,7 @@ using CYTEREN.Domain.Services.Neon;
 using CYTEREN.Domain.Services.Presence;
 using CYTEREN.Domain.Services.Queue;
 using CYTEREN.Domain.Services.Redirect;
+using CYTEREN.Domain.Services.SIP;
 using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
 using CYTEREN.Domain.Services.Transcription;
@@ -91,9 +93,13 @@ public static class DomainServices
         Register<IOneHubSummaryTaskService>(new OneHubSummaryTaskService());
         Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
         Register<IWebViewUriBuilder>(new WebViewUriBuilder());
+        Register<IAudioDeviceService>(new AudioDeviceService());
+        SipService.InitializeSipStack();
+        Register<ISipService>(new SipService(agentName: agentName));
 
         Register<IAutoProvService>(new AutoProvService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
+        Register<IChatService>(new ChatService(agentName: agentName));
         Register<IFaxReporterService>(new FaxReporterService());
         Register<IFaxQueueService>(new FaxQueueService());
     }
