@@ -66,6 +66,12 @@ public sealed partial class OneHubState
 
     public void Publish<T>(Account account, T message) where T : IMessage<T> => Publish(account.User.UserId.Id, message);
 
+    /// <summary>Whether the user has a stream of these events open (a run can wait for a client to listen).</summary>
+    public bool IsListening<T>(string userId) where T : IMessage<T>
+    {
+        lock (this) return _streams.Any(s => s.UserId == userId && s.Type == typeof(T));
+    }
+
     public void PublishAll<T>(T message) where T : IMessage<T>
     {
         foreach (var account in Accounts) Publish(account, message);

@@ -2,6 +2,7 @@ using CYTEREN.Domain.Services.Call;
 using CYTEREN.Domain.Services.Call.CallBackOnBusy;
 using CYTEREN.Domain.Services.Call.ConferenceCall;
 using CYTEREN.Domain.Services.Call.Models;
+using Jalvotro.Onehub.Api.V1.Call;
 using Jalvotro.Onehub.Api.V1.Conference;
 using Jalvotro.Onehub.Api.V1.Types;
 using OneHub.StandIn;
@@ -14,9 +15,17 @@ namespace CYTEREN.Domain.Services.Tests;
 /// on the stand-in's state (carol dials, bob's phone rings); outside numbers answer at once.
 /// </summary>
 [Collection(DomainServicesCollection.Name)]
-public class CallTests(DomainServicesFixture fixture)
+public class CallTests(DomainServicesFixture fixture) : IAsyncLifetime
 {
     private static IOneHubCallService Calls => Get<IOneHubCallService>();
+
+    public async Task InitializeAsync()
+    {
+        await fixture.Server.ListeningAsync<CallEventResponse>();
+        await fixture.Server.ListeningAsync<ConferenceCallEventResponse>();
+    }
+
+    public Task DisposeAsync() => Task.CompletedTask;
 
     [Fact]
     public async Task PlacedCallIsShownProvisionallyThenAsTheServersCallAndHangsUp()
@@ -234,7 +243,7 @@ public class CallTests(DomainServicesFixture fixture)
     private static Task<OneHubCall> Next(string id, OneHubCallState state) =>
         WaitForAsync(Calls.CallUpdated, c => c.Id == id && c.CallState == state);
 
-    private void OnServer(Action<OneHubState> change) => fixture.Server.State.Change(() => change(fixture.Server.State));
+    private void OnServer(Action<OneHubState> change) => fixture.Server.Act(change);
 
     private CallLeg CarolsLeg() => fixture.Server.State.Account("u-carol").Calls.Single();
 

@@ -11,6 +11,7 @@ public class OneHubQueueAgent
         UserId = queueAgent.UserId.Id;
         Name = queueAgent.Name;
         IsLoggedOn = queueAgent.LoggedIn;
+        InQueuePause = queueAgent.InQueuePause;
     }
 
     public IObservable<OneHubQueueCall> UciQueueCallChanged => _associatedCallSubject.AsObservable();
