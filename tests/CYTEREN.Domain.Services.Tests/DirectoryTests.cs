@@ -4,7 +4,7 @@ using CYTEREN.Domain.Services.Contact;
 using CYTEREN.Domain.Services.Contact.Models;
 using CYTEREN.Domain.Services.Favorite;
 using CYTEREN.Domain.Services.Favorite.Models;
-using DynamicData;
+using Jalvotro.Onehub.Api.V1.Favorite;
 using static CYTEREN.Domain.Services.Tests.DomainServicesFixture;
 using static CYTEREN.Domain.Services.Tests.Waits;
 
@@ -12,8 +12,12 @@ namespace CYTEREN.Domain.Services.Tests;
 
 /// <summary>Contacts and the address book, favorites.</summary>
 [Collection(DomainServicesCollection.Name)]
-public class DirectoryTests
+public class DirectoryTests(DomainServicesFixture fixture) : IAsyncLifetime
 {
+    public Task InitializeAsync() => fixture.Server.ListeningAsync<FavoriteEventResponse>();
+
+    public Task DisposeAsync() => Task.CompletedTask;
+
     [Fact]
     public async Task AddressBookListsFiltersSortsAndEditsContacts()
     {

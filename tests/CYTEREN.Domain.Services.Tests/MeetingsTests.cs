@@ -10,6 +10,8 @@ using CYTEREN.Domain.Services.Conference.Models;
 using CYTEREN.Domain.Services.Neon;
 using CYTEREN.Domain.Services.Transcription;
 using CYTEREN.Domain.Services.Transcription.Models;
+using Jalvotro.Onehub.Api.V1.Call;
+using Jalvotro.Onehub.Api.V1.Conference;
 using static CYTEREN.Domain.Services.Tests.DomainServicesFixture;
 using static CYTEREN.Domain.Services.Tests.Waits;
 
@@ -17,8 +19,16 @@ namespace CYTEREN.Domain.Services.Tests;
 
 /// <summary>Meetings and the meeting program, transcriptions of calls, entity details and web view addresses.</summary>
 [Collection(DomainServicesCollection.Name)]
-public class MeetingsTests
+public class MeetingsTests(DomainServicesFixture fixture) : IAsyncLifetime
 {
+    public async Task InitializeAsync()
+    {
+        await fixture.Server.ListeningAsync<ConferenceEventResponse>();
+        await fixture.Server.ListeningAsync<CallEventResponse>();
+    }
+
+    public Task DisposeAsync() => Task.CompletedTask;
+
     [Fact]
     public async Task MeetingIsCreatedScheduledStartedListedAndDeleted()
     {

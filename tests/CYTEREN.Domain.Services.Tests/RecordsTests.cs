@@ -12,7 +12,12 @@ using CYTEREN.Domain.Services.Journal.Models;
 using CYTEREN.Domain.Services.Redirect.Models;
 using CYTEREN.Domain.Services.Voicemail;
 using CYTEREN.Domain.Services.Voicemail.Models;
-using DynamicData;
+using Jalvotro.Onehub.Api.V1.Audiorecord;
+using Jalvotro.Onehub.Api.V1.Call;
+using FaxEventResponse = Jalvotro.Onehub.Api.V1.Fax.FaxEventResponse;
+using OutgoingFaxEventResponse = Jalvotro.Onehub.Api.V1.Fax.OutgoingFaxEventResponse;
+using Jalvotro.Onehub.Api.V1.Journal;
+using Jalvotro.Onehub.Api.V1.Voicemail;
 using OneHub.StandIn;
 using static CYTEREN.Domain.Services.Tests.DomainServicesFixture;
 using static CYTEREN.Domain.Services.Tests.Waits;
@@ -25,9 +30,21 @@ namespace CYTEREN.Domain.Services.Tests;
 /// entries of their own.
 /// </summary>
 [Collection(DomainServicesCollection.Name)]
-public class RecordsTests(DomainServicesFixture fixture)
+public class RecordsTests(DomainServicesFixture fixture) : IAsyncLifetime
 {
     private static IOneHubCallService Calls => Get<IOneHubCallService>();
+
+    public async Task InitializeAsync()
+    {
+        await fixture.Server.ListeningAsync<CallEventResponse>();
+        await fixture.Server.ListeningAsync<JournalEventResponse>();
+        await fixture.Server.ListeningAsync<VoicemailEventResponse>();
+        await fixture.Server.ListeningAsync<FaxEventResponse>();
+        await fixture.Server.ListeningAsync<OutgoingFaxEventResponse>();
+        await fixture.Server.ListeningAsync<AudioRecordEventResponse>();
+    }
+
+    public Task DisposeAsync() => Task.CompletedTask;
 
     [Fact]
     public async Task CallListFiltersByFolderAndTimeKeepsCommentAndCalledBackAndDeletes()
@@ -85,7 +102,7 @@ public class RecordsTests(DomainServicesFixture fixture)
         var left = WaitForAsync(list, l => l.Any(v => v.RemoteParticipant.Name == "Carol Cramer"));
         var carol = await CarolCallsAlice();
         await oneHubVoicemails.TransferToVoicemailBoxAsync(carol.Alice, "mb-alice");
-        OnServer(s => s.Hangup(s.FindLeg(carol.Carol)!));
+        fixture.Server.Act(s => s.Hangup(s.FindLeg(carol.Carol)!));
         var voicemail = (await left).Single(v => v.RemoteParticipant.Name == "Carol Cramer");
         await voicemails.DeleteEntryAsync(voicemail.Id);
         await WaitForAsync(list, l => l.All(v => v.Id != voicemail.Id));
@@ -181,14 +198,12 @@ public class RecordsTests(DomainServicesFixture fixture)
         return row[..row.LastIndexOf(';')];
     }
 
-    private void OnServer(Action<OneHubState> change) => fixture.Server.State.Change(() => change(fixture.Server.State));
-
     /// <summary>Carol dials Alice; returns both sides' call ids once Alice's call rings.</summary>
     private async Task<(string Carol, string Alice)> CarolCallsAlice()
     {
         var ringing = WaitForAsync(Calls.CallUpdated, c => c.RemoteParticipant.Number == "203" && c.CallState == OneHubCallState.Ringing);
         CallLeg? carol = null;
-        OnServer(s => carol = s.Dial(s.Account("u-carol"), "201"));
+        fixture.Server.Act(s => carol = s.Dial(s.Account("u-carol"), "201"));
         return (carol!.Call.CallId.Id, (await ringing).Id);
     }
 
