@@ -65,6 +65,8 @@ public abstract class AsyncQueue<T> : IDisposable
                 while (!token.IsCancellationRequested && _channel.Reader.TryRead(out var queuedObject))
                 {
                     await _handlers.WaitAsync(token).ConfigureAwait(false);
+                    // A slot freed as the queue was disposed still ends the loop.
+                    token.ThrowIfCancellationRequested();
                     _ = HandleAsync(queuedObject);
                 }
             }
