@@ -1,4 +1,5 @@
 using CYTEREN.Domain.Services.Authentication;
+using CYTEREN.Domain.Services.Audio;
 using CYTEREN.Domain.Services.AutoProv;
 using CYTEREN.Domain.Services.Call;
 using CYTEREN.Domain.Services.Call.CallBackOnBusy;
@@ -18,9 +19,10 @@ using CYTEREN.Domain.Services.Group;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Module;
 using CYTEREN.Domain.Services.Neon;
-using CYTEREN.Domain.Services.Presence;
 using CYTEREN.Domain.Services.Queue;
+using CYTEREN.Domain.Services.Presence;
 using CYTEREN.Domain.Services.Redirect;
+using CYTEREN.Domain.Services.SIP;
 using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
 using CYTEREN.Domain.Services.Transcription;
@@ -66,7 +68,6 @@ public static class DomainServices
         Register<IOneHubCallBackOnBusyService>(new OneHubCallBackOnBusyService());
         Register<IOneHubConferenceCallService>(new OneHubConferenceCallService());
         Register<IPhoneNumberConverterService>(new PhoneNumberConverterService(hideOwnCountryCode: false));
-        Register<IOneHubPresenceService>(new OneHubPresenceService());
         Register<IOneHubFmcPhoneService>(new OneHubFmcPhoneService());
         Register<IOneHubConferenceService>(new OneHubConferenceService());
         Register<IConferencesService>(new ConferencesService());
@@ -75,9 +76,14 @@ public static class DomainServices
         Register<IOneHubSummaryTaskService>(new OneHubSummaryTaskService());
         Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
         Register<IWebViewUriBuilder>(new WebViewUriBuilder());
+        Register<IOneHubPresenceService>(new OneHubPresenceService());
+        Register<IAudioDeviceService>(new AudioDeviceService());
+        SipService.InitializeSipStack();
+        Register<ISipService>(new SipService(agentName: agentName));
 
         Register<IAutoProvService>(new AutoProvService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
+        Register<IChatService>(new ChatService(agentName: agentName));
         Register<IFaxReporterService>(new FaxReporterService());
     }
 
