@@ -96,6 +96,7 @@ public static class DomainServices
         Register<IAudioDeviceService>(new AudioDeviceService());
         SipService.InitializeSipStack();
         Register<ISipService>(new SipService(agentName: agentName));
+        Register<IPhoneService>(new PhoneService(agentName: agentName));
 
         Register<IAutoProvService>(new AutoProvService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());

@@ -5,3 +5,4 @@ namespace CYTEREN.Domain.Services.Call.Cache { }
 namespace CYTEREN.Domain.Services.OneHub.Types { }
 namespace CYTEREN.Domain.Enums { }
 namespace CYTEREN.Domain.Services.Who.Models { }
+namespace OneHub.Client.Csharp.Internal { }
