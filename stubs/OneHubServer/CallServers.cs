@@ -1,5 +1,6 @@
 // OneHub server stand-in: the Call, CallBackOnBusy and ConferenceCall services over the calls of State.Calls.cs.
-// No phone answers here, so AcceptCallElsewhere (which asks the user's phone to pick up) also answers the call.
+// No desk phone answers here, so AcceptCallElsewhere (which asks the user's phone to pick up) also answers the call,
+// unless it rings on the user's soft phone, which answers it over SIP.
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using Jalvotro.Onehub.Api.V1.Call;
@@ -69,12 +70,14 @@ public sealed class CallServer(OneHubState state) : CallService.CallServiceBase
         state.Transfer(leg, other);
     });
 
+    /// <summary>Asks the phone the call rings on to take it: the soft phone answers over SIP; any other phone is taken to answer.</summary>
     public override Task<Empty> AcceptCallElsewhere(AcceptCallElsewhereRequest request, ServerCallContext context) => state.ChangeAsync(() =>
     {
         var me = Me(context);
         var leg = Ringing(context, request.CallId);
-        state.Send(leg, new CallEventResponse { CallAcceptRequested = new() { CallId = leg.Call.CallId, Context = request.Context, PhoneId = new PhoneId { Id = me.PrimaryPhoneId } } });
-        state.Connect(leg);
+        var phoneId = leg.SipCallId != "" ? "SIP/" + me.SipDevice.SipUserId.Id : me.PrimaryPhoneId;
+        state.Send(leg, new CallEventResponse { CallAcceptRequested = new() { CallId = leg.Call.CallId, Context = request.Context, PhoneId = new PhoneId { Id = phoneId } } });
+        if (leg.SipCallId == "") state.Connect(leg);
     });
 
     /// <summary>Starts or stops recording; the other user's side is told it is recorded by someone.</summary>

@@ -1,7 +1,8 @@
 // OneHub server stand-in: calls between the seed's users and outside numbers, kept as one leg per user side.
 // A number that reaches a user rings that user (a group's number rings its logged-on members); an outside number
 // answers at once. Every change goes out on the owners' call event streams; an ended leg leaves a journal entry
-// (and an audio record when it was recorded) and the owners' telephony presence follows their calls.
+// (and an audio record when it was recorded) and the owners' telephony presence follows their calls. A leg on a
+// user's soft phone is also a SIP call from the PBX to that phone on the simulated SIP network (stubs/SipUserAgentAdaptor).
 using Google.Protobuf.WellKnownTypes;
 using Jalvotro.Onehub.Api.V1.Audiorecord;
 using Jalvotro.Onehub.Api.V1.Call;
@@ -9,6 +10,7 @@ using Jalvotro.Onehub.Api.V1.Journal;
 using Jalvotro.Onehub.Api.V1.Presence;
 using Jalvotro.Onehub.Api.V1.Types;
 using Jalvotro.Onehub.Api.V1.Voicemail;
+using SipAdaptorStandIn;
 
 namespace OneHub.StandIn;
 
@@ -111,10 +113,35 @@ public sealed partial class OneHubState
                 AvatarHash = FindAccount(remoteUserId)?.User.AvatarHash ?? ""
             }
         };
+        var softPhone = phone?.PhoneId.Id == "SIP/" + owner.SipDevice.SipUserId.Id;
         if (phone != null) leg.Call.PhoneNames.Add(phone.Name);
+        // The channel to the phone, named as the PBX names them; the Windows client's soft phone is marked so.
+        if (phone != null) leg.Call.ChannelNames.Add(softPhone ? $"PJSIP/{owner.SipDevice.SipUserId.Id}.WinClient-{leg.Call.CallId.Id}" : $"PJSIP/{phone.PhoneId.Id}-{leg.Call.CallId.Id}");
         Fill(leg);
         owner.Calls.Add(leg);
+        if (softPhone) RingSoftPhone(owner, leg, remoteNumber, state != CallState.Ringing);
         return leg;
+    }
+
+    /// <summary>
+    /// The PBX calls the account's soft phone for a leg on it: a leg the user places or takes at once is answered by
+    /// the phone itself (answer-after), a ringing one rings there. The phone answering connects a ringing leg; the
+    /// phone hanging up ends the leg. Nothing happens when no soft phone of the account is on the simulated SIP
+    /// network of this process.
+    /// </summary>
+    private void RingSoftPhone(Account owner, CallLeg leg, string from, bool answerAfter)
+    {
+        var device = owner.SipDevice;
+        var sipCallId = SipSimulation.CallFromServer($"{device.SipUserId.Id}@{device.Realm}", from, answerAfter ? $"?Call-Info=<sip:{device.Realm}>;answer-after=0" : "",
+            connected => Change(() =>
+            {
+                if (!owner.Calls.Contains(leg)) return;
+                if (!connected) Hangup(leg);
+                else if (leg.Call.CallState == CallState.Ringing) Connect(leg);
+            }));
+        if (sipCallId == null) return;
+        leg.SipCallId = sipCallId;
+        leg.Call.SipCallIds.Add(sipCallId);
     }
 
     public void Send(CallLeg leg, CallEventResponse message) => Publish(leg.UserId, message);
@@ -165,6 +192,7 @@ public sealed partial class OneHubState
     {
         var owner = Account(leg.UserId);
         if (!owner.Calls.Remove(leg)) return;
+        if (leg.SipCallId != "") SipSimulation.HangupFromServer(leg.SipCallId);
         var call = leg.Call;
         Send(leg, new CallEventResponse { CallDisconnected = new() { CallId = call.CallId } });
         var end = Now();

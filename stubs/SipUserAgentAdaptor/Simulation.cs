@@ -245,6 +245,34 @@ internal static class Sim
         return Success;
     }
 
+    /// <summary>
+    /// The server's own end of a call (its PBX) calls an account from a number: an agent of no account slot places the
+    /// INVITE; the call's later changes go to onChange (true: connected, false: ended) outside the lock. Null when the
+    /// call ended at once (no registered agent of the account).
+    /// </summary>
+    public static string? CallFromServer(string uri, string fromNumber, string parameters, Action<bool> onChange)
+    {
+        lock (Gate)
+        {
+            var server = new Agent { Account = new SipAccountConfiguration { SipUserId = fromNumber, Host = Target(uri, string.Empty).Host } };
+            if (_config is null || Place(server, uri, parameters, out var call) != Success || call!.State == InviteState.Disconnected) return null;
+            server.OnCallState = info =>
+            {
+                var state = (InviteState)((CallInfo)GCHandle.FromIntPtr(info).Target!).CallInviteState;
+                if (state is InviteState.Confirmed or InviteState.Disconnected) ThreadPool.QueueUserWorkItem(_ => onChange(state == InviteState.Confirmed));
+            };
+            return call.SipCallId;
+        }
+    }
+
+    /// <summary>The server's end of a call it placed hangs up.</summary>
+    public static void HangupFromServer(string sipCallId)
+    {
+        lock (Gate)
+            if (Calls.FirstOrDefault(call => call is { Incoming: false } && call.SipCallId == sipCallId && call.Agent.AccountId < 0) is { } call)
+                Hangup(call, 0);
+    }
+
     /// <summary>The called side's response: 1xx rings (183 with early media), 2xx connects, else the call fails.</summary>
     public static int Respond(Call incoming, int code)
     {

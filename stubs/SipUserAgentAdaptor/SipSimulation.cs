@@ -12,6 +12,17 @@ public static class SipSimulation
     public static void SetVoiceMessages(string account, int newMessages, int oldMessages) =>
         Sim.SetVoiceMessages("sip:" + account, newMessages, oldMessages);
 
+    /// <summary>
+    /// The server's end of the network (its PBX) calls an account from a number, with URI headers
+    /// ("?Call-Info=&lt;sip:host&gt;;answer-after=0" for a call the account's phone answers by itself); onChange hears
+    /// the call connect (true) or end (false). Returns the call's SIP Call-ID, or null when nothing took the call.
+    /// </summary>
+    public static string? CallFromServer(string account, string fromNumber, string headers, Action<bool> onChange) =>
+        Sim.CallFromServer("sip:" + account, fromNumber, headers, onChange);
+
+    /// <summary>The server hangs up a call it placed (by its SIP Call-ID).</summary>
+    public static void HangupFromServer(string sipCallId) => Sim.HangupFromServer(sipCallId);
+
     /// <summary>DTMF digits the account's current calls received.</summary>
     public static string ReceivedDigits(string account) => Sim.ReceivedDigits("sip:" + account);
 

@@ -49,7 +49,7 @@ public class PeopleTests(DomainServicesFixture fixture) : IAsyncLifetime
         var me = Get<IOneHubMeService>();
         Assert.Equal(("u-alice", "Alice Adler [edge-1]"), (me.User.Id, me.User.Name));
         Assert.True(me.IsUserMe("u-alice"));
-        Assert.Equal(["Alice softphone", "Alice desk phone"], (await me.GetPhonesAsync()).Select(p => p.Name));
+        Assert.Equal(["Alice softphone", "Alice desk phone", "SIP/alice-sip"], (await me.GetPhonesAsync()).Select(p => p.Name));
         Assert.Equal("ph-alice-soft", me.PrimaryPhone!.Id);
         Assert.Equal("+49301234201", (await me.GetPhoneNumbersConfigAsync())!.ExternalPhoneNumber.ResolvedNumber);
 
