@@ -18,6 +18,7 @@ using CYTEREN.Domain.Services.Favorite;
 using CYTEREN.Domain.Services.Fax;
 using CYTEREN.Domain.Services.FmcPhone;
 using CYTEREN.Domain.Services.Group;
+using CYTEREN.Domain.Services.Headsets;
 using CYTEREN.Domain.Services.Journal;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Module;
@@ -94,6 +95,10 @@ public static class DomainServices
         Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
         Register<IWebViewUriBuilder>(new WebViewUriBuilder());
         Register<IAudioDeviceService>(new AudioDeviceService());
+        // The headset SDKs start with the program, so that the connection state reaches the headsets from sign-in on.
+        var headsetService = new HeadsetService();
+        headsetService.InitializeHeadsetSdks();
+        Register<IHeadsetService>(headsetService);
         SipService.InitializeSipStack();
         Register<ISipService>(new SipService(agentName: agentName));
         Register<IPhoneService>(new PhoneService(agentName: agentName));

@@ -6,7 +6,8 @@ namespace SolvaRia.Utils.Utils;
 /// <summary>
 /// Hands queued objects to <see cref="HandleQueuedObjectAsync"/> in the order they were enqueued, one at a time
 /// or, with a concurrency limit above one, up to that many at once. When the queue holds its capacity (none:
-/// unbounded), <see cref="Enqueue"/> waits for room. After
+/// unbounded), an object waits for room, in order, while <see cref="Enqueue"/> returns at once: its caller may be
+/// the UI or hold a lock that the handlers' threads need. After
 /// <see cref="Dispose()"/> nothing more is handled, and objects still queued are dropped.
 /// </summary>
 public abstract class AsyncQueue<T> : IDisposable
@@ -38,18 +39,11 @@ public abstract class AsyncQueue<T> : IDisposable
             return;
         }
 
-        if (_channel.Writer.TryWrite(queuedObject))
+        var write = _channel.Writer.WriteAsync(queuedObject, _cancellationTokenSource.Token);
+        if (!write.IsCompletedSuccessfully)
         {
-            return;
-        }
-
-        try
-        {
-            _channel.Writer.WriteAsync(queuedObject, _cancellationTokenSource.Token).AsTask().GetAwaiter().GetResult();
-        }
-        catch (Exception ex) when (ex is OperationCanceledException or ChannelClosedException)
-        {
-            // Disposed while waiting for room.
+            // Ends unwritten only when disposed while waiting for room.
+            write.AsTask().ContinueWith(task => task.Exception, TaskContinuationOptions.NotOnRanToCompletion);
         }
     }
 

@@ -33,6 +33,27 @@ public class AsyncQueueTests
     }
 
     [Fact]
+    public async Task EnqueueOnAFullQueueReturnsAtOnceAndKeepsTheOrder()
+    {
+        var gate = new TaskCompletionSource();
+        var handled = new List<int>();
+        var done = new TaskCompletionSource();
+        using var queue = new RecordingQueue(async item =>
+        {
+            await gate.Task;
+            handled.Add(item);
+            if (item == 59) done.SetResult();
+        });
+
+        var enqueued = Task.Run(() => { for (var i = 0; i < 60; i++) queue.Enqueue(i); });
+        Assert.Same(enqueued, await Task.WhenAny(enqueued, Task.Delay(TimeSpan.FromSeconds(5))));
+        gate.SetResult();
+
+        await done.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal(Enumerable.Range(0, 60), handled);
+    }
+
+    [Fact]
     public async Task HandlesUpToTheConcurrencyLimitAtOnce()
     {
         var running = 0;
