@@ -2,6 +2,7 @@ using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Audio;
 using CYTEREN.Domain.Services.AudioRecord;
 using CYTEREN.Domain.Services.AutoProv;
+using CYTEREN.Domain.Services.BusyLight;
 using CYTEREN.Domain.Services.Call;
 using CYTEREN.Domain.Services.Call.CallBackOnBusy;
 using CYTEREN.Domain.Services.Call.ConferenceCall;
@@ -96,6 +97,7 @@ public static class DomainServices
         Register<IAudioDeviceService>(new AudioDeviceService());
         SipService.InitializeSipStack();
         Register<ISipService>(new SipService(agentName: agentName));
+        Register<IBusyLightService>(new BusyLightService());
         Register<IPhoneService>(new PhoneService(agentName: agentName));
 
         Register<IAutoProvService>(new AutoProvService());

@@ -14,6 +14,7 @@ using CYTEREN.Domain.Services.Connection.Models;
 using CYTEREN.Domain.Services.Presence;
 using CYTEREN.Domain.Utils;
 using CYTEREN.Utils.Extensions;
+using Splat;
 
 namespace CYTEREN.Domain.Services.BusyLight
 {
@@ -83,16 +84,18 @@ namespace CYTEREN.Domain.Services.BusyLight
             await DetermineAndSetCombinedBusyLightState();
         }
 
-        private async Task DetermineAndSetCombinedBusyLightState()
+        private Task DetermineAndSetCombinedBusyLightState()
         {
             if (_busyLight == null)
             {
-                return;
+                return Task.CompletedTask;
             }
 
             BusyLightMode combinedBusyLightState = CombinedBusyLightState(_phoneAudioState, _telephonyUserState, _telephonyDnd);
             Logger.Debug($"Combined busylight state: {combinedBusyLightState}");
-            await _busyLight.SetModeAsync(combinedBusyLightState);
+            // Queued, so that mode changes from presence and audio events never overlap on the light.
+            Enqueue(() => _busyLight.SetModeAsync(combinedBusyLightState));
+            return Task.CompletedTask;
         }
 
         public static BusyLightMode CombinedBusyLightState(PhoneAudioState phoneAudioState, OneHubTelephonyState telephonyUserState, bool telephonyDnd) => phoneAudioState switch

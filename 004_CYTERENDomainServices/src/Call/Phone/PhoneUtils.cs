@@ -678,7 +678,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
         /// <returns><c>true</c> if this call is ringing, <c>false</c> otherwise.</returns>
         internal static bool IsCallRinging(CallGroup callGroup)
         {
-            return callGroup.SipCallState == SolvaRia.PjProject.Models.SipCall.SipCallState.Incoming;
+            return callGroup.SipCallState is SolvaRia.PjProject.Models.SipCall.SipCallState.Incoming or SolvaRia.PjProject.Models.SipCall.SipCallState.Ringing;
         }
 
         /// <summary>
