@@ -28,6 +28,7 @@ using CYTEREN.Domain.Services.Redirect;
 using CYTEREN.Domain.Services.SIP;
 using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
+using CYTEREN.Domain.Services.Tapi;
 using CYTEREN.Domain.Services.Transcription;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
@@ -97,6 +98,8 @@ public static class DomainServices
         SipService.InitializeSipStack();
         Register<ISipService>(new SipService(agentName: agentName));
         Register<IPhoneService>(new PhoneService(agentName: agentName));
+        // Registers the TAPI line with the TSP registry service while the server or SIP is connected.
+        Register<ITapiService>(new TapiService());
 
         Register<IAutoProvService>(new AutoProvService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());

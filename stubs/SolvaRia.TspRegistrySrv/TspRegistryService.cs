@@ -42,9 +42,9 @@ public sealed class TspRegistryService : IDisposable
     public IReadOnlyDictionary<int, Registration> Registrations => _registrations;
 
     /// <summary>The next request or event content an application sent (named <paramref name="name"/>, when given: others are passed over).</summary>
-    public async Task<XElement> ReceiveAsync(string? name = null)
+    public async Task<XElement> ReceiveAsync(string? name = null, int seconds = 15)
     {
-        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(15));
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(seconds));
         while (true)
         {
             var content = await _received.Reader.ReadAsync(timeout.Token);

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Reactive.Linq;
 using DynamicData;
+using DynamicData.Binding;
 using Splat;
 using SolvaRia.Utils.Utils;
 using SolvaRia.TspClient;
@@ -108,7 +109,7 @@ public class TapiService : TspClientApi, ITapiService
     protected override void OnAttendedTransferCall(string clientCallId, string phoneNumber)
     {
         var phoneNumberSource = PhoneNumberSource.IsFromTapi;
-        Task.Run(async () => await _phoneService.PlaceConsultationCallAsync(clientCallId, phoneNumber, phoneNumberSource));
+        Task.Run(async () => await _phoneService.PlaceConsultationCallAsync(phoneNumber, clientCallId, phoneNumberSource));
     }
 
     protected override void OnPlayDtmf(string clientCallId, string digits)
@@ -135,7 +136,7 @@ public class TapiService : TspClientApi, ITapiService
                 // TryAdd keeps the first subscription if a group id shows up again, and the new
                 // one is never stored or disposed.
                 _disposableSubscriptions.TryAdd(callGroup.CallGroupId, callGroup.CallParticipants
-                    .AsObservableChangeSet()
+                    .ToObservableChangeSet()
                     .OnItemAdded(participant =>
                     {
                         _logger.Info($"CallParticipant {participant.CallParticipantId} added");
