@@ -9,6 +9,9 @@ public static class StringExtensions
 {
     private static readonly string[] ImageExtensions = [".png", ".jpg", ".jpeg", ".gif", ".bmp", ".webp", ".tif", ".tiff"];
 
+    // The files the ringer plays (NAudio's AudioFileReader reads these itself).
+    private static readonly string[] RingingExtensions = [".wav", ".mp3"];
+
     // Query values that must not reach a log: token, password, joinPassword, access_token, ...
     private static readonly Regex SecretQueryValueRegex = new("(?<=[?&][^=&]*(?:token|password)=)[^&]*", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
@@ -32,6 +35,9 @@ public static class StringExtensions
 
     public static bool IsImageFilename(this string? fileName) =>
         ImageExtensions.Contains(Path.GetExtension(fileName ?? string.Empty).ToLowerInvariant());
+
+    public static bool IsSupportedRingingFile(this string? fileName) =>
+        RingingExtensions.Contains(Path.GetExtension(fileName ?? string.Empty).ToLowerInvariant());
 
     /// <summary>
     /// The address with the values of its token and password parameters replaced by "***".

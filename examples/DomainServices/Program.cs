@@ -1,17 +1,34 @@
 // Signs in to a OneHub server through 004's registered services and prints what the services report:
 //   dotnet run --project examples/DomainServices -- <host> <web port> <login> <password> [--trust-any-certificate]
+// or finds the server by auto-provisioning (SIP multicast, then HTTP) and prints its host:
+//   dotnet run --project examples/DomainServices -- --detect-server
 using System.Reactive.Linq;
 using System.Security;
 using CYTEREN.Domain.Services;
 using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Authentication.Models;
+using CYTEREN.Domain.Services.AutoProv;
 using CYTEREN.Domain.Services.Connection;
 using CYTEREN.Domain.Services.System;
 using Splat;
 
+if (args is ["--detect-server"])
+{
+    DomainServices.Register();
+    var autoProv = Locator.Current.GetService<IAutoProvService>()!;
+    string? host = null;
+    using (autoProv.AutoProvInfoChanged.Subscribe(info => host = info.HostAddress))
+    {
+        await autoProv.DetectServerAsync();
+    }
+
+    Console.WriteLine(host != null ? $"Server found: {host}" : "No server found");
+    return host != null ? 0 : 1;
+}
+
 if (args.Length < 4)
 {
-    Console.Error.WriteLine("usage: DomainServices <host> <web port> <login> <password> [--trust-any-certificate]");
+    Console.Error.WriteLine("usage: DomainServices <host> <web port> <login> <password> [--trust-any-certificate] | --detect-server");
     return 2;
 }
 

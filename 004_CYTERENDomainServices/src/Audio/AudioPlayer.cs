@@ -21,7 +21,7 @@ public abstract class AudioPlayer(IAudioDeviceService audioDeviceService) : IDis
 
     protected abstract void OnPlaybackStopped(object? sender, StoppedEventArgs e);
 
-    protected virtual async Task<bool> PlayInternalAsync(Func<WaveStream> streamFactory, string? deviceName)
+    protected virtual async Task<bool> PlayInternalAsync(Func<WaveStream> streamFactory, string? deviceName = null)
     {
         // Stop current playback
         await StopInternalAsync();

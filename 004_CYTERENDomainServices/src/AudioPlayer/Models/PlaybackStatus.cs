@@ -1,7 +1,7 @@
 namespace CYTEREN.Domain.Services.AudioPlayer.Models;
 
 /// <summary>
-/// Progress of the file being played.
+/// Progress of the file being played; a new one is playing from the start.
 /// </summary>
 public class PlaybackStatus(string? fileId, TimeSpan totalTime)
 {
@@ -13,5 +13,5 @@ public class PlaybackStatus(string? fileId, TimeSpan totalTime)
 
     public TimeSpan RemainingTime { get; set; } = totalTime;
 
-    public bool IsPlaying { get; set; }
+    public bool IsPlaying { get; set; } = true;
 }
