@@ -1,4 +1,5 @@
 using CYTEREN.Domain.Services.Authentication;
+using CYTEREN.Domain.Services.Audio;
 using CYTEREN.Domain.Services.AutoProv;
 using CYTEREN.Domain.Services.Call;
 using CYTEREN.Domain.Services.Call.CallBackOnBusy;
@@ -20,6 +21,7 @@ using CYTEREN.Domain.Services.Redirect;
 using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
 using CYTEREN.Domain.Services.Transcription;
+using CYTEREN.Domain.Services.Update;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
 using System.Reactive.Linq;
@@ -68,8 +70,14 @@ public static class DomainServices
         Register<IOneHubSummaryTaskService>(new OneHubSummaryTaskService());
         Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
         Register<IWebViewUriBuilder>(new WebViewUriBuilder());
+        Register<IAudioDeviceService>(new AudioDeviceService());
 
         Register<IAutoProvService>(new AutoProvService());
+        // The program's update settings as they start: automatic checks on, no version skipped, the public channel.
+        Register<IUpdateService>(new UpdateService(isAutoUpdateCheckEnabled: true, autoUpdateCheckSkipVersion: string.Empty, appChannel: string.Empty));
+        Register<IAudioPlayerService>(new AudioPlayerService());
+        Register<INotificationPlayerService>(new NotificationPlayerService());
+        Register<IRingerService>(new RingerService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
         Register<IFaxReporterService>(new FaxReporterService());
     }

@@ -196,7 +196,7 @@ namespace CYTEREN.Domain.Services.Update
             // first to avoid duplicate UpdateDetected handlers.
             UnInitializeSparkle();
 
-            string appCastUrl = DetermineReleaseChannel(appChannel);
+            string appCastUrl = AppCastUtils.Locate(DetermineReleaseChannel(appChannel));
             // Only downloads are signature-checked in this mode; the appcast itself is read
             // unverified.
             ISignatureVerifier signatureVerifier = new Ed25519Checker(SecurityMode.OnlyVerifySoftwareDownloads, "2eGqhtFbzo6/BRkUyWnEEqzI4W+2jtECMIeJQUsvHm8=", "NetSparkle_Ed25519.pub");

@@ -1,4 +1,3 @@
-using SolvaRia.PjProject.Enums;
 using SolvaRia.PjProject.Models;
 
 namespace CYTEREN.Domain.Models.Events;

@@ -1,7 +1,0 @@
-// Stand-in for NAudio.WinForms (not served here): its WaveOut, the winmm waveOut player that 004 uses as the sound
-// mapper. The served NAudio.WinMM's WaveOutEvent plays through the same winmm calls (callbacks by event instead of
-// window messages), so WaveOut is that player.
-namespace NAudio.Wave;
-
-/// <summary>Plays through winmm's waveOut; <c>DeviceNumber</c> -1 is the sound mapper. Windows only.</summary>
-public class WaveOut : WaveOutEvent;
