@@ -17,7 +17,9 @@ using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Module;
 using CYTEREN.Domain.Services.Neon;
 using CYTEREN.Domain.Services.Queue;
+using CYTEREN.Domain.Services.Presence;
 using CYTEREN.Domain.Services.Redirect;
+using CYTEREN.Domain.Services.SIP;
 using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
 using CYTEREN.Domain.Services.Transcription;
@@ -70,7 +72,10 @@ public static class DomainServices
         Register<IOneHubSummaryTaskService>(new OneHubSummaryTaskService());
         Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
         Register<IWebViewUriBuilder>(new WebViewUriBuilder());
+        Register<IOneHubPresenceService>(new OneHubPresenceService());
         Register<IAudioDeviceService>(new AudioDeviceService());
+        SipService.InitializeSipStack();
+        Register<ISipService>(new SipService(agentName: agentName));
 
         Register<IAutoProvService>(new AutoProvService());
         // The program's update settings as they start: automatic checks on, no version skipped, the public channel.
@@ -79,6 +84,7 @@ public static class DomainServices
         Register<INotificationPlayerService>(new NotificationPlayerService());
         Register<IRingerService>(new RingerService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
+        Register<IChatService>(new ChatService(agentName: agentName));
         Register<IFaxReporterService>(new FaxReporterService());
     }
 

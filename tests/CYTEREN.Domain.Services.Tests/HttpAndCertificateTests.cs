@@ -78,13 +78,13 @@ public class HttpAndCertificateTests(DomainServicesFixture fixture)
         Assert.False(strict.RestCertValidate(this, certificate, null, SslPolicyErrors.RemoteCertificateChainErrors));
         Assert.False(strict.RestCertValidate(this, certificate, null, SslPolicyErrors.None));
         Assert.False(strict.SipCertValidate(pem, "pbx.example"));
-        Assert.False(strict.JavaCertValidate([new JavaCertificate(certificate.RawData)], "RSA"));
+        Assert.False(strict.JavaCertValidate([new java.security.cert.X509Certificate(certificate.RawData)], "RSA"));
 
         // Trusting any certificate accepts it, also for another host name.
         var any = new CertificateValidationService(trustAny: true);
         Assert.True(any.RestCertValidate(this, certificate, null, SslPolicyErrors.RemoteCertificateNameMismatch));
         Assert.True(any.SipCertValidate(pem, "other.example"));
-        Assert.True(any.JavaCertValidate([new JavaCertificate(certificate.RawData)], "RSA"));
+        Assert.True(any.JavaCertValidate([new java.security.cert.X509Certificate(certificate.RawData)], "RSA"));
 
         // What is no readable certificate is refused all the same.
         Assert.False(any.SipCertValidate("no certificate", "pbx.example"));
@@ -101,11 +101,5 @@ public class HttpAndCertificateTests(DomainServicesFixture fixture)
             Sent.Add(request.Headers);
             return response;
         }
-    }
-
-    /// <summary>A certificate as a Java TLS stack hands it over.</summary>
-    private sealed class JavaCertificate(byte[] encoded) : java.security.cert.X509Certificate
-    {
-        public override byte[] getEncoded() => encoded;
     }
 }
