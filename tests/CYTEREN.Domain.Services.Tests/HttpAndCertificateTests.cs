@@ -23,7 +23,7 @@ public class HttpAndCertificateTests(DomainServicesFixture fixture)
     {
         var log = new MemoryTarget { Layout = "${message}" };
         LogManager.Setup().LoadConfiguration(config =>
-            config.ForLogger(typeof(HttpClientFactoryService).FullName).FilterMinLevel(NLog.LogLevel.Debug).WriteTo(log));
+            config.ForLogger(typeof(HttpClientFactoryService).FullName!).FilterMinLevel(NLog.LogLevel.Debug).WriteTo(log));
         var factory = Get<IHttpClientFactoryService>();
 
         using (var client = factory.CreateHttpClient(30, enableLogging: true))

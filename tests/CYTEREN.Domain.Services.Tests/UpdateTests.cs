@@ -16,12 +16,19 @@ namespace CYTEREN.Domain.Services.Tests;
 [Collection(DomainServicesCollection.Name)]
 public sealed class UpdateTests : IDisposable
 {
+    private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+    private static readonly FieldInfo IsUpdaterServiceInstalled = typeof(UpdateService).GetField("_isUpdaterServiceInstalled", Private)!;
+
     private readonly UpdateFeedServer _feed = new();
+    private readonly List<UpdateService> _services = [];
 
     public UpdateTests() => Environment.SetEnvironmentVariable("UpdateServer", _feed.Url);
 
     public void Dispose()
     {
+        // Gone again, so that a later reconnect of the shared connection does not check the feed.
+        _services.ForEach(service => IsUpdaterServiceInstalled.SetValue(service, false));
         Environment.SetEnvironmentVariable("UpdateServer", null);
         _feed.Dispose();
     }
@@ -80,12 +87,12 @@ public sealed class UpdateTests : IDisposable
     /// The service builds its updater once it finds the updater service (ServiceController, Windows only) and the
     /// connection is up: both are done here by name, the found service and the step the connection starts.
     /// </summary>
-    private static UpdateService StartWithUpdaterService(bool autoCheck, string skipVersion, string channel)
+    private UpdateService StartWithUpdaterService(bool autoCheck, string skipVersion, string channel)
     {
         var service = new UpdateService(autoCheck, skipVersion, channel);
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-        typeof(UpdateService).GetField("_isUpdaterServiceInstalled", flags)!.SetValue(service, true);
-        typeof(UpdateService).GetMethod("InitializeSparkle", flags)!.Invoke(service, [Get<IOneHubSystemService>().ServerVersion, channel]);
+        _services.Add(service);
+        IsUpdaterServiceInstalled.SetValue(service, true);
+        typeof(UpdateService).GetMethod("InitializeSparkle", Private)!.Invoke(service, [Get<IOneHubSystemService>().ServerVersion, channel]);
         return service;
     }
 }
