@@ -1,6 +1,7 @@
 #!/bin/sh
 # Runs the auto-provisioning stand-in and a command in a network namespace of their own (as root):
 #   sh stubs/AutoProvServer/netns.sh <AutoProvServer.dll> <server name> <command> [arguments...]
+# ("- -" in place of the stand-in and its server name: the command alone).
 # The namespace has its loopback and one link (cyt0, 10.88.0.2/24, its gateway 10.88.0.1 on the link's other end),
 # so the command sees one network, and the multicast it sends stays on this machine. Namespace and link end with
 # the command.
@@ -16,6 +17,7 @@ ip link set cyt0 up
 ip route add default via 10.88.0.1 dev cyt0
 server=$1 name=$2
 shift 2
+[ "$server" != - ] || exec "$@"   # no stand-in: a network without a provisioning server
 log=$(mktemp)
 dotnet "$server" "$name" >"$log" 2>&1 &
 pid=$!

@@ -137,7 +137,9 @@ namespace CYTEREN.Domain.Services.AutoProv
                 // 200 OK can be received and needs to be handled, wait for 200 OK with timeout
                 do
                 {
-                    countReceived = await socket.ReceiveAsync(buffer);
+                    // The socket's ReceiveTimeout holds for blocking receives only, so it is applied here.
+                    using CancellationTokenSource timeout = new CancellationTokenSource(socket.ReceiveTimeout);
+                    countReceived = await socket.ReceiveAsync(buffer, SocketFlags.None, timeout.Token);
                     receivedMessage = DecodeReceivedData(buffer, countReceived);
                     if (string.IsNullOrEmpty(receivedMessage))
                     {
