@@ -3,10 +3,10 @@ using System.Net.Http.Headers;
 using System.Net.Security;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Common;
 using CYTEREN.Domain.Services.Connection;
 using CYTEREN.Domain.Services.System;
+using Grpc.Core;
 using Grpc.Core.Interceptors;
 using Grpc.Net.Client;
 using NLog;
@@ -42,17 +42,18 @@ public class HttpAndCertificateTests(DomainServicesFixture fixture)
         Assert.Contains("grpc_endpoint", logged);
 
         // gRPC calls as the connection makes them: the handler sets the token and the client's User-Agent, the
-        // interceptor a new B3 trace id per call, whose first half is the span id.
-        var recorder = new HeaderRecorder(() => Get<IAuthenticationService>().AccessToken);
+        // interceptor a new B3 trace id per call, whose first half is the span id. What is sent counts here, so the
+        // token is one the server refuses.
+        var recorder = new HeaderRecorder(() => "access-token");
         using var http = factory.CreateHttpClient(recorder);
         var invoker = GrpcChannel.ForAddress(fixture.Server.Address, new GrpcChannelOptions { HttpClient = http })
             .Intercept(new TraceIdInterceptor());
-        Assert.True(await Get<IOneHubSystemProbeService>().IsServerReadyAsync(invoker, CancellationToken.None));
-        Assert.True(await Get<IOneHubSystemProbeService>().IsServerReadyAsync(invoker, CancellationToken.None));
+        for (var i = 0; i < 2; i++)
+            await Assert.ThrowsAsync<RpcException>(() => Get<IOneHubSystemProbeService>().IsServerReadyAsync(invoker, CancellationToken.None));
 
         var traceIds = recorder.Sent.Select(headers =>
         {
-            Assert.Equal("Bearer", headers.Authorization!.Scheme);
+            Assert.Equal("Bearer access-token", headers.Authorization!.ToString());
             Assert.Equal(HttpClientFactoryService.UserAgent, headers.UserAgent.ToString());
             var traceId = Assert.Single(headers.GetValues("X-B3-TraceId"));
             Assert.Matches("^[0-9a-f]{32}$", traceId);
