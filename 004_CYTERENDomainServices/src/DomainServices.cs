@@ -1,9 +1,12 @@
 using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Audio;
+using CYTEREN.Domain.Services.AudioRecord;
 using CYTEREN.Domain.Services.AutoProv;
 using CYTEREN.Domain.Services.Call;
 using CYTEREN.Domain.Services.Call.CallBackOnBusy;
 using CYTEREN.Domain.Services.Call.ConferenceCall;
+using CYTEREN.Domain.Services.Call.Phone;
+using CYTEREN.Domain.Services.Call.Phone.Interfaces;
 using CYTEREN.Domain.Services.Capability;
 using CYTEREN.Domain.Services.Chat;
 using CYTEREN.Domain.Services.Common;
@@ -11,13 +14,16 @@ using CYTEREN.Domain.Services.Conference;
 using CYTEREN.Domain.Services.Connection;
 using CYTEREN.Domain.Services.Connection.Models;
 using CYTEREN.Domain.Services.Contact;
+using CYTEREN.Domain.Services.Favorite;
 using CYTEREN.Domain.Services.Fax;
+using CYTEREN.Domain.Services.FmcPhone;
 using CYTEREN.Domain.Services.Group;
+using CYTEREN.Domain.Services.Journal;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Module;
 using CYTEREN.Domain.Services.Neon;
-using CYTEREN.Domain.Services.Queue;
 using CYTEREN.Domain.Services.Presence;
+using CYTEREN.Domain.Services.Queue;
 using CYTEREN.Domain.Services.Redirect;
 using CYTEREN.Domain.Services.SIP;
 using CYTEREN.Domain.Services.SipDevice;
@@ -26,6 +32,7 @@ using CYTEREN.Domain.Services.Transcription;
 using CYTEREN.Domain.Services.Update;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
+using CYTEREN.Domain.Services.Voicemail;
 using System.Reactive.Linq;
 using Splat;
 
@@ -54,17 +61,32 @@ public static class DomainServices
         Register<IOneHubCapabilityService>(new OneHubCapabilityService());
         Register<IOneHubSipDeviceService>(new OneHubSipDeviceService());
         Register<IOneHubNeonService>(new OneHubNeonService());
+        Register<INeonService>(new NeonService(customJoinMeetingHost: null));
         Register<IOneHubUserService>(new OneHubUserService());
         Register<IOneHubMeService>(new OneHubMeService());
         Register<IOneHubGroupService>(new OneHubGroupService());
         Register<IOneHubModuleService>(new OneHubModuleService());
         Register<IOneHubRedirectService>(new OneHubRedirectService());
         Register<IOneHubContactService>(new OneHubContactService());
+        Register<IAddressBookService>(new AddressBookService());
+        Register<IOneHubFavoriteService>(new OneHubFavoriteService());
         Register<IOneHubChatService>(new OneHubChatService());
         Register<IOneHubUserIdLookupService>(new OneHubUserIdLookupService());
         Register<IOneHubCallService>(new OneHubCallService());
         Register<IOneHubCallBackOnBusyService>(new OneHubCallBackOnBusyService());
         Register<IOneHubConferenceCallService>(new OneHubConferenceCallService());
+        Register<IPhoneNumberConverterService>(new PhoneNumberConverterService(hideOwnCountryCode: false));
+        Register<IOneHubPresenceService>(new OneHubPresenceService());
+        Register<IOneHubFmcPhoneService>(new OneHubFmcPhoneService());
+        Register<IEntityDetailsFactory>(new EntityDetailsFactory());
+        Register<IOneHubJournalService>(new OneHubJournalService());
+        Register<ICallListService>(new CallListService());
+        Register<IOneHubVoicemailService>(new OneHubVoicemailService());
+        Register<IVoicemailService>(new VoicemailService());
+        Register<IOneHubFaxService>(new OneHubFaxService());
+        Register<IFaxListService>(new FaxListService());
+        Register<IOneHubAudioRecordService>(new OneHubAudioRecordService());
+        Register<IAudioRecordService>(new AudioRecordService());
         Register<IOneHubConferenceService>(new OneHubConferenceService());
         Register<IConferencesService>(new ConferencesService());
         Register<IOneHubQueueService>(new OneHubQueueService());
@@ -72,20 +94,21 @@ public static class DomainServices
         Register<IOneHubSummaryTaskService>(new OneHubSummaryTaskService());
         Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
         Register<IWebViewUriBuilder>(new WebViewUriBuilder());
-        Register<IOneHubPresenceService>(new OneHubPresenceService());
         Register<IAudioDeviceService>(new AudioDeviceService());
+        Register<IRingerService>(new RingerService());
         SipService.InitializeSipStack();
         Register<ISipService>(new SipService(agentName: agentName));
+        Register<IPhoneService>(new PhoneService(agentName: agentName));
 
         Register<IAutoProvService>(new AutoProvService());
         // The program's update settings as they start: automatic checks on, no version skipped, the public channel.
         Register<IUpdateService>(new UpdateService(isAutoUpdateCheckEnabled: true, autoUpdateCheckSkipVersion: string.Empty, appChannel: string.Empty));
         Register<IAudioPlayerService>(new AudioPlayerService());
         Register<INotificationPlayerService>(new NotificationPlayerService());
-        Register<IRingerService>(new RingerService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
         Register<IChatService>(new ChatService(agentName: agentName));
         Register<IFaxReporterService>(new FaxReporterService());
+        Register<IFaxQueueService>(new FaxQueueService());
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using NLog;
 using OneHub.Client.Csharp.Internal;
 using SolvaRia.Headsets.Headsets;
 using SolvaRia.PjProject;
-using SolvaRia.PjProject.Enums;
 using SolvaRia.PjProject.Models;
 using SolvaRia.Utils.Utils;
 using Splat;
