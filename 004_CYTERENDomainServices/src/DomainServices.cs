@@ -30,6 +30,7 @@ using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
 using CYTEREN.Domain.Services.Tapi;
 using CYTEREN.Domain.Services.Transcription;
+using CYTEREN.Domain.Services.Update;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
 using CYTEREN.Domain.Services.Voicemail;
@@ -95,6 +96,7 @@ public static class DomainServices
         Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
         Register<IWebViewUriBuilder>(new WebViewUriBuilder());
         Register<IAudioDeviceService>(new AudioDeviceService());
+        Register<IRingerService>(new RingerService());
         SipService.InitializeSipStack();
         Register<ISipService>(new SipService(agentName: agentName));
         Register<IPhoneService>(new PhoneService(agentName: agentName));
@@ -102,6 +104,10 @@ public static class DomainServices
         Register<ITapiService>(new TapiService());
 
         Register<IAutoProvService>(new AutoProvService());
+        // The program's update settings as they start: automatic checks on, no version skipped, the public channel.
+        Register<IUpdateService>(new UpdateService(isAutoUpdateCheckEnabled: true, autoUpdateCheckSkipVersion: string.Empty, appChannel: string.Empty));
+        Register<IAudioPlayerService>(new AudioPlayerService());
+        Register<INotificationPlayerService>(new NotificationPlayerService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
         Register<IChatService>(new ChatService(agentName: agentName));
         Register<IFaxReporterService>(new FaxReporterService());
