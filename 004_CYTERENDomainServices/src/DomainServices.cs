@@ -2,6 +2,7 @@ using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Audio;
 using CYTEREN.Domain.Services.AudioRecord;
 using CYTEREN.Domain.Services.AutoProv;
+using CYTEREN.Domain.Services.BusyLight;
 using CYTEREN.Domain.Services.Call;
 using CYTEREN.Domain.Services.Call.CallBackOnBusy;
 using CYTEREN.Domain.Services.Call.ConferenceCall;
@@ -29,7 +30,9 @@ using CYTEREN.Domain.Services.Redirect;
 using CYTEREN.Domain.Services.SIP;
 using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
+using CYTEREN.Domain.Services.Tapi;
 using CYTEREN.Domain.Services.Transcription;
+using CYTEREN.Domain.Services.Update;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
 using CYTEREN.Domain.Services.Voicemail;
@@ -99,11 +102,19 @@ public static class DomainServices
         var headsetService = new HeadsetService();
         headsetService.InitializeHeadsetSdks();
         Register<IHeadsetService>(headsetService);
+        Register<IRingerService>(new RingerService());
         SipService.InitializeSipStack();
         Register<ISipService>(new SipService(agentName: agentName));
+        Register<IBusyLightService>(new BusyLightService());
         Register<IPhoneService>(new PhoneService(agentName: agentName));
+        // Registers the TAPI line with the TSP registry service while the server or SIP is connected.
+        Register<ITapiService>(new TapiService());
 
         Register<IAutoProvService>(new AutoProvService());
+        // The program's update settings as they start: automatic checks on, no version skipped, the public channel.
+        Register<IUpdateService>(new UpdateService(isAutoUpdateCheckEnabled: true, autoUpdateCheckSkipVersion: string.Empty, appChannel: string.Empty));
+        Register<IAudioPlayerService>(new AudioPlayerService());
+        Register<INotificationPlayerService>(new NotificationPlayerService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
         Register<IChatService>(new ChatService(agentName: agentName));
         Register<IFaxReporterService>(new FaxReporterService());
