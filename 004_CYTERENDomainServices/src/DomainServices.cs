@@ -18,6 +18,7 @@ using CYTEREN.Domain.Services.Favorite;
 using CYTEREN.Domain.Services.Fax;
 using CYTEREN.Domain.Services.FmcPhone;
 using CYTEREN.Domain.Services.Group;
+using CYTEREN.Domain.Services.ImProvider;
 using CYTEREN.Domain.Services.Journal;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Module;
@@ -101,6 +102,9 @@ public static class DomainServices
         Register<IAutoProvService>(new AutoProvService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
         Register<IChatService>(new ChatService(agentName: agentName));
+        // Office's IM provider: the login id and XMPP domain come with the chat's connection state
+        // (IImProviderService.UpdateConnectionStateAsync).
+        Register<IImProviderService>(new ImProviderService(xmppDomain: string.Empty, loginId: string.Empty));
         Register<IFaxReporterService>(new FaxReporterService());
         Register<IFaxQueueService>(new FaxQueueService());
     }

@@ -155,7 +155,7 @@ public class PeopleTests(DomainServicesFixture fixture) : IAsyncLifetime
         Assert.Equal("Bob Berger [edge-1]", users.TryResolveUserName("u-bob"));
         Assert.Equal(["u-carol"], (await users.SearchUsersAsync("carol@", OneHubUserSearchType.Email)).Select(u => u.Id));
         Assert.Equal(["u-bob"], (await users.SearchUsersAsync("+49301234202", OneHubUserSearchType.PhoneNumber)).Select(u => u.Id));
-        Assert.Equal(["Adler", "Berger", "Cramer"], (await users.GetUsersAsync(OneHubUserOrderBy.LastName, Common.OneHubOrderDirection.Ascending)).Select(u => u.LastName));
+        Assert.Equal(["Adler", "Berger", "Cramer", "Dorn", "Eck", "Fink"], (await users.GetUsersAsync(OneHubUserOrderBy.LastName, Common.OneHubOrderDirection.Ascending)).Select(u => u.LastName));
         Assert.NotEmpty(await users.GetAvatarAsync("u-alice"));
         Assert.Empty(await users.GetAvatarAsync("u-bob"));
 

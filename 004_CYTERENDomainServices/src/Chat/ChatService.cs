@@ -980,6 +980,12 @@ public class ChatService : AsyncQueue<Func<Task>>, ConnectionListener, IncomingC
         return null;
     }
 
+    public Task ShowChatSessionAsync(BaseChatSession chatSession)
+    {
+        chatSession.ShowChatSession();
+        return Task.CompletedTask;
+    }
+
     public async Task<MultiUserChatSession> CreateOrJoinPersistentMultiUserChatAsync(string chatRoomName, string subject)
     {
         _logger.Trace(chatRoomName);

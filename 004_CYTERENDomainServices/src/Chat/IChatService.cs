@@ -34,6 +34,12 @@ public interface IChatService : IDisposable
 
     Task<MultiUserChatSession> CreateTemporaryMultiUserChatAsync(string subject);
 
+    /// <summary>
+    /// Un-hides the session, as opening a one-to-one session with showChatSession does; a group session is never
+    /// hidden.
+    /// </summary>
+    Task ShowChatSessionAsync(BaseChatSession chatSession);
+
     Task<bool> SendMessageAsync(string jabberId, string message);
 
     /// <summary>

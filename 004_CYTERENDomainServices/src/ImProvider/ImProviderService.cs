@@ -46,7 +46,7 @@ namespace CYTEREN.Domain.Services.ImProvider
         /// production can pass nothing.
         /// </summary>
         public ImProviderService(string xmppDomain, string loginId, IPhoneService phoneService = null, IChatService chatService = null, IOneHubUserService oneHubUserService = null, IOneHubPresenceService oneHubPresenceService = null, IOneHubChatService oneHubChatService = null)
-            : base(xmppDomain, loginId)
+            : base(loginId, xmppDomain)
         {
             _logger = NLogConfigurator.GetLogger4CurrentClass();
             _phoneService = phoneService ?? Splat.Locator.Current.GetService<IPhoneService>();
@@ -84,9 +84,8 @@ namespace CYTEREN.Domain.Services.ImProvider
 
         public override async Task CreateMultiUserChatSessionAsync(string subject, List<string> jabberIds)
         {
-            var temporaryMultiUserChat = await _chatService.CreateTemporaryMultiUserChatSessionAsync();
-            // The subject is set before invitations go out.
-            await temporaryMultiUserChat.SetSubjectAsync(subject);
+            // The room is created with the subject, before invitations go out.
+            var temporaryMultiUserChat = await _chatService.CreateTemporaryMultiUserChatAsync(subject);
 
             // Invitations run in parallel; if any one fails, the chat is not shown.
             await Task.WhenAll(jabberIds.Select(jabberId => temporaryMultiUserChat.InviteToMultiUserChatSessionAsync(jabberId)));
@@ -99,8 +98,8 @@ namespace CYTEREN.Domain.Services.ImProvider
             // Runs on the thread pool so the search does not block the calling thread.
             return await Task.Run(async () =>
             {
-                // Any search type other than Email falls back to a name search.
-                var oneHubSearchType = searchType == SearchType.Email ? OneHubUserSearchType.EMail : OneHubUserSearchType.Name;
+                // A jabber id is the user's chat id (see GetChatIdAsync below), so it is searched as one.
+                var oneHubSearchType = searchType == SearchType.Email ? OneHubUserSearchType.Email : OneHubUserSearchType.ChatId;
                 var users = await _oneHubUserService.SearchUsersAsync(searchValue, [oneHubSearchType]);
                 // Only the first match is used when several users match.
                 var user = users.FirstOrDefault();

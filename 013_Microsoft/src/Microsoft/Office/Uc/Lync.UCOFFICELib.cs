@@ -25,7 +25,8 @@ public interface ISelf2
 }
 [ComImport]
 [Guid("6A222195-F65E-467F-8F77-EB180BD85288")]
-[TypeIdentifier()]
+// No TypeIdentifier: Office reaches this interface by its GUID alone, and 004's ImProviderService derives from the
+// class that implements it and names it, which an embedded interop type would not let another assembly do.
 public interface IUCOfficeIntegration
 {
 	[MethodImplAttribute(MethodImplOptions.InternalCall)]
