@@ -30,6 +30,7 @@ using CYTEREN.Domain.Services.SIP;
 using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
 using CYTEREN.Domain.Services.Transcription;
+using CYTEREN.Domain.Services.Update;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
 using CYTEREN.Domain.Services.Voicemail;
@@ -95,11 +96,16 @@ public static class DomainServices
         Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
         Register<IWebViewUriBuilder>(new WebViewUriBuilder());
         Register<IAudioDeviceService>(new AudioDeviceService());
+        Register<IRingerService>(new RingerService());
         SipService.InitializeSipStack();
         Register<ISipService>(new SipService(agentName: agentName));
         Register<IPhoneService>(new PhoneService(agentName: agentName));
 
         Register<IAutoProvService>(new AutoProvService());
+        // The program's update settings as they start: automatic checks on, no version skipped, the public channel.
+        Register<IUpdateService>(new UpdateService(isAutoUpdateCheckEnabled: true, autoUpdateCheckSkipVersion: string.Empty, appChannel: string.Empty));
+        Register<IAudioPlayerService>(new AudioPlayerService());
+        Register<INotificationPlayerService>(new NotificationPlayerService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
         Register<IChatService>(new ChatService(agentName: agentName));
         // Office's IM provider: the login id and XMPP domain come with the chat's connection state
