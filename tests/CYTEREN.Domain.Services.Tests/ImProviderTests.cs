@@ -11,7 +11,7 @@ using Microsoft.Office.Uc;
 using SolvaRia.IMProvider.Models;
 using static CYTEREN.Domain.Services.Tests.DomainServicesFixture;
 using static CYTEREN.Domain.Services.Tests.Waits;
-using static SolvaRia.IMProvider.Tests.Office;
+using static Office;
 
 namespace CYTEREN.Domain.Services.Tests;
 
@@ -19,7 +19,7 @@ using Contact = Microsoft.Office.Uc.Contact;
 
 /// <summary>
 /// Office's calls to its IM provider, the registered ImProviderService, which COM hands to Office as the integration
-/// object (tests/SolvaRia.IMProvider.Tests/Office.cs: how Office's side calls it). The contacts are the seed's dave,
+/// object (examples/DomainServices/Office.cs: how Office's side calls it). The contacts are the seed's dave,
 /// erin and frank, whom no other test uses: the provider keeps the presence of the contacts Office looked up
 /// subscribed.
 /// </summary>
@@ -133,6 +133,7 @@ public class ImProviderTests(DomainServicesFixture fixture) : IAsyncLifetime
         await Until(() => changes.Contains("ucPresenceAvailability"));
         Assert.Equal(fixture.Server.State.Account("u-dave").DoNotDisturb ? "ucAvailabilityDoNotDisturb" : "ucAvailabilityFree",
             Info(dave, "ucPresenceAvailability"));
+        Assert.Equal(("sip:dave@127.0.0.1", "Dave Dorn [edge-1]"), (dave.Uri, Info(dave, "ucPresenceDisplayName")));
         subscription.RemoveContact(dave);
     }
 

@@ -1,6 +1,6 @@
 using SolvaRia.IMProvider.Interfaces;
 using SolvaRia.IMProvider.Models;
-using static SolvaRia.IMProvider.Tests.Office;
+using static Office;
 
 namespace SolvaRia.IMProvider.Tests;
 

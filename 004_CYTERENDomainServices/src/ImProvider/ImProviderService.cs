@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
@@ -39,6 +40,8 @@ namespace CYTEREN.Domain.Services.ImProvider
         private readonly IOneHubPresenceService _oneHubPresenceService;
         private readonly IOneHubChatService _oneHubChatService;
         private readonly ISubject<string> _showRelatedChatChanged;
+        // The users found for Office, by id: a presence change carries only the id and the states.
+        private readonly ConcurrentDictionary<string, UcOfficeUser> _officeUsers = new();
         public IObservable<string> ShowRelatedChatChanged => _showRelatedChatChanged.AsObservable();
 
         /// <summary>
@@ -134,6 +137,7 @@ namespace CYTEREN.Domain.Services.ImProvider
                     TelephonyAvailability = presenceState.TelephonyState.Convert(),
                     ChatAvailability = presenceState.ChatState.Convert(),
                 };
+                _officeUsers[user.Id] = officeUser;
                 return officeUser;
             });
         }
@@ -159,11 +163,16 @@ namespace CYTEREN.Domain.Services.ImProvider
 
         private void OnPresenceStateChanged(OneHubUserPresenceState presenceState)
         {
-            // A partial user: name, e-mail, jabber id and internal phone are left null, because
-            // the presence state carries only the id and state fields.
+            // The presence state carries only the id and state fields: name, e-mail, jabber id and
+            // internal phone stay those of the user found for Office, which the contact replaces.
+            _officeUsers.TryGetValue(presenceState.Id, out var foundUser);
             var officeUser = new UcOfficeUser()
             {
                 Id = presenceState.Id,
+                JabberId = foundUser?.JabberId,
+                Name = foundUser?.Name,
+                Email = foundUser?.Email,
+                InternalPhone = foundUser?.InternalPhone,
                 ChatPresenceMessage = presenceState.ChatStateMessage,
                 MobilePhone = string.Empty,
                 Phone = string.Empty,

@@ -1,12 +1,12 @@
 using Microsoft.Office.Uc;
-
-namespace SolvaRia.IMProvider.Tests;
+using SolvaRia.IMProvider;
 
 /// <summary>
 /// Office's side, as a COM client calls the integration object it was handed and what GetInterface returns. 013's
 /// own Microsoft.Office.Uc types are embedded interop types ([TypeIdentifier]): no other assembly can name them, and
-/// off Windows .NET has no type equivalence. So, like a COM client, the tests pass and read those values by name (Uc)
-/// and call late (dynamic). Shared by 013's tests and 004's (ImProviderService) tests.
+/// off Windows .NET has no type equivalence. So, like a COM client, the example and the tests pass and read those
+/// values by name (Uc) and call late (dynamic). Shared by this example (--office), 013's tests and 004's
+/// (ImProviderService) tests.
 /// </summary>
 public static class Office
 {
@@ -39,14 +39,14 @@ public static class Office
         @event.AddEventHandler(source, Delegate.CreateDelegate(@event.EventHandlerType!, handler.Target, handler.Method));
     }
 
-    /// <summary>Office's lookup of a contact by URI: it waits for the operation, then takes the contact from the cache.</summary>
+    /// <summary>
+    /// Office's lookup of a contact by URI: it waits for the operation, then, when it succeeded, takes the contact from
+    /// the cache.
+    /// </summary>
     public static async Task<Contact?> LookupAsync(LyncClient client, string uri)
     {
         dynamic operation = client.ContactManager.Lookup(uri, null, uri);
         for (var i = 0; i < 2000 && !operation.IsCompleted; i++) await Task.Delay(10);
-        Assert.Equal(uri, operation.AsyncState);
-        var contact = client.ContactManager.GetContactByUri(uri);
-        Assert.Equal(contact != null, (bool)operation.IsSucceeded);
-        return contact;
+        return operation.IsSucceeded ? client.ContactManager.GetContactByUri(uri) : null;
     }
 }
