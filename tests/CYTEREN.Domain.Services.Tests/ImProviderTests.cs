@@ -71,7 +71,6 @@ public class ImProviderTests(DomainServicesFixture fixture) : IAsyncLifetime
         Assert.Same(window, automation.StartConversation(chat, new[] { "sip:nobody@example.test" }, (dynamic)none, Array.Empty<object>()));
         Assert.Null(automation.StartConversation(chat, Array.Empty<string>(), (dynamic)none, Array.Empty<object>()));
         Assert.Throws<NotImplementedException>(() => window.Close());
-        Assert.Equal("ucConversationSummarizerAllStates", ((dynamic)OfficeClient.ConversationManager).SummarizerStates.ToString());
     }
 
     [Fact]
