@@ -177,7 +177,9 @@ public class HeadsetServiceTests(DomainServicesFixture fixture) : IAsyncLifetime
         await RingFromCarolAsync();
         Jabra.Press(JabraButton.OffHook);
         await Until(IsConnected);
+        // Two headsets' SDKs report on their own threads: the second key is pressed once the first was sent.
         Yealink.Press(YealinkButton.Dial1);
+        await Until(() => SipSimulation.ReceivedDigits(Carol) == "1");
         Poly.PressKey('#');
         await Until(() => SipSimulation.ReceivedDigits(Carol) == "1#");
         Poly.Press(PolyButton.Hook);
