@@ -2,6 +2,8 @@ using CYTEREN.Domain.Services.Call;
 using CYTEREN.Domain.Services.Call.CallBackOnBusy;
 using CYTEREN.Domain.Services.Call.ConferenceCall;
 using CYTEREN.Domain.Services.Call.Models;
+using CYTEREN.Domain.Services.Call.Phone;
+using CYTEREN.Domain.Services.Call.Phone.Interfaces;
 using Jalvotro.Onehub.Api.V1.Call;
 using Jalvotro.Onehub.Api.V1.Conference;
 using Jalvotro.Onehub.Api.V1.Types;
@@ -196,6 +198,10 @@ public class CallTests(DomainServicesFixture fixture) : IAsyncLifetime
         var removed = WaitForAsync(Calls.CallUpdated, c => c.Id == neverPlaced);
         Calls.RemoveCall(neverPlaced);
         Assert.Equal(OneHubCallState.Provisional, (await removed).CallState);
+        // PhoneService mirrors the call; as it does itself after removing one, it is told the call ended (a lingering
+        // provisional call would keep later tests from answering through it).
+        var phone = (PhoneService)Get<IPhoneService>();
+        phone.Enqueue(() => phone.OnCallUpdatedAsync(new OneHubCall(neverPlaced, OneHubCallState.Disconnected, OneHubCallDirection.Unspecified)));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Call.Phone.Interfaces;
+using CYTEREN.Domain.Services.Chat;
 using CYTEREN.Domain.Services.Connection;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Presence;
@@ -97,11 +98,14 @@ public class HeadsetServiceTests(DomainServicesFixture fixture) : IAsyncLifetime
     {
         var authentication = Get<IAuthenticationService>();
         var connection = Get<IOneHubConnectionService>();
+        var chat = (ChatService)Get<IChatService>();
         await authentication.LogoutAsync(revokeToken: false, deleteToken: false);
         await WaitForAsync(connection.ServicesConnectionStatusChanged, s => s.Disconnected);
-        await Until(whileDisconnected);
+        await Until(() => whileDisconnected() && !chat.IsLoggedIn && chat.OpenFireConnection == null);
         await fixture.SignInAsync(authentication, Password);
         await WaitForAsync(connection.ServicesConnectionStatusChanged, s => s.Connected);
+        // The chat signs in again too, before the next test uses it.
+        await Until(() => chat.IsLoggedIn && chat.IsArchiveSynchronized);
     }
 
     [Fact]

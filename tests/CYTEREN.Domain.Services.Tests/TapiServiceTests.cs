@@ -65,6 +65,7 @@ public sealed class TapiServiceTests(DomainServicesFixture fixture) : IAsyncLife
 
         await _service.ReceiveAsync("RegisterClient");
         Assert.Null(Assert.Single(_service.Registrations).Value.TapiLineName);
+        await RegisteredAsync();
         // A registered client unregisters when told to; one the service refused would send nothing.
         Tapi.UnRegister();
         await _service.ReceiveAsync("UnregisterClient");
@@ -212,8 +213,14 @@ public sealed class TapiServiceTests(DomainServicesFixture fixture) : IAsyncLife
     {
         typeof(RegistryServiceTcpLink).GetField("_enableRegistration", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(Tapi, true);
         typeof(RegistryServiceTcpLink).GetMethod("StartReRegistrationTimer", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(Tapi, null);
-        return await _service.ReceiveAsync("RegisterClient");
+        var request = await _service.ReceiveAsync("RegisterClient");
+        await RegisteredAsync();
+        return request;
     }
+
+    /// <summary>Waits until the client took the service's registration response (only then does it unregister).</summary>
+    private static Task RegisteredAsync() => Waits.Until(() =>
+        (bool)typeof(RegistryServiceTcpLink).GetField("_isRegistered", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(Tapi)!);
 
     /// <summary>Waits until what TapiService queued so far is done.</summary>
     private static Task Settled()
