@@ -14,6 +14,7 @@ using CYTEREN.Domain.Services.Conference;
 using CYTEREN.Domain.Services.Connection;
 using CYTEREN.Domain.Services.Connection.Models;
 using CYTEREN.Domain.Services.Contact;
+using CYTEREN.Domain.Services.ContactResolver;
 using CYTEREN.Domain.Services.Favorite;
 using CYTEREN.Domain.Services.Fax;
 using CYTEREN.Domain.Services.FmcPhone;
@@ -22,9 +23,11 @@ using CYTEREN.Domain.Services.Journal;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Module;
 using CYTEREN.Domain.Services.Neon;
+using CYTEREN.Domain.Services.Outlook;
 using CYTEREN.Domain.Services.Presence;
 using CYTEREN.Domain.Services.Queue;
 using CYTEREN.Domain.Services.Redirect;
+using CYTEREN.Domain.Services.Search;
 using CYTEREN.Domain.Services.SIP;
 using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
@@ -32,6 +35,8 @@ using CYTEREN.Domain.Services.Transcription;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
 using CYTEREN.Domain.Services.Voicemail;
+using CYTEREN.Domain.WCF.Services;
+using CYTEREN.Domain.WCF.Services.Interfaces;
 using System.Reactive.Linq;
 using Splat;
 
@@ -103,6 +108,12 @@ public static class DomainServices
         Register<IChatService>(new ChatService(agentName: agentName));
         Register<IFaxReporterService>(new FaxReporterService());
         Register<IFaxQueueService>(new FaxQueueService());
+        Register<IOutlookService>(new OutlookService());
+        // The local API's connection API comes later (WcfService.Open, when the host serves it): it needs search.
+        Register<IWcfService>(new WcfService());
+        Register<IContactResolverService>(new ContactResolverService());
+        // One search service per user: each keeps its own results, and the local API's search disposes its own.
+        Locator.CurrentMutable.Register<ISearchService>(() => new SearchService());
     }
 
     /// <summary>

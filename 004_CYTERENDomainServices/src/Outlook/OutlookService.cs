@@ -348,7 +348,7 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 	}
 
 	private async Task<List<Microsoft.Graph.Models.Contact>> SearchContactsByNumberAsync(string searchTerm, CancellationToken cancellationToken) {
-		List<Contact> contacts = [];
+		List<Microsoft.Graph.Models.Contact> contacts = [];
 		if (!IsConnected || _graphClient is null || string.IsNullOrEmpty(searchTerm)) {
 			return contacts;
 		}
@@ -373,7 +373,7 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 				}
 				// A contact reached through several matching numbers is fetched and added once per
 				// number.
-				Contact? contact = await _graphClient.Me.Contacts[cachedContact.ContactId].GetAsync(request => {
+				Microsoft.Graph.Models.Contact? contact = await _graphClient.Me.Contacts[cachedContact.ContactId].GetAsync(request => {
 					request.QueryParameters.Select = ContactDetailsSelectFields;
 					request.QueryParameters.Expand = SingleValueExtendedPropertiesFaxFilter;
 				}, cancellationToken);

@@ -85,7 +85,7 @@ public sealed class WcfTelephonyApi : TelephonyApi, IDisposable
 	public override string PlaceCallEx(string phoneNumber, UccPhoneNumberSource phoneNumberSource)
 	{
 		var callParticipantId = Guid.NewGuid().ToString();
-		Task.Run(async () => await _phoneService!.PlaceCallWithPhoneAsync(phoneNumber, string.Empty, phoneNumberSource, callParticipantId));
+		Task.Run(async () => await _phoneService!.PlaceCallWithPhoneAsync(phoneNumber, string.Empty, (PhoneNumberSource)phoneNumberSource, callParticipantId));
 		return callParticipantId;
 	}
 	#endregion
