@@ -124,7 +124,7 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 		if (string.IsNullOrEmpty(clientId)) {
 			return false;
 		}
-		string? authority = string.IsNullOrEmpty(config.Issuer) ? DefaultAuthority : config.Issuer;
+		string? authority = Locate(string.IsNullOrEmpty(config.Issuer) ? DefaultAuthority : config.Issuer, "MicrosoftLoginServer");
 		HashSet<int> excludedPorts = await SolvaRia.Utils.Utils.TcpLink.GetExcludedPortsAsync("tcp");
 		// Port from the dynamic range 49152–65535, skipping ports the system excludes, so the
 		// loopback listener can bind.
@@ -181,6 +181,7 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 		// The provider calls GetAccessTokenAsync on every Graph request, so tokens refreshed later
 		// are picked up without rebuilding the client.
 		_graphClient = new GraphServiceClient(new GraphAuthenticationProvider(GetAccessTokenAsync));
+		_graphClient.RequestAdapter.BaseUrl = Locate(_graphClient.RequestAdapter.BaseUrl!, "MicrosoftGraphServer");
 		// Use the known username when available — avoids an extra /me Graph round-trip.
 		string? username = knownUsername ?? await FetchUsernameFromGraphAsync();
 		ConnectedUsername = username;
@@ -423,6 +424,16 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 		// Re-marks the folders already cached; the contact cache is not rebuilt here.
 		UpdatePreferredContactFolders(_cachedContactFolders.Items.ToList());
 		SavePreferredContactFolders(preferredContactFolderIds);
+	}
+
+	/// <summary>
+	/// The settings MicrosoftLoginServer and MicrosoftGraphServer (environment variables, e.g. http://127.0.0.1:9093
+	/// for stand-ins on this machine) take the place of the scheme, host and port of the sign-in authority and of the
+	/// Graph address; without them the addresses stay.
+	/// </summary>
+	private static string Locate(string address, string setting) {
+		string? server = Environment.GetEnvironmentVariable(setting);
+		return string.IsNullOrEmpty(server) ? address : new Uri(new Uri(server), new Uri(address).PathAndQuery).ToString();
 	}
 
 	#region OIDC / PKCE token management

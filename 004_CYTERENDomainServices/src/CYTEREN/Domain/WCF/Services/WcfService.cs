@@ -9,29 +9,25 @@ namespace CYTEREN.Domain.WCF.Services;
 
 /// <summary>
 /// The local API as the program registers it. The search and contact resolver services need it when they are
-/// created, and the connection API needs them when it is created, so this comes first and the connection API
-/// later: <see cref="Open"/> creates it (once) for the host to serve to connected programs over its WCF transport.
-/// Until then there is no program to ask: no name, no contacts.
+/// created, and a connection API needs them when it is created, so this comes first and the connection APIs later:
+/// the host calls <see cref="Open"/> in the session of each program that connects (its operation context current)
+/// and serves it the connection API returned, over its WCF transport. The domain services ask the program that
+/// connected last; before any did, there is no name and no contact to get.
 /// </summary>
 public sealed class WcfService : IWcfService
 {
     private readonly BehaviorSubject<ConnectionApi?> _connectionApi = new(null);
 
-    public ConnectionApi? ConnectionApi => _connectionApi.Value;
+    private ConnectionApi? ConnectionApi => _connectionApi.Value;
 
     public IObservable<bool> IsOutlookConnectedChanged =>
         _connectionApi.Select(api => api?.IsOutlookConnectedChanged ?? Observable.Never<bool>()).Switch();
 
     public ConnectionApi Open(bool isInterestedInCalendarState)
     {
-        lock (_connectionApi)
-        {
-            if (ConnectionApi is null)
-            {
-                _connectionApi.OnNext(new WcfConnectionApi(isInterestedInCalendarState));
-            }
-            return ConnectionApi!;
-        }
+        var connectionApi = new WcfConnectionApi(isInterestedInCalendarState);
+        _connectionApi.OnNext(connectionApi);
+        return connectionApi;
     }
 
     public Task<string?> ResolveNumberToNameAsync(string number) =>
