@@ -1,8 +1,8 @@
+using System.Reactive.Linq;
 using CYTEREN.Domain.Services.ContactResolver;
 using CYTEREN.Domain.Services.Outlook;
 using CYTEREN.Domain.Services.Search;
 using CYTEREN.Domain.Services.Search.Models;
-using CYTEREN.Domain.WCF.Model;
 using Graph.StandIn;
 using static CYTEREN.Domain.Services.Tests.DomainServicesFixture;
 using static CYTEREN.Domain.Services.Tests.Waits;
@@ -90,4 +90,86 @@ public sealed class OutlookTests : IClassFixture<GraphFixture>, IDisposable
         await outlook.CacheContactsAsync();
         Assert.Equal("Ida Imhof", outlook.ResolveNumberToName("+49 30 5550401"));
     }
+
+    [Fact]
+    public async Task SearchFindsNamesInTheDefaultAndPreferredFoldersAndNumbersInTheCache()
+    {
+        var outlook = await SignedInAsync("cf-suppliers");
+        Assert.Equal(["Hanna Huber"], (await outlook.SearchContactsAsync("HUBER", default)).Select(c => c.DisplayName));
+        Assert.Empty(await outlook.SearchContactsAsync("Jung", default));
+        var frieda = Assert.Single(await outlook.SearchContactsAsync("0305550101", default));
+        Assert.Equal(("Frieda", "frieda@fuchs-bau.example", "+49 30 5550109"),
+            (frieda.GivenName, frieda.EmailAddresses!.Single().Address, frieda.SingleValueExtendedProperties!.Single().Value));
+    }
+
+    [Fact]
+    public async Task StoredRefreshTokenSignsInWithoutTheBrowserUntilSignOut()
+    {
+        await SignedInAsync();
+        using var second = new OutlookService();
+        GraphFixture.Browser(false);
+        try
+        {
+            Assert.True(await second.TryConnectAsync());
+            Assert.Equal("alice@example.test", second.ConnectedUsername);
+            Assert.Equal("Gustav Graf", second.ResolveNumberToName("+49 40 5550201"));
+            Assert.True(await second.TryDisconnectAsync());
+            Assert.Null(second.ResolveNumberToName("+49 40 5550201"));
+            Assert.False(File.Exists(Path.Combine(CYTEREN.Utils.CommonUtils.GetSettingsPath(), "token")));
+        }
+        finally
+        {
+            GraphFixture.Browser(true);
+        }
+    }
+
+    [Fact]
+    public async Task NumberResolvesFromOutlookFirstThenFromTheConnectedProgram()
+    {
+        var outlook = await SignedInAsync();
+        var addIn = AddIn.Connect();
+        addIn.Knows(AddIn.Contact("Gus", "Graf", "+49 40 5550201"), AddIn.Contact("Kurt", "Kramer", "+49 30 7770001"));
+        var resolver = Get<IContactResolverService>();
+        Assert.Equal("Gustav Graf", await resolver.ResolveNumberToNameAsync("+49 40 5550201"));
+        Assert.Equal("Kurt Kramer", await resolver.ResolveNumberToNameAsync("+49 30 7770001"));
+        Assert.Null(await resolver.ResolveNumberToNameAsync("+49 30 7779999"));
+        await outlook.TryDisconnectAsync();
+        Assert.Equal("Gus Graf", await resolver.ResolveNumberToNameAsync("+49 40 5550201"));
+    }
+
+    [Fact]
+    public async Task SearchCombinesUsersAddressBookAndOutlookContacts()
+    {
+        await SignedInAsync();
+        Assert.Equal(["Outlook: Bernd Berger", "address book: Bob Berger", "user: Bob Berger [edge-1] (bob@127.0.0.1)"],
+            await SearchAsync(Get<ISearchService>(), "Berger"));
+    }
+
+    [Fact]
+    public async Task WithoutOutlookSearchTakesTheConnectedProgramsContactsWithNumbersAndGroupsOnlyWhenAsked()
+    {
+        await Get<IOutlookService>().TryDisconnectAsync();
+        AddIn.Connect().Knows(AddIn.Contact("Berta", "Berger", "+49 30 7770002"), AddIn.Contact("Bruno", "Berger"));
+        var search = Get<ISearchService>();
+        Assert.Equal(["Outlook: Berta Berger", "address book: Bob Berger", "user: Bob Berger [edge-1] (bob@127.0.0.1)"], await SearchAsync(search, "Berger"));
+        Assert.Empty(await SearchAsync(search, "Support"));
+        Assert.Equal(["group: Support"], await SearchAsync(search, "Support", includeGroups: true));
+        Assert.Empty(await SearchAsync(search, ""));
+    }
+
+    /// <summary>The results of one search, when it has finished: each as its source and name, sorted.</summary>
+    private static async Task<List<string>> SearchAsync(ISearchService search, string term, bool includeGroups = false)
+    {
+        var results = Live(search.SearchResults());
+        var id = Guid.NewGuid().ToString();
+        var finished = WaitForAsync(search.SearchFinished, finishedId => finishedId == id);
+        search.Search(term, id, includeGroups, includeOutlook: true);
+        await finished;
+        return (await results.FirstAsync()).Select(Describe).Order(StringComparer.Ordinal).ToList();
+    }
+
+    private static string Describe(SearchResult result) =>
+        result.UserDetails is { } user ? $"user: {user.Name} ({user.ChatId})"
+        : result.GroupDetails is { } group ? $"group: {group.Group.Name}"
+        : (result.ResolvedContact!.IsOutlookContact ? "Outlook: " : "address book: ") + result.ResolvedContact.Name;
 }
