@@ -92,10 +92,10 @@ public sealed class OutlookTests : IClassFixture<GraphFixture>, IDisposable
     }
 
     [Fact]
-    public async Task SearchFindsNamesInTheDefaultAndPreferredFoldersAndNumbersInTheCache()
+    public async Task SearchFindsNamesAndCompaniesInTheDefaultThenThePreferredFoldersAndNumbersInTheCache()
     {
         var outlook = await SignedInAsync("cf-suppliers");
-        Assert.Equal(["Hanna Huber"], (await outlook.SearchContactsAsync("HUBER", default)).Select(c => c.DisplayName));
+        Assert.Equal(["Bernd Berger", "Hanna Huber"], (await outlook.SearchContactsAsync("HUBER", default)).Select(c => c.DisplayName));
         Assert.Empty(await outlook.SearchContactsAsync("Jung", default));
         var frieda = Assert.Single(await outlook.SearchContactsAsync("0305550101", default));
         Assert.Equal(("Frieda", "frieda@fuchs-bau.example", "+49 30 5550109"),
@@ -141,7 +141,7 @@ public sealed class OutlookTests : IClassFixture<GraphFixture>, IDisposable
     public async Task SearchCombinesUsersAddressBookAndOutlookContacts()
     {
         await SignedInAsync();
-        Assert.Equal(["Outlook: Bernd Berger", "address book: Bob Berger", "user: Bob Berger [edge-1] (bob@127.0.0.1)"],
+        Assert.Equal(["Outlook: Bernd Berger (Huber Holz)", "address book: Bob Berger", "user: Bob Berger [edge-1] (bob@127.0.0.1)"],
             await SearchAsync(Get<ISearchService>(), "Berger"));
     }
 
