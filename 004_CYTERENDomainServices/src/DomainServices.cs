@@ -2,6 +2,7 @@ using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Audio;
 using CYTEREN.Domain.Services.AudioRecord;
 using CYTEREN.Domain.Services.AutoProv;
+using CYTEREN.Domain.Services.BusyLight;
 using CYTEREN.Domain.Services.Call;
 using CYTEREN.Domain.Services.Call.CallBackOnBusy;
 using CYTEREN.Domain.Services.Call.ConferenceCall;
@@ -19,6 +20,8 @@ using CYTEREN.Domain.Services.Favorite;
 using CYTEREN.Domain.Services.Fax;
 using CYTEREN.Domain.Services.FmcPhone;
 using CYTEREN.Domain.Services.Group;
+using CYTEREN.Domain.Services.Headsets;
+using CYTEREN.Domain.Services.ImProvider;
 using CYTEREN.Domain.Services.Journal;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Module;
@@ -31,7 +34,9 @@ using CYTEREN.Domain.Services.Search;
 using CYTEREN.Domain.Services.SIP;
 using CYTEREN.Domain.Services.SipDevice;
 using CYTEREN.Domain.Services.System;
+using CYTEREN.Domain.Services.Tapi;
 using CYTEREN.Domain.Services.Transcription;
+using CYTEREN.Domain.Services.Update;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
 using CYTEREN.Domain.Services.Voicemail;
@@ -99,13 +104,28 @@ public static class DomainServices
         Register<IOneHubTranscriptionSessionService>(new OneHubTranscriptionSessionService());
         Register<IWebViewUriBuilder>(new WebViewUriBuilder());
         Register<IAudioDeviceService>(new AudioDeviceService());
+        // The headset SDKs start with the program, so that the connection state reaches the headsets from sign-in on.
+        var headsetService = new HeadsetService();
+        headsetService.InitializeHeadsetSdks();
+        Register<IHeadsetService>(headsetService);
+        Register<IRingerService>(new RingerService());
         SipService.InitializeSipStack();
         Register<ISipService>(new SipService(agentName: agentName));
+        Register<IBusyLightService>(new BusyLightService());
         Register<IPhoneService>(new PhoneService(agentName: agentName));
+        // Registers the TAPI line with the TSP registry service while the server or SIP is connected.
+        Register<ITapiService>(new TapiService());
 
         Register<IAutoProvService>(new AutoProvService());
+        // The program's update settings as they start: automatic checks on, no version skipped, the public channel.
+        Register<IUpdateService>(new UpdateService(isAutoUpdateCheckEnabled: true, autoUpdateCheckSkipVersion: string.Empty, appChannel: string.Empty));
+        Register<IAudioPlayerService>(new AudioPlayerService());
+        Register<INotificationPlayerService>(new NotificationPlayerService());
         Register<IChatStatusPresetsService>(new ChatStatusPresetsService());
         Register<IChatService>(new ChatService(agentName: agentName));
+        // Office's IM provider: the login id and XMPP domain come with the chat's connection state
+        // (IImProviderService.UpdateConnectionStateAsync).
+        Register<IImProviderService>(new ImProviderService(xmppDomain: string.Empty, loginId: string.Empty));
         Register<IFaxReporterService>(new FaxReporterService());
         Register<IFaxQueueService>(new FaxQueueService());
         Register<IOutlookService>(new OutlookService());

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
@@ -39,6 +40,8 @@ namespace CYTEREN.Domain.Services.ImProvider
         private readonly IOneHubPresenceService _oneHubPresenceService;
         private readonly IOneHubChatService _oneHubChatService;
         private readonly ISubject<string> _showRelatedChatChanged;
+        // The users found for Office, by id: a presence change carries only the id and the states.
+        private readonly ConcurrentDictionary<string, UcOfficeUser> _officeUsers = new();
         public IObservable<string> ShowRelatedChatChanged => _showRelatedChatChanged.AsObservable();
 
         /// <summary>
@@ -46,7 +49,7 @@ namespace CYTEREN.Domain.Services.ImProvider
         /// production can pass nothing.
         /// </summary>
         public ImProviderService(string xmppDomain, string loginId, IPhoneService phoneService = null, IChatService chatService = null, IOneHubUserService oneHubUserService = null, IOneHubPresenceService oneHubPresenceService = null, IOneHubChatService oneHubChatService = null)
-            : base(xmppDomain, loginId)
+            : base(loginId, xmppDomain)
         {
             _logger = NLogConfigurator.GetLogger4CurrentClass();
             _phoneService = phoneService ?? Splat.Locator.Current.GetService<IPhoneService>();
@@ -84,9 +87,8 @@ namespace CYTEREN.Domain.Services.ImProvider
 
         public override async Task CreateMultiUserChatSessionAsync(string subject, List<string> jabberIds)
         {
-            var temporaryMultiUserChat = await _chatService.CreateTemporaryMultiUserChatSessionAsync();
-            // The subject is set before invitations go out.
-            await temporaryMultiUserChat.SetSubjectAsync(subject);
+            // The room is created with the subject, before invitations go out.
+            var temporaryMultiUserChat = await _chatService.CreateTemporaryMultiUserChatAsync(subject);
 
             // Invitations run in parallel; if any one fails, the chat is not shown.
             await Task.WhenAll(jabberIds.Select(jabberId => temporaryMultiUserChat.InviteToMultiUserChatSessionAsync(jabberId)));
@@ -99,8 +101,8 @@ namespace CYTEREN.Domain.Services.ImProvider
             // Runs on the thread pool so the search does not block the calling thread.
             return await Task.Run(async () =>
             {
-                // Any search type other than Email falls back to a name search.
-                var oneHubSearchType = searchType == SearchType.Email ? OneHubUserSearchType.EMail : OneHubUserSearchType.Name;
+                // A jabber id is the user's chat id (see GetChatIdAsync below), so it is searched as one.
+                var oneHubSearchType = searchType == SearchType.Email ? OneHubUserSearchType.Email : OneHubUserSearchType.ChatId;
                 var users = await _oneHubUserService.SearchUsersAsync(searchValue, [oneHubSearchType]);
                 // Only the first match is used when several users match.
                 var user = users.FirstOrDefault();
@@ -135,6 +137,7 @@ namespace CYTEREN.Domain.Services.ImProvider
                     TelephonyAvailability = presenceState.TelephonyState.Convert(),
                     ChatAvailability = presenceState.ChatState.Convert(),
                 };
+                _officeUsers[user.Id] = officeUser;
                 return officeUser;
             });
         }
@@ -160,11 +163,16 @@ namespace CYTEREN.Domain.Services.ImProvider
 
         private void OnPresenceStateChanged(OneHubUserPresenceState presenceState)
         {
-            // A partial user: name, e-mail, jabber id and internal phone are left null, because
-            // the presence state carries only the id and state fields.
+            // The presence state carries only the id and state fields: name, e-mail, jabber id and
+            // internal phone stay those of the user found for Office, which the contact replaces.
+            _officeUsers.TryGetValue(presenceState.Id, out var foundUser);
             var officeUser = new UcOfficeUser()
             {
                 Id = presenceState.Id,
+                JabberId = foundUser?.JabberId,
+                Name = foundUser?.Name,
+                Email = foundUser?.Email,
+                InternalPhone = foundUser?.InternalPhone,
                 ChatPresenceMessage = presenceState.ChatStateMessage,
                 MobilePhone = string.Empty,
                 Phone = string.Empty,
