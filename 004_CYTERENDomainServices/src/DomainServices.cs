@@ -39,6 +39,7 @@ using CYTEREN.Domain.Services.Transcription;
 using CYTEREN.Domain.Services.Update;
 using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.UserIdLookup;
+using CYTEREN.Domain.Services.Vip;
 using CYTEREN.Domain.Services.Voicemail;
 using CYTEREN.Domain.WCF.Services;
 using CYTEREN.Domain.WCF.Services.Interfaces;
@@ -88,6 +89,7 @@ public static class DomainServices
         Register<IOneHubPresenceService>(new OneHubPresenceService());
         Register<IOneHubFmcPhoneService>(new OneHubFmcPhoneService());
         Register<IEntityDetailsFactory>(new EntityDetailsFactory());
+        Register<IVipService>(new VipService());
         Register<IOneHubJournalService>(new OneHubJournalService());
         Register<ICallListService>(new CallListService());
         Register<IOneHubVoicemailService>(new OneHubVoicemailService());

@@ -12,6 +12,7 @@ using CYTEREN.Domain.Services.User;
 using CYTEREN.Domain.Services.User.Models;
 using CYTEREN.Domain.Services.UserIdLookup;
 using CYTEREN.Domain.Services.UserIdLookup.Models;
+using CYTEREN.Domain.Services.Vip;
 using DynamicData;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Net.Client;
@@ -165,6 +166,22 @@ public class PeopleTests(DomainServicesFixture fixture) : IAsyncLifetime
         Assert.Equal(ids, await lookup.GetUserIdsFromUserId("u-bob"));
         Assert.Equal(ids, await lookup.GetUserIdsFromOneHubUserId("oh-bob"));
         Assert.Null(await lookup.GetUserIdsFromAccountId("acc-nobody"));
+    }
+
+    [Fact]
+    public async Task VipsAreShownWithTheirDetailsInOrderAndStored()
+    {
+        var vips = Get<IVipService>();
+        using var list = vips.Connect().AsObservableList();
+        vips.Replace(["u-carol", "u-bob"]);
+        await Waits.Until(() => list.Count == 2);
+        Assert.Equal(["Cramer", "Berger"], list.Items.Select(vip => vip.User.LastName));
+
+        vips.Replace(["u-bob"]);
+        await Waits.Until(() => list.Count == 1);
+        Assert.Equal("Berger", list.Items.Single().User.LastName);
+        Assert.Contains("u-bob", File.ReadAllText(CYTEREN.Utils.CommonUtils.GetCombinedSettingsPath("vips.xml")));
+        vips.Replace([]);
     }
 
     [Fact]
