@@ -47,6 +47,8 @@ public class DirectoryTests(DomainServicesFixture fixture) : IAsyncLifetime
         Assert.Null(await contacts.DeleteContactAsync(frida.Id!));
         Assert.Null(await contacts.GetContactAsync(frida.Id!));
         // A contact of the users' folder can't be deleted: the server's refusal is handed back.
+        var bob = (await contacts.GetContactAsync("ct-bob"))!;
+        Assert.Equal((true, false), (bob.IsEditable, bob.IsDeletable));
         Assert.Equal(Grpc.Core.StatusCode.FailedPrecondition, (await contacts.DeleteContactAsync("ct-bob"))!.StatusCode);
     }
 

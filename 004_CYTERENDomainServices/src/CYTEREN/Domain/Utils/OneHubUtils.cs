@@ -319,8 +319,8 @@ public static class OneHubUtils
                 ConvertFromGrpcUserId(contact.UserId),
                 contact.InternalNumber,
                 contact.ExternalNumber,
-                contact.IsDeletable,
                 contact.IsEditable,
+                contact.IsDeletable,
                 contact.Blocks.Select(ConvertFromGrpcContactBlock).ToList(),
                 ConvertFromGrpcContactFolder(contact.Folder)
             )
