@@ -6,7 +6,6 @@ using CYTEREN.Domain.Services.Call.Phone.Interfaces;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Presence;
 using CYTEREN.Domain.Services.Presence.Models;
-using CYTEREN.Domain.Services.SIP;
 using Jalvotro.Onehub.Api.V1.Call;
 using Jalvotro.Onehub.Api.V1.Presence;
 using SolvaRia.BusyLight;
@@ -94,26 +93,18 @@ public sealed class BusyLightServiceTests(DomainServicesFixture fixture) : IAsyn
     /// </summary>
     private async Task UseSoftPhoneAsync()
     {
-        var phone = Get<IPhoneService>();
-        var me = Get<IOneHubMeService>();
         await fixture.Server.ListeningAsync<PresenceEventResponse>();
         await fixture.Server.ListeningAsync<CallEventResponse>();
-        await phone.SetUseSoftPhoneAsync(false);
-        phone.SelectSoftPhoneOnLogin = true;
-        var primary = WaitForAsync(me.PrimaryPhoneChanged, p => p?.Id == "SIP/alice-sip");
-        await phone.SetUseSoftPhoneAsync(true);
-        await primary;
-        await WaitForAsync(Get<ISipService>().SipRegistrationStateChanged, state => state?.IsRegistered == true);
+        await StartSoftPhoneAsync();
         await Until(() => fixture.Server.State.Account("u-alice").PresenceSubscriptions.Contains("u-alice"));
         // Waits until the client holds the subscription too (taking one more reference, given back at the end).
         await Get<IOneHubPresenceService>().SubscribeUserPresenceStateAsync("u-alice");
     }
 
-    private static async Task StopSoftPhoneAsync()
+    private static async Task StopUsingSoftPhoneAsync()
     {
         await Get<IOneHubPresenceService>().UnsubscribeUserPresenceStatesAsync("u-alice");
-        await Get<IPhoneService>().SetUseSoftPhoneAsync(false);
-        await Get<IOneHubMeService>().SetPrimaryPhoneAsync("ph-alice-soft");
+        await StopSoftPhoneAsync();
     }
 
     [Fact]
@@ -156,7 +147,7 @@ public sealed class BusyLightServiceTests(DomainServicesFixture fixture) : IAsyn
         finally
         {
             await presence.UnsubscribeUserPresenceStatesAsync("u-bob");
-            await StopSoftPhoneAsync();
+            await StopUsingSoftPhoneAsync();
         }
     }
 
@@ -184,7 +175,7 @@ public sealed class BusyLightServiceTests(DomainServicesFixture fixture) : IAsyn
         }
         finally
         {
-            await StopSoftPhoneAsync();
+            await StopUsingSoftPhoneAsync();
         }
     }
 

@@ -5,7 +5,10 @@ using System.Text.Json.Nodes;
 using CYTEREN.Domain.Services;
 using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Authentication.Models;
+using CYTEREN.Domain.Services.Call.Phone.Interfaces;
 using CYTEREN.Domain.Services.Connection;
+using CYTEREN.Domain.Services.Me;
+using CYTEREN.Domain.Services.SIP;
 using OneHub.StandIn;
 using Splat;
 
@@ -27,6 +30,26 @@ public sealed class DomainServicesFixture : IAsyncLifetime
     public OneHubServer Server { get; private set; } = null!;
 
     public static T Get<T>() => Locator.Current.GetService<T>()!;
+
+    /// <summary>Alice takes and places her calls on her soft phone, once SipService has registered it.</summary>
+    public static async Task StartSoftPhoneAsync()
+    {
+        var phone = Get<IPhoneService>();
+        var me = Get<IOneHubMeService>();
+        await phone.SetUseSoftPhoneAsync(false);
+        phone.SelectSoftPhoneOnLogin = true;
+        var primary = WaitForAsync(me.PrimaryPhoneChanged, p => p?.Id == "SIP/alice-sip");
+        await phone.SetUseSoftPhoneAsync(true);
+        await primary;
+        await WaitForAsync(Get<ISipService>().SipRegistrationStateChanged, state => state?.IsRegistered == true);
+    }
+
+    /// <summary>The soft phone off again, and Alice's primary phone the one of the seed.</summary>
+    public static async Task StopSoftPhoneAsync()
+    {
+        await Get<IPhoneService>().SetUseSoftPhoneAsync(false);
+        await Get<IOneHubMeService>().SetPrimaryPhoneAsync("ph-alice-soft");
+    }
 
     public async Task InitializeAsync()
     {

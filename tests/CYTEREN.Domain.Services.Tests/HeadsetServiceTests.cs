@@ -4,7 +4,6 @@ using CYTEREN.Domain.Services.Chat;
 using CYTEREN.Domain.Services.Connection;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Services.Presence;
-using CYTEREN.Domain.Services.SIP;
 using Jalvotro.Onehub.Api.V1.Call;
 using Jalvotro.Onehub.Api.V1.Me;
 using Jalvotro.Onehub.Api.V1.Presence;
@@ -67,18 +66,8 @@ public class HeadsetServiceTests(DomainServicesFixture fixture) : IAsyncLifetime
     /// <summary>Alice takes and places her calls on the soft phone, until the returned scope ends.</summary>
     private static async Task<IAsyncDisposable> SoftPhoneAsync()
     {
-        var me = Get<IOneHubMeService>();
-        await Phone.SetUseSoftPhoneAsync(false);
-        Phone.SelectSoftPhoneOnLogin = true;
-        var primary = WaitForAsync(me.PrimaryPhoneChanged, phone => phone?.Id == "SIP/alice-sip");
-        await Phone.SetUseSoftPhoneAsync(true);
-        await primary;
-        await WaitForAsync(Get<ISipService>().SipRegistrationStateChanged, state => state?.IsRegistered == true);
-        return new Scope(async () =>
-        {
-            await Phone.SetUseSoftPhoneAsync(false);
-            await me.SetPrimaryPhoneAsync("ph-alice-soft");
-        });
+        await StartSoftPhoneAsync();
+        return new Scope(StopSoftPhoneAsync);
     }
 
     private sealed class Scope(Func<Task> end) : IAsyncDisposable
