@@ -199,8 +199,9 @@ public sealed class GroupServer(OneHubState state) : GroupService.GroupServiceBa
         state.Publish(me, on ? new GroupEventResponse { LoggedOn = new() { GroupId = id } } : new GroupEventResponse { LoggedOff = new() { GroupId = id } });
     });
 
+    /// <summary>The stream starts with the account's current memberships (one AddedToGroup), then every change.</summary>
     public override Task SubscribeGroupEvents(Empty request, IServerStreamWriter<GroupEventResponse> responseStream, ServerCallContext context) =>
-        state.Stream(context, responseStream);
+        state.Stream(context, responseStream, () => [new GroupEventResponse { AddedToGroup = new() { GroupMemberships = { Me(context).GroupMemberships } } }]);
 }
 
 /// <summary>
@@ -391,18 +392,27 @@ public sealed class FavoriteServer(OneHubState state) : FavoriteService.Favorite
         return new FavoriteEventResponse { FavoriteGroupNameChanged = new() { FavoriteGroupId = request.FavoriteGroupId, Name = request.Name } };
     });
 
-    /// <summary>Moves a favorite to a position, in its group or in another.</summary>
+    /// <summary>
+    /// Moves a favorite to a position, in its group (a position change) or in another (told as the favorite deleted
+    /// and created in the new group, since a client applies a position change inside the group it has cached).
+    /// </summary>
     public override Task<Empty> MoveFavorite(MoveFavoriteRequest request, ServerCallContext context) => Change(context, me =>
     {
         var (group, favorite) = Favorite(me, request.FavoriteId);
         if (request.NewPositionCase == MoveFavoriteRequest.NewPositionOneofCase.GroupPosition)
         {
-            group.Favorites.Remove(favorite);
-            group = Group(me, request.GroupPosition.FavoriteGroupId);
-            group.Favorites.Add(favorite);
+            var target = Group(me, request.GroupPosition.FavoriteGroupId);
+            favorite.Position = request.GroupPosition.Position;
+            if (target != group)
+            {
+                group.Favorites.Remove(favorite);
+                target.Favorites.Add(favorite);
+                state.Publish(me, new FavoriteEventResponse { FavoriteDeleted = new() { FavoriteId = request.FavoriteId } });
+                return new FavoriteEventResponse { FavoriteCreated = new() { Favorite = Resolve(favorite), FavoriteGroupId = target.FavoriteGroupId } };
+            }
         }
+        else favorite.Position = request.Position;
 
-        favorite.Position = request.NewPositionCase == MoveFavoriteRequest.NewPositionOneofCase.GroupPosition ? request.GroupPosition.Position : request.Position;
         return new FavoriteEventResponse { FavoritePositionChanged = new() { FavoriteId = request.FavoriteId, FavoriteGroupId = group.FavoriteGroupId, Position = favorite.Position } };
     });
 

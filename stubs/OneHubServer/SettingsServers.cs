@@ -110,8 +110,9 @@ public sealed class FmcPhoneServer(OneHubState state) : FmcPhoneService.FmcPhone
         return new FmcPhoneEventResponse { FmcPhoneDeleted = new() { FmcPhoneId = phone.FmcPhoneId } };
     });
 
+    /// <summary>The stream starts with the account's current FMC phones (one FmcPhoneCreated), then every change.</summary>
     public override Task SubscribeFmcPhoneEvents(Empty request, IServerStreamWriter<FmcPhoneEventResponse> responseStream, ServerCallContext context) =>
-        state.Stream(context, responseStream);
+        state.Stream(context, responseStream, () => [new FmcPhoneEventResponse { FmcPhoneCreated = new() { FmcPhones = { Me(context).FmcPhones } } }]);
 
     private Task<Empty> Change(ServerCallContext context, FmcPhoneId id, Func<FmcPhone, FmcPhoneEventResponse> change) => state.ChangeAsync(() =>
     {

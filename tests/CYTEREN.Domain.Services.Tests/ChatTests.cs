@@ -137,9 +137,11 @@ public class ChatTests(DomainServicesFixture fixture)
     }
 
     [Fact]
-    public async Task PersistentRoomIsJoinedWithItsHistory()
+    public async Task GroupRoomIsJoinedAtStartAndAPersistentRoomWithItsHistory()
     {
         var chat = await ChatAsync();
+        var sessions = Items(chat.ConnectMultiUserChatSessions());
+        await WaitUntilAsync(() => { lock (sessions) return sessions.Any(s => s.IsPersistentMultiUserChat && s.RoomBareJid.toString() == "team@chatrooms.127.0.0.1"); });
         using var bob = new Peer("bob", "owner");
         var name = "team-" + Guid.NewGuid().ToString("N")[..8];
         var room = MultiUserChatManager.getInstanceFor(bob.Connection).getMultiUserChat(JidCreate.entityBareFrom($"{name}@chatrooms.127.0.0.1"));

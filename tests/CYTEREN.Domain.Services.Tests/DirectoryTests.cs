@@ -74,8 +74,14 @@ public class DirectoryTests(DomainServicesFixture fixture) : IAsyncLifetime
         await favorites.MoveFavoriteCategoryAsync(customers.Id, 0);
         await Until(() => carol.Position == 4 && customers.Position == 0);
 
+        var support = customers.Favorites[2];
+        await favorites.MoveFavoriteToAnotherGroupAsync(support.Id, team.Id, 4);
+        await Until(() => team.Favorites.Any(f => f.Id == support.Id && f.Position == 4));
+        Assert.DoesNotContain(customers.Favorites, f => f.Id == support.Id);
+        await favorites.DeleteFavoriteAsync(support.Id);
+
         await favorites.DeleteFavoriteAsync(carol.Id);
-        await Until(() => customers.Favorites.Count == 2);
+        await Until(() => customers.Favorites.Count == 1 && team.Favorites.Count == 3);
         await favorites.DeleteFavoriteCategoryAsync(customers.Id);
         await WaitForAsync(groups, g => g.All(x => x.Id != customers.Id));
     }

@@ -34,13 +34,15 @@ public class MeetingsTests(DomainServicesFixture fixture) : IAsyncLifetime
     {
         var oneHubConferences = Get<IOneHubConferenceService>();
         var meetings = Live(Get<IConferencesService>().Connect());
-        Assert.Equal(OneHubRecurrence.Weekly, (await WaitForAsync(meetings, m => m.Any(c => c.Id == "conf-1"))).Single(c => c.Id == "conf-1").Recurrence);
+        var listed = await WaitForAsync(meetings, m => m.Any(c => c.Id == "conf-1") && m.Any(c => c.Id == "conf-2"));
+        Assert.Equal(OneHubRecurrence.Weekly, listed.Single(c => c.Id == "conf-1").Recurrence);
+        Assert.Equal((true, false), (listed.Single(c => c.Id == "conf-1").CanStart, listed.Single(c => c.Id == "conf-2").CanStart));
 
         var start = new DateTime(2031, 3, 4, 10, 0, 0, DateTimeKind.Local);
         await oneHubConferences.CreateConferenceAsync("Planning", start, OneHubRecurrence.Once,
             [new OneHubConferenceParticipant("", "u-bob", "Bob Berger", "202", false, true, "bob@example.test")]);
         var planning = (await WaitForAsync(meetings, m => m.Any(c => c.Name == "Planning"))).Single(c => c.Name == "Planning");
-        Assert.Equal((start, true), (planning.StartTime, planning.IsModerator));
+        Assert.Equal((start, true, true), (planning.StartTime, planning.IsModerator, planning.CanStart));
         Assert.Equal(["Bob Berger", "Alice Adler"], planning.ConferenceParticipants.Select(p => p.DisplayName));
 
         await oneHubConferences.UpdateConferenceAsync(planning.Id, "Planning", start.AddDays(1), OneHubRecurrence.Monthly, planning.ConferenceParticipants);

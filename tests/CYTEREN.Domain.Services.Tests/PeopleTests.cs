@@ -188,9 +188,9 @@ public class PeopleTests(DomainServicesFixture fixture) : IAsyncLifetime
     public async Task GroupsAreListedFoundAndLoggedOnAndOff()
     {
         var groups = Get<IOneHubGroupService>();
-        var listed = WaitForAsync(groups.GroupMembershipsChanged, list => list.Count > 0);
-        fixture.Server.Grant("u-alice", "settings");
-        var support = (await listed).Single();
+        var listed = await WaitForAsync(groups.GroupMembershipsChanged, list => list.Count > 0);
+        Assert.Equal(["Support", "Team"], listed.Select(m => m.Name).Order());
+        var support = listed.Single(m => m.Id == "g-support");
         Assert.Equal(("g-support", "Support", true), (support.Id, support.Name, support.IsLoggedOn));
         Assert.Equal("Support", groups.TryResolveGroupName("g-support"));
         Assert.Equal("250", (await groups.SearchGroupsAsync("supp", OneHubGroupSearchType.Name)).Single().InternalPhoneNumber.SubscriberNumber);

@@ -63,9 +63,7 @@ public class SettingsTests(DomainServicesFixture fixture) : IAsyncLifetime
     {
         var fmcPhones = Get<IOneHubFmcPhoneService>();
         using var list = fmcPhones.Connect().AsObservableList();
-        var listed = WaitForAsync(list.Connect().ToCollection(), c => c.Any(p => p.Id == "fmc-alice"));
-        fixture.Server.Grant("u-alice", "ifmc");
-        var seeded = (await listed).Single(p => p.Id == "fmc-alice");
+        var seeded = (await WaitForAsync(list.Connect().ToCollection(), c => c.Any(p => p.Id == "fmc-alice"))).Single(p => p.Id == "fmc-alice");
         Assert.Equal([OneHubDayOfWeek.Monday, OneHubDayOfWeek.Friday], seeded.FmcPhoneSchedules.Single().Weekdays);
         Assert.Equal((TimeSpan.FromHours(8), new TimeSpan(17, 30, 0)), (seeded.FmcPhoneSchedules[0].From, seeded.FmcPhoneSchedules[0].To));
 

@@ -44,6 +44,7 @@ public class OneHubConference : IDisposable
     Name = conference.Name;
     IsModerator = conference.IsModerator;
     ConferenceState = (OneHubConferenceState)conference.ConferenceState;
+    CanStart = IsModerator && ConferenceState == OneHubConferenceState.Planned;
     StartTime = TimeUtils.ConvertFromGrpcTimestamp(conference.StartTime);
     Recurrence = conference.Recurrence == default(Jalvotro.Onehub.Api.V1.Types.Recurrence) ? OneHubRecurrence.Once : (OneHubRecurrence)conference.Recurrence;
     ConferenceParticipants.AddRange(conference.Participants.Select(OneHubUtils.ConvertFromGrpcConferenceParticipant));
