@@ -807,6 +807,7 @@ namespace SYDENOR.Bootstrap.UI
 			}
 			else
 			{
+				this.Result = status;
 				this.InstallationState = InstallationState.Failed;
 			}
 		}
@@ -832,6 +833,7 @@ namespace SYDENOR.Bootstrap.UI
 
 		private void SetInstallationStateOnApplyComplete(int status)
 		{
+			this.Result = status;
 			this.InstallationState = BootstrapperUtils.ActionSucceeded(status) ? InstallationState.Applied : InstallationState.Failed;
 		}
 

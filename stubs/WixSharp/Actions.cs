@@ -35,8 +35,9 @@ namespace WixSharp
     }
 
     /// <summary>
-    /// Runs a custom action method from its assembly, which the WiX tools pack as
-    /// "&lt;assembly&gt;.CA.dll" (MakeSfxCA), at a step of a sequence when the condition holds.
+    /// Runs a custom action method, at a step of a sequence when the condition holds, from the custom actions'
+    /// default assembly "%this%" (the running program), which the WiX tools pack (MakeSfxCA) as "%this%.CA.dll"
+    /// in the working folder: the file the build program signs before each build.
     /// </summary>
     public class ManagedAction : WixEntity
     {
@@ -48,7 +49,7 @@ namespace WixSharp
         public ManagedAction(CustomActionMethod action, Return returnType, When when, Step step, Condition condition, Sequence sequence)
         {
             MethodName = action.Method.Name;
-            AssemblyName = action.Method.DeclaringType.Assembly.GetName().Name;
+            AssemblyName = "%this%";
             Return = returnType;
             When = when;
             Step = step;

@@ -46,6 +46,9 @@ public class ProgramTests(SampleBuild build) : IClassFixture<SampleBuild>
         Assert.Equal(["CA_KillAppAndNeon Before RemoveExistingProducts 1", "CA_CopyMsiLog After InstallFinalize 1",
             "CA_RunAsDesktopUser After InstallFinalize &CYTEREN_App=3", "CA_DetectArm64 Before LaunchConditions 1"],
             Scheduled(app, "InstallExecuteSequence"));
+        var binary = app.Descendants(Wix + "Binary").Single();
+        Assert.Equal("%this%.CA.dll", (string?)binary.Attribute("SourceFile"));
+        Assert.All(app.Descendants(Wix + "CustomAction"), action => Assert.Equal((string?)binary.Attribute("Id"), (string?)action.Attribute("BinaryKey")));
         Assert.Equal("0", (string?)app.Descendants(Wix + "RemoveShortcuts").Single());
         Assert.Equal(@"Resources\LicenseDocument.rtf", (string?)app.Descendants(Wix + "WixVariable").Single().Attribute("Value"));
     }
