@@ -25,13 +25,11 @@ public class BootstrapperDataTests
         Assert.Equal((InstallationState.Applied, 0), (applied.InstallationState, applied.Result));
     }
 
-    /// <summary>The model of a bundle without packages; Burn writes its manifest beside the assembly.</summary>
-    static BootstrapperData Data()
-    {
-        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "BootstrapperApplicationData.xml"),
-            "<BootstrapperApplicationData xmlns='http://schemas.microsoft.com/wix/2010/BootstrapperApplicationData'><WixBundleProperties DisplayName='CYTEREN' /></BootstrapperApplicationData>");
-        return new BootstrapperData(new Engineless());
-    }
+    /// <summary>The manifest of a bundle without packages, which Burn writes beside the assembly.</summary>
+    static BootstrapperDataTests() => File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "BootstrapperApplicationData.xml"),
+        "<BootstrapperApplicationData xmlns='http://schemas.microsoft.com/wix/2010/BootstrapperApplicationData'><WixBundleProperties DisplayName='CYTEREN' /></BootstrapperApplicationData>");
+
+    static BootstrapperData Data() => new(new Engineless());
 
     sealed class Engineless : BootstrapperApplication
     {
