@@ -32,7 +32,7 @@ public static class Program
 
     public static void Shutdown()
     {
-        var serviceController = new ServiceController("CYTEREN.Updater.Service");
+        using var serviceController = new ServiceController("CYTEREN.Updater.Service");
         serviceController.Stop();
     }
 
