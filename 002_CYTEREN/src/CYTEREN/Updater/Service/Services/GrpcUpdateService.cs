@@ -43,6 +43,8 @@ public class GrpcUpdateService : Update.UpdateBase
         IServerStreamWriter<DownloadProgressResponse> responseStream, ServerCallContext context)
     {
         _sparkleUpdater.DownloadMadeProgress += OnDownloadMadeProgress;
+        try
+        {
 
         while (!context.CancellationToken.IsCancellationRequested)
         {
@@ -62,7 +64,11 @@ public class GrpcUpdateService : Update.UpdateBase
             await Task.Delay(250);
         }
 
-        _updateService.SparkleUpdater.DownloadMadeProgress -= OnDownloadMadeProgress;
+        }
+        finally
+        {
+            _updateService.SparkleUpdater.DownloadMadeProgress -= OnDownloadMadeProgress;
+        }
     }
 
     public override async Task<GetUpdateMetadataResponse> GetUpdateMetadata(GetUpdateMetadataRequest request,
