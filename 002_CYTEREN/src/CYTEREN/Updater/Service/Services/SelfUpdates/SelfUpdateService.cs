@@ -71,6 +71,7 @@ public class SelfUpdateService : NetSparkleUpdater.Interfaces.ILogger
 
         if (updateInfo.Status is not UpdateStatus.UpdateAvailable) return false;
 
+        _sparkleUpdater.DownloadFinished -= OnDownloadFinished;
         _sparkleUpdater.DownloadFinished += OnDownloadFinished;
 
         _newestUpdate = updateInfo.Updates.First();
@@ -82,6 +83,7 @@ public class SelfUpdateService : NetSparkleUpdater.Interfaces.ILogger
     private void OnDownloadFinished(AppCastItem item, string path)
     {
         _sparkleUpdater.DownloadFinished -= OnDownloadFinished;
+        _sparkleUpdater.CloseApplication -= OnCloseApplication;
         _sparkleUpdater.CloseApplication += OnCloseApplication;
 
         _sparkleUpdater.InstallUpdate(_newestUpdate);
