@@ -12,8 +12,8 @@ public static class RegistryUtils
     {
         try
         {
-            var registryKeyBase = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-            var appRootKey = registryKeyBase.OpenSubKey(@"SOFTWARE\CYTEREN\Updater", true);
+            using var registryKeyBase = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+            using var appRootKey = registryKeyBase.OpenSubKey(@"SOFTWARE\CYTEREN\Updater", true);
 
             appRootKey?.SetValue(name, value, RegistryValueKind.DWord);
         }
