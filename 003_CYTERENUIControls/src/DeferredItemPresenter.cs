@@ -185,7 +185,11 @@ public class DeferredItemPresenter : ContentControl
 		};
 		// Unloading invalidates pending work, and the queued callback then returns without
 		// building a view. After a reload the Loaded handler queues again.
-		Unloaded += (_, _) => _materializationVersion++;
+		Unloaded += (_, _) =>
+		{
+			_materializationVersion++;
+			_isQueued = false;
+		};
 		IsVisibleChanged += (_, _) => EnsureQueued();
 		Content = CreatePlaceholder(Placeholder);
 		if (PlaceholderHeight > 0)
