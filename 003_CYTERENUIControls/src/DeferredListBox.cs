@@ -152,14 +152,15 @@ public class DeferredListBox : ListBox
 
     private DeferredMaterializationManager EnsureManager()
     {
-        // Switching to the global queue disposes the local manager, so actions still waiting in
-        // its queue are never run.
+        // Switching to the global queue lets the local manager run the actions still waiting in
+        // its queue and then dispose itself.
         if (UseGlobalQueue)
         {
             // Shared manager coordinates work across multiple deferred lists.
             if (_localManager != null)
             {
-                _localManager.Dispose();
+                var previous = _localManager;
+                previous.Enqueue(previous.Dispose);
                 _localManager = null;
             }
 
@@ -171,13 +172,13 @@ public class DeferredListBox : ListBox
         // Per-control queue ensures isolated behavior when the shared queue is disabled.
         if (_localManager == null)
         {
-            // The constructor clamps MaxPerTick to at least 1, but the direct assignments in the
-            // else branch do not, so a MaxPerTick of 0 there stops all processing.
+            // The constructor clamps MaxPerTick to at least 1, and the else branch clamps it the
+            // same way.
             _localManager = new DeferredMaterializationManager(Dispatcher, MaxPerTick) { TimeBudgetPerTickMs = TimeBudgetPerTickMs };
         }
         else
         {
-            _localManager.MaxPerTick = MaxPerTick;
+            _localManager.MaxPerTick = Math.Max(1, MaxPerTick);
             _localManager.TimeBudgetPerTickMs = TimeBudgetPerTickMs;
         }
         return _localManager;
@@ -306,9 +307,10 @@ public class DeferredListBox : ListBox
 internal sealed class DeferredMaterializationManager : IDisposable
 {
     /// <summary>
-    /// A single shared instance per process; requesting it with a different dispatcher disposes the
+    /// A single shared instance per thread; requesting it with a different dispatcher disposes the
     /// existing one and replaces it.
     /// </summary>
+    [ThreadStatic]
     private static DeferredMaterializationManager? _global;
     private readonly System.Collections.Concurrent.ConcurrentQueue<Action> _queue = new();
     private readonly DispatcherTimer _timer;
