@@ -128,12 +128,21 @@ namespace CYTEREN.UI.Controls
                 string.IsNullOrEmpty(text))
                 return;
 
+            string filtered = string.Empty;
             foreach (char value in text.ToCharArray())
             {
                 string symbol = value.ToString();
                 if (IsValidDtmfKey(symbol))
+                {
+                    filtered += symbol;
                     OnDtmfKeyClicked(symbol);
+                }
             }
+
+            if (filtered.Length == 0)
+                e.CancelCommand();
+            else
+                e.DataObject = new DataObject(DataFormats.Text, filtered);
         }
 
         private void OnTextBoxPreviewTextInput(object sender, TextCompositionEventArgs e)
@@ -177,7 +186,8 @@ namespace CYTEREN.UI.Controls
 
             // Clicked keys are appended to the editor here, whereas typed keys are inserted by the
             // TextBox itself.
-            Editor.Text += dtmfKey;
+            if (Editor is not null)
+                Editor.Text += dtmfKey;
             OnDtmfKeyClicked(dtmfKey!);
         }
 
