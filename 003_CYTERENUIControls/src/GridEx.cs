@@ -90,6 +90,8 @@ namespace CYTEREN.UI.Controls
         /// </summary>
         private void CreatePlaceholder()
         {
+            if (_placeholder != null) { Children.Remove(_placeholder); }
+
             _placeholder = new Grid
             {
                 Visibility =
@@ -220,6 +222,7 @@ namespace CYTEREN.UI.Controls
         {
             AllowDrop = true;
             _cellOccupancy = new bool[Rows, Columns];
+            SetCurrentValue(GridFramesProperty, new List<IGridExFrame>());
         }
 
         protected override void OnInitialized(EventArgs e)
@@ -1080,8 +1083,8 @@ namespace CYTEREN.UI.Controls
         /// </summary>
         private bool TryGetContainer(Point mousePosition, out GridExContainer gridContainer)
         {
-            gridContainer = null;
             var hitResult = VisualTreeHelper.HitTest(this, mousePosition);
+            gridContainer = hitResult.VisualHit as GridExContainer;
             if ((hitResult.VisualHit is not GridExContainer))
             {
                 gridContainer =
@@ -1268,6 +1271,7 @@ namespace CYTEREN.UI.Controls
         {
             return _activeGridContainer
                 .Select(x => x.GridExFrame.Visual)
+                .Where(x => x != null)
                 .Where(x => x != gridExVisual)
                 .ToList();
         }
