@@ -78,8 +78,9 @@ public partial class HotKeyTextBox : TextBox
         // Marks every key handled so the box never processes input itself.
         e.Handled = true;
         _lastEnteredModifiers = Keyboard.Modifiers;
+        var key = e.Key == Key.System ? e.SystemKey : e.Key;
 
-        switch (e.Key)
+        switch (key)
         {
             // A lone modifier is not a complete hotkey: it is shown but flagged invalid until a
             // real key follows.
@@ -107,8 +108,8 @@ public partial class HotKeyTextBox : TextBox
             }
             default:
             {
-                IsValid         = IsValidHotKey(_lastEnteredModifiers, e.Key);
-                _lastEnteredKey = e.Key;
+                IsValid         = IsValidHotKey(_lastEnteredModifiers, key);
+                _lastEnteredKey = key;
                 break;
             }
         }
