@@ -149,6 +149,7 @@ namespace CYTEREN.UI.Controls
             base.OnMouseEnter(e);
 
             _shrinkTimer.Stop();
+            _expandTimer.Interval = ExpandInterval;
             _expandTimer.Start();
         }
 
@@ -162,6 +163,7 @@ namespace CYTEREN.UI.Controls
             }
 
             _expandTimer.Stop();
+            _shrinkTimer.Interval = ShrinkInterval;
             _shrinkTimer.Start();
         }
 
@@ -237,6 +239,7 @@ namespace CYTEREN.UI.Controls
 
         protected void ShrinkDelayed()
         {
+            _shrinkTimer.Interval = ShrinkInterval;
             _shrinkTimer.Start();
         }
 
