@@ -54,6 +54,9 @@ public class RevealPasswordBox : Control, IDisposable
             {
                 EditorReveal.Text = string.Empty;
             }
+
+            IsPseudoPasswordPresent = false;
+            CanRevealPassword = false;
         }
 
         else
@@ -227,7 +230,10 @@ public class RevealPasswordBox : Control, IDisposable
 
     private void OnToggleRevealUnchecked(object sender, RoutedEventArgs e)
     {
-        HiddenPassword = EditorReveal.Text;
+        if (EditorReveal != null)
+        {
+            HiddenPassword = EditorReveal.Text;
+        }
     }
 
     public void Dispose()
