@@ -14,7 +14,7 @@ public class SelectableTextBlock : HyperlinkTextBlock
         FocusVisualStyleProperty.OverrideMetadata(
             typeof(SelectableTextBlock),
             new FrameworkPropertyMetadata(
-                propertyChangedCallback: null));
+                defaultValue: null));
 
         TextEditorWrapper.RegisterCommandHandlers(
             typeof(SelectableTextBlock),
