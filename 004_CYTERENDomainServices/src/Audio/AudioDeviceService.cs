@@ -21,6 +21,7 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
     private readonly ReplaySubject<Unit> _deviceChanged = new(1);
     private readonly SourceCache<AudioDevice, string> _devices = new(audioDevice => audioDevice.CacheKey);
     private readonly object _deviceChangedSyncRoot = new();
+    private readonly object _defaultDevicesSyncRoot = new();
     private bool _disposed;
     private CancellationTokenSource? _deviceChangedDebounceCts;
     private MMDeviceEnumerator? _mmDeviceEnumerator;
@@ -111,7 +112,7 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
         Logger.Trace($"Default device changed {flow}, {role}, {defaultDeviceId}");
         // All default entries of this flow are rebuilt, not only the role that changed, because
         // one endpoint can hold both roles.
-        UpdateDefaultDevices(flow);
+        lock (_defaultDevicesSyncRoot) UpdateDefaultDevices(flow);
         NotifyDeviceChangedDebounced();
     }
 
@@ -131,6 +132,7 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
         {
             _deviceChangedDebounceCts?.Cancel();
             _deviceChangedDebounceCts?.Dispose();
+            if (_disposed) return;
             _deviceChangedDebounceCts = new CancellationTokenSource();
             cancellationTokenSource = _deviceChangedDebounceCts;
         }
@@ -162,8 +164,12 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
         Logger.Debug("Register endpoint notification callback");
         try
         {
-            _mmDeviceEnumerator = new MMDeviceEnumerator();
-            _mmDeviceEnumerator.RegisterEndpointNotificationCallback(this);
+            lock (_deviceChangedSyncRoot)
+            {
+                if (_disposed) return;
+                _mmDeviceEnumerator = new MMDeviceEnumerator();
+                _mmDeviceEnumerator.RegisterEndpointNotificationCallback(this);
+            }
         }
         catch (Exception ex)
         {
@@ -192,8 +198,8 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
                     Logger.Error(ex);
                 }
 
-            UpdateDefaultDevices(DataFlow.Capture);
-            UpdateDefaultDevices(DataFlow.Render);
+            lock (_defaultDevicesSyncRoot) UpdateDefaultDevices(DataFlow.Capture);
+            lock (_defaultDevicesSyncRoot) UpdateDefaultDevices(DataFlow.Render);
         }
         catch (Exception ex)
         {
@@ -238,7 +244,8 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
         {
             // GetDefaultAudioEndpoint throws when no default exists for the flow and role; that
             // case is reported as null.
-            return _mmDeviceEnumerator?.GetDefaultAudioEndpoint(flow, role)?.ID;
+            using var endpoint = _mmDeviceEnumerator?.GetDefaultAudioEndpoint(flow, role);
+            return endpoint?.ID;
         }
         catch (Exception ex)
         {
@@ -266,7 +273,14 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
 
     private void AddDeviceToCache(AudioDevice audioDevice)
     {
-        _devices.AddOrUpdate(audioDevice);
+        AudioDevice? replaced = null;
+        _devices.Edit(updater =>
+        {
+            var existing = updater.Lookup(audioDevice.CacheKey);
+            if (existing.HasValue && !ReferenceEquals(existing.Value, audioDevice)) replaced = existing.Value;
+            updater.AddOrUpdate(audioDevice);
+        });
+        replaced?.Dispose();
     }
 
     private void RemoveDeviceFromCache(string deviceId)
@@ -310,6 +324,7 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
                 _deviceChangedDebounceCts?.Cancel();
                 _deviceChangedDebounceCts?.Dispose();
                 _deviceChangedDebounceCts = null;
+                _disposed = true;
             }
 
             _mmDeviceEnumerator?.UnregisterEndpointNotificationCallback(this);
@@ -319,6 +334,10 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
         {
             Logger.Error(ex);
         }
+
+        foreach (var device in _devices.Items.ToList()) device.Dispose();
+        _devices.Dispose();
+        _deviceChanged.Dispose();
 
         // Set even when unregistering fails, so a later call does not retry.
         _disposed = true;
