@@ -28,8 +28,8 @@ public class AudioPlayerService : AudioPlayer, IAudioPlayerService
     public IObservable<PlaybackStatus> PlaybackStatusChanged => _playbackStatusChanged.AsObservable();
 
     /// <summary>
-    /// A failed start returns without publishing any status, so listeners still hold the previous
-    /// state.
+    /// A failed start publishes a reset status when an earlier file was loaded, since its playback
+    /// has been stopped.
     /// </summary>
     public async Task PlayAsync(string filePath, string? playedFileId)
     {
@@ -46,22 +46,39 @@ public class AudioPlayerService : AudioPlayer, IAudioPlayerService
         }
 
         if (!await PlayInternalAsync(() => new WaveFileReader(filePath), playbackDeviceName))
-            return;
+        {
+            lock (_lock)
+            {
+                ResetCancellationToken();
+                _isPlaybackStopped = true;
+                if (_playbackStatus != null)
+                {
+                    ResetPlaybackStatus();
+                    _playbackStatusChanged.OnNext(_playbackStatus);
+                }
+            }
 
+            return;
+        }
+
+        WaveFileReader reader;
+        CancellationToken token;
         lock (_lock)
         {
             // The progress loop of the previous file is cancelled before a new token is created
             // for this one.
             ResetCancellationToken();
             _cancellationToken = new CancellationTokenSource();
+            token = _cancellationToken.Token;
             _isPlaybackStopped = false;
             // WaveStream is set because PlayInternalAsync returned true.
             _playbackStatus = new PlaybackStatus(playedFileId, WaveStream!.TotalTime);
+            reader = (WaveFileReader)WaveStream;
             _playbackStatusChanged.OnNext(_playbackStatus);
         }
 
         // Do not await
-        UpdatePlaybackStatusContinuouslyAsync((WaveFileReader)WaveStream!, _cancellationToken.Token).Await();
+        UpdatePlaybackStatusContinuouslyAsync(reader, token).Await();
     }
 
     public async Task StopAsync()
@@ -126,11 +143,27 @@ public class AudioPlayerService : AudioPlayer, IAudioPlayerService
         if (!await TryChangePositionInternalAsync(seconds))
             return;
 
+        WaveFileReader? restartReader = null;
+        CancellationToken restartToken = default;
         lock (_lock)
         {
+            if (_isPlaybackStopped)
+            {
+                _isPlaybackStopped = false;
+                ResetCancellationToken();
+                _cancellationToken = new CancellationTokenSource();
+                restartToken = _cancellationToken.Token;
+                restartReader = (WaveFileReader)WaveStream!;
+                _playbackStatus.TotalTime = restartReader.TotalTime;
+            }
+
             _playbackStatus.IsPlaying = true;
             _playbackStatusChanged.OnNext(_playbackStatus);
         }
+
+        // Do not await
+        if (restartReader != null)
+            UpdatePlaybackStatusContinuouslyAsync(restartReader, restartToken).Await();
     }
 
     public bool IsPaused()
@@ -208,7 +241,12 @@ public class AudioPlayerService : AudioPlayer, IAudioPlayerService
         {
             // The subject is disposed only once; the base class still disposes the player and
             // stream every time.
-            _playbackStatusChanged.Dispose();
+            lock (_lock)
+            {
+                ResetCancellationToken();
+                _isPlaybackStopped = true;
+                _playbackStatusChanged.Dispose();
+            }
             _disposed = true;
         }
 
