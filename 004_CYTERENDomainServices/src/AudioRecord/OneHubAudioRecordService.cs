@@ -158,7 +158,7 @@ namespace CYTEREN.Domain.Services.AudioRecord
                 var audioRecordChunks = new List<byte[]>();
                 // The download uses Service directly, not ExecuteWithRetryAsync, so a broken
                 // stream is not retried and ends in the catch returning null.
-                var downloadStream = Service.DownloadAudioRecordFile(new DownloadAudioRecordRequest
+                using var downloadStream = Service.DownloadAudioRecordFile(new DownloadAudioRecordRequest
                 {
                     AudioRecordId = new AudioRecordId
                     {
