@@ -65,10 +65,10 @@ namespace CYTEREN.Domain.Services.Authentication
                 {
                     _logger.Debug($"Retry {retryCount} after {timespan.TotalSeconds}s due to {status.Result}");
                 });
-            // Token refresh retries every result except Ok and Cancelled, up to 60 times; with the
-            // delay capped at 45 seconds a server that keeps failing can hold the semaphore for
-            // many minutes.
-            _retryPolicyTokenRefresh = Polly.Policy.HandleResult<ConnectionStateCode>(result => result is not (ConnectionStateCode.Ok or ConnectionStateCode.Cancelled))
+            // Token refresh retries every result except Ok, Cancelled and Unauthenticated, up to 60
+            // times; with the delay capped at 45 seconds a server that keeps failing can hold the
+            // semaphore for many minutes.
+            _retryPolicyTokenRefresh = Polly.Policy.HandleResult<ConnectionStateCode>(result => result is not (ConnectionStateCode.Ok or ConnectionStateCode.Cancelled or ConnectionStateCode.Unauthenticated))
                 .WaitAndRetryAsync(60, SleepDurationTokenRefresh, (status, timespan, retryCount, _) =>
                 {
                     _logger.Debug($"Retry {retryCount} after {timespan.TotalSeconds}s due to {status.Result}");
@@ -308,9 +308,18 @@ namespace CYTEREN.Domain.Services.Authentication
         {
             // Revocation is limited to five seconds, and the stored token is deleted afterwards
             // whether revocation succeeded or not.
-            using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5)); // Timeout for revoke
-            await RevokeOAuthTokenAsync(cts.Token).ConfigureAwait(false);
-            DeleteToken();
+            await CancelLogin().ConfigureAwait(false);
+            await _loginSemaphore.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5)); // Timeout for revoke
+                await RevokeOAuthTokenAsync(cts.Token).ConfigureAwait(false);
+                DeleteToken();
+            }
+            finally
+            {
+                _loginSemaphore.Release();
+            }
         }
 
         private void DeleteToken()
@@ -340,7 +349,7 @@ namespace CYTEREN.Domain.Services.Authentication
                 var stateUuid = Guid.NewGuid().ToString();
                 var callbackUri = $"cyteren-app://changepw?state={stateUuid}";
                 var changePasswordUrl = $"{passwordChangeUrl}?redirect_uri={WebUtility.UrlEncode(callbackUri)}&access_token={AccessToken}";
-                ProcessUtils.TryOpenProcess(changePasswordUrl);
+                ProcessUtils.TryOpenProcess(changePasswordUrl)?.Dispose();
 
                 var result = await ReceiveChangePasswordCallback(stateUuid, _loginCancellationTokenSource.Token).ConfigureAwait(false);
                 // Any non-empty result value counts as done; an empty or missing value, or an
@@ -434,7 +443,7 @@ namespace CYTEREN.Domain.Services.Authentication
                 var state = await _oidcClient.PrepareLoginAsync(_frontBackChannelParameters, cancellationToken).ConfigureAwait(false);
                 // The extra query parameter is appended to the prepared start URL, which already
                 // has a query string, hence the leading ampersand.
-                ProcessUtils.TryOpenProcess(state.StartUrl + "&disable_remember_me=true");
+                ProcessUtils.TryOpenProcess(state.StartUrl + "&disable_remember_me=true")?.Dispose();
                 var result1 = await ReceiveSignInCallback(state, cancellationToken).ConfigureAwait(false);
                 if (result1.IsError)
                 {
