@@ -88,7 +88,7 @@ public static class FaxQueueUtils
 					}
 					catch (Exception ex)
 					{
-						Logger.Error(ex, "Pdf file not found: {faxPdfFile}");
+						Logger.Error(ex, $"Pdf file not found: {faxPdfFile}");
 						continue;
 					}
 
