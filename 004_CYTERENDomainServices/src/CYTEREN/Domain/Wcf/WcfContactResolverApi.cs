@@ -79,8 +79,9 @@ public class WcfContactResolverApi : ContactResolverApi
         var foundAnyContacts = false;
         resolvedContacts = new List<UccResolvedContact>();
         List<UccResolvedContact>? contacts = null;
-        // contacts is overwritten on each callback, so the returned list comes from the last
-        // callback invoked, even if an earlier one found matches.
+        var collectedContacts = new List<UccResolvedContact>();
+        // Matches from every callback are collected, so a later callback without matches does not
+        // discard contacts found by an earlier one.
         InvokeCallbacks(callback =>
         {
             contacts = callback.FindContactsByName(searchString);
@@ -90,9 +91,10 @@ public class WcfContactResolverApi : ContactResolverApi
             }
 
             foundAnyContacts = true;
+            collectedContacts.AddRange(contacts);
         }, true);
         
-        resolvedContacts = contacts;
+        resolvedContacts = collectedContacts;
         return foundAnyContacts;
     }
 }
