@@ -12,35 +12,42 @@ namespace CYTEREN.Domain.Services.Call.ConferenceCall
     public class OneHubConferenceCallCache
     {
         private readonly ConcurrentDictionary<string, ConcurrentBag<OneHubConferenceCallParticipant>> _conferenceCalls = new();
+        private readonly object _participantsLock = new();
 
         internal void AddConferenceCallParticipant(OneHubConferenceCallParticipant call)
         {
             // Creates the conference's bag on first use, so adding never fails for a new
             // conference.
-            _conferenceCalls.GetOrAdd(call.ConferenceCallId, _ => []).Add(call);
+            lock (_participantsLock)
+            {
+                _conferenceCalls.GetOrAdd(call.ConferenceCallId, _ => []).Add(call);
+            }
         }
 
         internal bool TryRemoveConferenceCallParticipant(string conferenceCallRoomId, string callId)
         {
-            if (!_conferenceCalls.TryGetValue(conferenceCallRoomId, out var conferenceCallParticipants))
+            lock (_participantsLock)
             {
-                return false;
-            }
+                if (!_conferenceCalls.TryGetValue(conferenceCallRoomId, out var conferenceCallParticipants))
+                {
+                    return false;
+                }
 
-            // Bags cannot remove one item, so a filtered copy replaces the stored bag; an add
-            // running in between can be lost.
-            conferenceCallParticipants = [.. conferenceCallParticipants.Where(conferenceCallParticipant => conferenceCallParticipant.CallId != callId)];
+                // Bags cannot remove one item, so a filtered copy replaces the stored bag; adds
+                // wait on the same lock meanwhile.
+                conferenceCallParticipants = [.. conferenceCallParticipants.Where(conferenceCallParticipant => conferenceCallParticipant.CallId != callId)];
 
-            // Drops the conference entry once its last participant is gone.
-            if (conferenceCallParticipants.IsEmpty)
-            {
-                return _conferenceCalls.TryRemove(conferenceCallRoomId, out _);
-            }
-            else
-            {
-                _conferenceCalls[conferenceCallRoomId] = conferenceCallParticipants;
-                // Returns true even when no participant had the given call id.
-                return true;
+                // Drops the conference entry once its last participant is gone.
+                if (conferenceCallParticipants.IsEmpty)
+                {
+                    return _conferenceCalls.TryRemove(conferenceCallRoomId, out _);
+                }
+                else
+                {
+                    _conferenceCalls[conferenceCallRoomId] = conferenceCallParticipants;
+                    // Returns true even when no participant had the given call id.
+                    return true;
+                }
             }
         }
 
@@ -52,10 +59,9 @@ namespace CYTEREN.Domain.Services.Call.ConferenceCall
             {
                 return false;
             }
-            // Returns true whenever the conference exists, even if the call was not found and the
-            // result is null.
+            // Returns true only when the call was found in the conference.
             call = conferenceCallParticipants.FirstOrDefault(x => x.CallId.Equals(callId));
-            return true;
+            return call != null;
         }
     }
 }
