@@ -744,10 +744,9 @@ namespace CYTEREN.Domain.Services.Call
                 {
                     if (!TryAddCall(callId, call, out changedCall))
                     {
-                        // This return leaves the whole loop, not just this call. If one
-                        // consultation or inbound call is already cached, no later calls in the
-                        // same CallCreated batch are added or published.
-                        return;
+                        // A consultation or inbound call that is already cached is skipped, and
+                        // later calls in the same CallCreated batch are still added and published.
+                        continue;
                     }
                 }
                 else if (call.CallDirection == GrpcCallDirection.Outbound
@@ -757,15 +756,15 @@ namespace CYTEREN.Domain.Services.Call
                 {
                     // An outbound call is first merged into an existing entry, which may be a
                     // provisional one keyed by requestedCallId, and only added if no entry exists.
-                    // If both fail, the rest of the batch is skipped as well.
-                    return;
+                    // If both fail, this call is skipped and the rest of the batch still handled.
+                    continue;
                 }
 
                 if (changedCall == null)
                 {
-                    // A null result ends the loop too, so later calls in the batch are not
+                    // A null result skips this call only; later calls in the batch are still
                     // published.
-                    return;
+                    continue;
                 }
 
                 _callUpdatedSubject.OnNext(changedCall);
