@@ -719,9 +719,9 @@ public class PhoneNumberConverterService : IPhoneNumberConverterService
                         // be a French number without public access prefix.
 
                         if (cleanPhoneNumber.StartsWith(_publicAccessPrefix) &&
-                            IsServiceNumber(cleanPhoneNumber.Substring(1)))
+                            IsServiceNumber(cleanPhoneNumber.Substring(_publicAccessPrefix.Length)))
                         {
-                            cleanPhoneNumber = cleanPhoneNumber.Substring(1);
+                            cleanPhoneNumber = cleanPhoneNumber.Substring(_publicAccessPrefix.Length);
                             _logger.Debug("Detected service number " + cleanPhoneNumber);
                             result = ParsedNumberFormat.IsServiceNumber;
                         }
@@ -740,7 +740,7 @@ public class PhoneNumberConverterService : IPhoneNumberConverterService
                         {
                             result = ParsedNumberFormat.IsNationalNumber;
                             cleanPhoneNumber = cleanPhoneNumber.Substring(_publicAccessPrefix.Length +
-                                                                          LongDistanceCallPrefix.Length);
+                                                                          (LongDistanceCallPrefix?.Length ?? 0));
                         }
                         else if (cleanPhoneNumber.StartsWith(_publicAccessPrefix))
                         {
@@ -778,7 +778,7 @@ public class PhoneNumberConverterService : IPhoneNumberConverterService
                                  cleanPhoneNumber.StartsWith(LongDistanceCallPrefix))
                         {
                             result = ParsedNumberFormat.IsNationalNumber;
-                            cleanPhoneNumber = cleanPhoneNumber.Substring(LongDistanceCallPrefix.Length);
+                            cleanPhoneNumber = cleanPhoneNumber.Substring(LongDistanceCallPrefix?.Length ?? 0);
                         }
                         else
                         {
