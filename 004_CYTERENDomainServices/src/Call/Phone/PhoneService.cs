@@ -78,7 +78,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
 
         private List<OneHubPhoneNumber>? _ownPhoneNumbers;
         private readonly SourceList<CallGroup> _callGroupSourceList = new SourceList<CallGroup>();
-        private readonly ReplaySubject<CallGroup> _primaryCallGroupChanged = new ReplaySubject<CallGroup>();
+        private readonly ReplaySubject<CallGroup> _primaryCallGroupChanged = new ReplaySubject<CallGroup>(1);
         private readonly ReplaySubject<int> _ongoingCallsCountChanged = new ReplaySubject<int>(1);
         private readonly ReplaySubject<bool> _isCallActiveSubject = new ReplaySubject<bool>(1);
         private readonly ReplaySubject<string> _callOnChosenPhoneFailedSubject = new ReplaySubject<string>(1);
@@ -157,7 +157,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
             var sipCallSubscription = _sipService.SipCallEvent
                 .Subscribe(OnSipCallState);
 
-            _oneHubConnectionService.ServicesConnectionStatusChanged
+            var connectionStatusSubscription = _oneHubConnectionService.ServicesConnectionStatusChanged
                 .Select(connectionState => connectionState.Connected)
                 .SubscribeWithErrorLogging(_logger, "Subscription for ConnectionStatusChanged",
                     (isConnected) =>
@@ -181,10 +181,14 @@ namespace CYTEREN.Domain.Services.Call.Phone
                         // On disconnect all local call state is dropped. The server's state cannot
                         // be followed while offline.
                         DestroySipDevice();
-                        CleanUp();
+                        Enqueue(() =>
+                        {
+                            CleanUp();
+                            return Task.CompletedTask;
+                        });
                     });
 
-            _headsetService?.HeadsetActionPressed
+            var headsetActionSubscription = _headsetService?.HeadsetActionPressed
                 .Subscribe(OnHeadsetActionEvent);
 
             _cleanUp = Disposable.Create(() =>
@@ -194,6 +198,8 @@ namespace CYTEREN.Domain.Services.Call.Phone
                 conferenceCallUpdatedSubscription.Dispose();
                 callBackOnBusyStateChangedSubscription.Dispose();
                 sipCallSubscription.Dispose();
+                connectionStatusSubscription.Dispose();
+                headsetActionSubscription?.Dispose();
             });
         }
 
@@ -326,7 +332,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
                 _oneHubCallService.CreateProvisionalCall(provisionalCallId, phoneNumberCleaned, dialedPhoneName);
 
             // let UI shows 'dialing'
-            await OnCallUpdatedAsync(provisionalCall);
+            OnCallUpdated(provisionalCall);
 
             StartProvisionalCallTimeout(provisionalCallId);
 
@@ -410,7 +416,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
                 return;
             }
 
-            await _oneHubMeService.SetPrimaryPhoneAsync(sipDeviceName);
+            await SetSipDeviceAsPrimaryPhone(sipDeviceName);
         }
 
         private async Task AcceptCallElsewhereAsync(CallParticipant callParticipant)
@@ -457,7 +463,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
                     _sipService.HangupCall(sipCall, reason);
                 }
 
-                await OnCallUpdatedAsync(new OneHubCall(callParticipant.CallId, OneHubCallState.Disconnected, OneHubCallDirection.Unspecified));
+                OnCallUpdated(new OneHubCall(callParticipant.CallId, OneHubCallState.Disconnected, OneHubCallDirection.Unspecified));
             }
             else
             {
@@ -469,7 +475,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
                 // synthesized locally.
                 if (isProvisional)
                 {
-                    await OnCallUpdatedAsync(new OneHubCall(callParticipant.CallId, OneHubCallState.Disconnected, OneHubCallDirection.Unspecified));
+                    OnCallUpdated(new OneHubCall(callParticipant.CallId, OneHubCallState.Disconnected, OneHubCallDirection.Unspecified));
                 }
             }
         }
@@ -2064,6 +2070,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
             var connectedSipCall = _primaryCallGroup?.SipCall?.IsConnected == true ? _primaryCallGroup.SipCall : null;
             var ringingSipCall = ringingCallGroup?.SipCall;
 
+            _ringingCallGroup = ringingCallGroup;
             var ringingSipCallChanged = !ReferenceEquals(ringingSipCall, _ringingSipCall);
             // Nothing is sent to SIP, headset, ringer or busy light unless the connected or
             // ringing SIP call actually changed by reference.
@@ -2381,7 +2388,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
                 if (disposing)
                 {
                     // Only the subscriptions are released. The connection and headset
-                    // subscriptions made in the constructor are not included in _cleanUp.
+                    // subscriptions made in the constructor are included in _cleanUp.
                     _cleanUp?.Dispose();
                 }
 
