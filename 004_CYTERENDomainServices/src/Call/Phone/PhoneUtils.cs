@@ -746,6 +746,10 @@ namespace CYTEREN.Domain.Services.Call.Phone
         {
             Logger.Debug($"Call group {callGroup.CallGroupId} remove all participants");
             callGroup.CallParticipants.Clear();
+            callGroup.CallConferenceParticipantSourceList.Edit(innerList =>
+            {
+                innerList.Clear();
+            });
             callGroup.CallIds.Clear();
             callGroup.CallParticipantIds.Clear();
             callGroup.ChangedSinceLastDump = true;
