@@ -709,12 +709,11 @@ public class ChatService : AsyncQueue<Func<Task>>, ConnectionListener, IncomingC
         }
 
         var bareJid = JidCreate.bareFrom(jabberId);
-        // This find-or-create runs without _peer2PeerSessionsLock.
-        var chatSession = FindPeer2PeerChatSession(bareJid);
-
-        if (chatSession == null)
+        // This find-or-create runs under _peer2PeerSessionsLock.
+        Peer2PeerChatSession chatSession;
+        lock (_peer2PeerSessionsLock)
         {
-            chatSession = CreatePeer2PeerChatSession(bareJid, false, false);
+            chatSession = FindPeer2PeerChatSession(bareJid) ?? CreatePeer2PeerChatSession(bareJid, false, false);
         }
 
         if (chatSession == null)
@@ -890,8 +889,9 @@ public class ChatService : AsyncQueue<Func<Task>>, ConnectionListener, IncomingC
 
                     if (string.IsNullOrEmpty(chatMessageCollection.Title))
                     {
-                        chatMessageCollection.Title = GetDisplayNameForJabberIdFromRoster(
-                            string.IsNullOrEmpty(chatMessageCollection.PeerJabberId) ? DisplayName : chatMessageCollection.PeerJabberId);
+                        chatMessageCollection.Title = string.IsNullOrEmpty(chatMessageCollection.PeerJabberId)
+                            ? DisplayName
+                            : GetDisplayNameForJabberIdFromRoster(chatMessageCollection.PeerJabberId);
                     }
 
                     return chatMessageCollection;
@@ -1216,20 +1216,22 @@ public class ChatService : AsyncQueue<Func<Task>>, ConnectionListener, IncomingC
                 }
 
 
-                // The join is queued as a separate item, so the session below is added before the
-                // join itself has run.
-                Enqueue(() => Task.Run(() =>
+                // The join runs before the session below is added, so no session is added for a
+                // room that could not be joined.
+                try
                 {
-                    try
+                    multiUserChat.join(Resourcepart.from(GetMultiUserChatNickName()), password);
+                }
+                catch (Exception e)
+                {
+                    // Already joined
+                    // Possible startup race condition involving an ArchiveSynchronization IQ query
+                    if (!multiUserChat.isJoined())
                     {
-                        multiUserChat.join(Resourcepart.from(GetMultiUserChatNickName()), password);
+                        _logger.Warn(e, "Join multiUserChat failed");
+                        return;
                     }
-                    catch (Exception)
-                    {
-                        // Already joined
-                        // Possible startup race condition involving an ArchiveSynchronization IQ query
-                    }
-                }));
+                }
 
                 chatSession = new MultiUserChatSession(this, OwnBareJid, multiUserChat.getRoom(), string.Empty, multiUserChat, false, false, multiUserChat.getSubject());
                 _multiUserChatSessionSourceList.Edit(innerList => innerList.Add(chatSession));
@@ -1397,9 +1399,6 @@ public class ChatService : AsyncQueue<Func<Task>>, ConnectionListener, IncomingC
     public void connected(XMPPConnection connection)
     {
         _logger.Info("");
-        // This is set on the raw connect, before login, so the flag can read true while the login
-        // is still running.
-        IsLoggedIn = true;
     }
 
     public void authenticated(XMPPConnection connection, bool resumed)
