@@ -15,10 +15,12 @@ namespace CYTEREN.Domain.Services.Chat
 
         private readonly ISourceList<ChatStatusPreset> _chatStatusPresets;
 
+        private readonly Task _loadChatStatusPresetsTask;
+
         public ChatStatusPresetsService()
         {
             _chatStatusPresets = new SourceList<ChatStatusPreset>();
-            Task.Run(LoadChatStatusPresets);
+            _loadChatStatusPresetsTask = Task.Run(LoadChatStatusPresets);
         }
 
         public IObservable<IChangeSet<ChatStatusPreset>> Connect()
@@ -40,6 +42,7 @@ namespace CYTEREN.Domain.Services.Chat
 
         private void SaveChatStatusPresets()
         {
+            _loadChatStatusPresetsTask.Wait();
             string settingsPath = CommonUtils.GetCombinedSettingsPath("chatstatuspresets.xml");
             List<ChatStatusPreset> chatStatusPresetsToSave = _chatStatusPresets.Items.Where(x => !x.IsDefault).ToList();
             XmlUtils.SaveXmlFile(settingsPath, chatStatusPresetsToSave, XmlRoot);
