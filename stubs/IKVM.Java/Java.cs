@@ -131,11 +131,14 @@ namespace java.security.cert
 {
     public class CertificateException(string message = null) : java.lang.Exception(message);
 
-    /// <summary>A certificate of the server's chain, in its DER encoding.</summary>
-    public class X509Certificate(byte[] encoded)
+    /// <summary>A certificate in its encoded form.</summary>
+    public abstract class Certificate(byte[] encoded)
     {
         public byte[] getEncoded() => (byte[])encoded.Clone();
     }
+
+    /// <summary>A certificate of the server's chain, in its DER encoding.</summary>
+    public class X509Certificate(byte[] encoded) : Certificate(encoded);
 }
 
 namespace javax.net.ssl
@@ -155,7 +158,11 @@ namespace javax.net.ssl
     }
 
     /// <summary>The TLS session being set up; the verifier gets it with the host name.</summary>
-    public interface SSLSession;
+    public interface SSLSession
+    {
+        /// <summary>The server's chain, leaf first.</summary>
+        java.security.cert.Certificate[] getPeerCertificates();
+    }
 
     public interface HostnameVerifier
     {

@@ -578,13 +578,14 @@ namespace org.jivesoftware.smack.tcp
             }
 
             var trustManager = _configuration.TrustManager ?? _configuration.SslContextFactory?.createSslContext().TrustManager;
+            var peerChain = javax.net.ssl.SSLContext.ToJavaChain(certificate, chain);
             bool chainTrusted = (errors & ~SslPolicyErrors.RemoteCertificateNameMismatch) == SslPolicyErrors.None;
             if (trustManager != null)
             {
                 try
                 {
                     using var leaf = new X509Certificate2(certificate);
-                    trustManager.checkServerTrusted(javax.net.ssl.SSLContext.ToJavaChain(certificate, chain), leaf.PublicKey.Oid.FriendlyName);
+                    trustManager.checkServerTrusted(peerChain, leaf.PublicKey.Oid.FriendlyName);
                     chainTrusted = true;
                 }
                 catch (java.security.cert.CertificateException)
@@ -593,7 +594,7 @@ namespace org.jivesoftware.smack.tcp
                 }
             }
 
-            bool nameMatches = _configuration.HostnameVerifier?.verify(host, new TlsSession())
+            bool nameMatches = _configuration.HostnameVerifier?.verify(host, new TlsSession(peerChain))
                                ?? (errors & SslPolicyErrors.RemoteCertificateNameMismatch) == SslPolicyErrors.None;
             return chainTrusted && nameMatches;
         }
@@ -633,6 +634,9 @@ namespace org.jivesoftware.smack.tcp
             }
         }
 
-        private sealed class TlsSession : javax.net.ssl.SSLSession;
+        private sealed class TlsSession(java.security.cert.Certificate[] peerCertificates) : javax.net.ssl.SSLSession
+        {
+            public java.security.cert.Certificate[] getPeerCertificates() => peerCertificates;
+        }
     }
 }

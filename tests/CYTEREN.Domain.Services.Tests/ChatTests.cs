@@ -360,7 +360,7 @@ public class ChatTests(DomainServicesFixture fixture)
         {
             var trustManager = new CustomTrustManager(Get<ICertificateValidationService>());
             Connection = new XMPPTCPConnection(XMPPTCPConnectionConfiguration.builder()
-                .setCustomX509TrustManager(trustManager).setHostnameVerifier(new CustomHostnameVerifier())
+                .setCustomX509TrustManager(trustManager).setHostnameVerifier(new CustomHostnameVerifier(Get<ICertificateValidationService>()))
                 .setHost("127.0.0.1").setXmppDomain("127.0.0.1").setResource(resource)
                 .setUsernameAndPassword(user, user + "-secret").build());
             ChatManager.getInstanceFor(Connection).addIncomingListener(this);

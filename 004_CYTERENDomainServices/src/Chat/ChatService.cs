@@ -312,7 +312,7 @@ public class ChatService : AsyncQueue<Func<Task>>, ConnectionListener, IncomingC
                 OpenFireConnection = new XMPPTCPConnection((XMPPTCPConnectionConfiguration)XMPPTCPConnectionConfiguration.builder()
                     .setSslContextFactory(new CustomSslContextFactory(trustManager))
                     .setCustomX509TrustManager(trustManager)
-                    .setHostnameVerifier(new CustomHostnameVerifier())
+                    .setHostnameVerifier(new CustomHostnameVerifier(_certificateValidationService))
                     .setHost(_connectionSettings?.NetworkHost)
                     .setPort(xmppEndpointPort)
                     .setSecurityMode(ConnectionConfiguration.SecurityMode.required)

@@ -49,6 +49,12 @@ public class CertificateValidationService : ICertificateValidationService
     return false;
   }
 
+  public bool JavaHostnameValidate(X509Certificate[] chain, string host)
+  {
+    using var converted = chain is { Length: > 0 } ? Convert(chain[0]) : null;
+    return chain is { Length: > 0 } && Validate(converted, host, "xmpp");
+  }
+
   public bool SipCertValidate(string? rawPem, string host)
   {
     return Validate(Convert(rawPem!), host, "sip");

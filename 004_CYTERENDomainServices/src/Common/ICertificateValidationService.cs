@@ -21,5 +21,10 @@ public interface ICertificateValidationService
     /// </summary>
     public bool JavaCertValidate(java.security.cert.X509Certificate[] chain, string authType);
 
+    /// <summary>
+    /// Checks the leaf of the chain against the host name the connection was opened with.
+    /// </summary>
+    public bool JavaHostnameValidate(java.security.cert.X509Certificate[] chain, string host);
+
     public bool SipCertValidate(string rawPem, string host);
 }
