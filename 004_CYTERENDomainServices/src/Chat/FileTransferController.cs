@@ -163,6 +163,7 @@ namespace CYTEREN.Domain.Services.Chat
                 {
                     _logger.Error(e, "Could not send file.");
                     fileTransferDetails.FileTransferStatus = FileTransferStatus.Error;
+                    AddSentFileMessage(chatSession, fileTransferDetails.LocalFileFullPath, GetFormatStringForStatus(FileTransferStatus.Error));
                 }
                 finally
                 {
@@ -444,6 +445,8 @@ namespace CYTEREN.Domain.Services.Chat
                 catch (Exception ex)
                 {
                     _logger.Error(ex, "Could not accept file transfer request.");
+                    fileTransferDetails.FileTransferStatus = FileTransferStatus.Error;
+                    chatSession.AddReceivedChatMessage(fileTransferRequest.getRequestor().asBareJid(), Guid.NewGuid().ToString(), string.Format(LocalizationResource.ChatMessageReceivedFileError, fileTransferRequest.getFileName()), DateTime.Now, chatSession.PeerName, false);
                 }
                 finally
                 {
