@@ -46,14 +46,15 @@ public class ChatIqProvider : org.jivesoftware.smack.provider.IQProvider
                         case "messageid":
                             var messageId = xpp.nextText();
                             // A message is emitted only when messageid is read. If the body is
-                            // empty the message is skipped, and the body is not reset, so a later
-                            // message without its own body would reuse the previous one.
+                            // empty the message is skipped; after a message is added the body is
+                            // reset, so a later message without its own body is skipped too.
                             if (string.IsNullOrEmpty(body))
                             {
                                 continue;
                             }
 
                             chatPacket.Messages.Add(new ChatMessageElement(outbound, seconds, body, jid, messageId));
+                            body = string.Empty;
                             break;
                         case "first":
                             chatPacket.Set.IndexAt = ParseInt(xpp.getAttributeValue("", "index"));
