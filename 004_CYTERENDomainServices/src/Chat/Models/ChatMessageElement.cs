@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security;
 
 namespace CYTEREN.Domain.Services.Chat.Models;
 
@@ -12,7 +13,7 @@ public class ChatMessageElement(bool outbound, int seconds, string body, string 
     public string MessageId { get; set; } = messageId;
 
     /// <summary>
-    /// The body and JID are inserted without XML escaping. If the JID is empty, the jid attribute
+    /// The body is XML-escaped; the JID is inserted without XML escaping. If the JID is empty, the jid attribute
     /// is left out.
     /// </summary>
     public string ToXml()
@@ -28,9 +29,10 @@ public class ChatMessageElement(bool outbound, int seconds, string body, string 
                 jidString = "jid='" + Jid + "'";
             }
 
+            var bodyString = SecurityElement.Escape(Body);
             sw.Write(Outbound
-                ? $"<to secs='{Seconds}' {jidString}><body>{Body}</body><messageid>{MessageId}</messageid></to>"
-                : $"<from secs='{Seconds}' {jidString}><body>{Body}</body><messageid>{MessageId}</messageid></from>");
+                ? $"<to secs='{Seconds}' {jidString}><body>{bodyString}</body><messageid>{MessageId}</messageid></to>"
+                : $"<from secs='{Seconds}' {jidString}><body>{bodyString}</body><messageid>{MessageId}</messageid></from>");
             xmlString = sw.ToString();
         }
         catch (Exception)
