@@ -41,7 +41,7 @@ namespace CYTEREN.Domain.Services.Chat.Models
                 while (eventType != XmlPullParser.Event.END_ELEMENT || xpp.getName() != "x")
                 {
                     // Check for content
-                    if (eventType == XmlPullParser.Event.END_ELEMENT)
+                    if (eventType == XmlPullParser.Event.TEXT_CHARACTERS)
                     {
                         result.SetContent(xpp.getText());
                     }
