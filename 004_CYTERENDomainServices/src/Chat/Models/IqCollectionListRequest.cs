@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Security;
@@ -66,13 +67,13 @@ public sealed class IqCollectionListRequest : Stanza
             {
                 // The format appends a literal Z without converting, so the value must already be
                 // UTC, e.g. 2024-03-05T14:07:09.120Z.
-                var startUtc = _startUtc.ToString("yyyy-MM-ddTHH\\:mm\\:ss.fffZ");
+                var startUtc = _startUtc.ToString("yyyy-MM-ddTHH\\:mm\\:ss.fffZ", CultureInfo.InvariantCulture);
                 start = " start='" + startUtc + "'";
             }
 
             if (_endUtc != DateTime.MaxValue)
             {
-                var endUtc = _endUtc.ToString("yyyy-MM-ddTHH\\:mm\\:ss.fffZ");
+                var endUtc = _endUtc.ToString("yyyy-MM-ddTHH\\:mm\\:ss.fffZ", CultureInfo.InvariantCulture);
                 end = " end='" + endUtc + "'";
             }
             
