@@ -173,7 +173,7 @@ public class RosterController : AsyncQueue<Func<Task>>, org.jivesoftware.smack.r
                 lock (_rosterLock)
                 {
                     // Entries are looked up in _roster before removal; a Jid the roster no longer
-                    // returns is not removed from the map.
+                    // returns is removed from the map by its bare Jid.
                     var jidOrRosterEntryIterator = rosterEntries.iterator();
 
                     while (jidOrRosterEntryIterator.hasNext())
@@ -189,6 +189,7 @@ public class RosterController : AsyncQueue<Func<Task>>, org.jivesoftware.smack.r
                             var rosterEntry = _roster.getEntry(jid.asBareJid());
                             if (rosterEntry == null)
                             {
+                                _jabberIdToRosterEntry.TryRemove(jid.asBareJid(), out _);
                                 continue;
                             }
 
