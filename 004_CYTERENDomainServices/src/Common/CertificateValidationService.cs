@@ -26,7 +26,8 @@ public class CertificateValidationService : ICertificateValidationService
   /// <param name="eventArgs">Event arguments for the ServerCertificate</param>
   public bool WebViewCertValidate(CoreWebView2ServerCertificateErrorDetectedEventArgs eventArgs)
   {
-    return Validate(Convert(eventArgs.ServerCertificate!), eventArgs.RequestUri, "webview");
+    using var converted = Convert(eventArgs.ServerCertificate!);
+    return Validate(converted, new Uri(eventArgs.RequestUri).Host, "webview");
   }
 
   public bool RestCertValidate(object sender, global::System.Security.Cryptography.X509Certificates.X509Certificate? certificate, X509Chain? chain, global::System.Net.Security.SslPolicyErrors sslPolicyErrors)
@@ -37,12 +38,14 @@ public class CertificateValidationService : ICertificateValidationService
       return false;
     }
 
-    return Validate(Convert(certificate!), string.Empty, "rest");
+    using var converted = Convert(certificate!);
+    return Validate(converted, string.Empty, "rest");
   }
 
   public bool JavaCertValidate(X509Certificate[] chain, string authType)
   {
-    if (chain is { Length: > 0 } && Validate(Convert(chain[0]), string.Empty, "xmpp"))
+    using var converted = chain is { Length: > 0 } ? Convert(chain[0]) : null;
+    if (chain is { Length: > 0 } && Validate(converted, string.Empty, "xmpp"))
       return true;
 
     _logger.Error("Cert not validated for auth type " + authType);
@@ -57,7 +60,8 @@ public class CertificateValidationService : ICertificateValidationService
 
   public bool SipCertValidate(string? rawPem, string host)
   {
-    return Validate(Convert(rawPem!), host, "sip");
+    using var converted = Convert(rawPem!);
+    return Validate(converted, host, "sip");
   }
 
   private X509Certificate2? Convert(CoreWebView2Certificate coreWebView2Certificate)
