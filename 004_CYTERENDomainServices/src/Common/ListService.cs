@@ -237,13 +237,13 @@ public abstract class ListService<TModel, TFilter> : AsyncQueue<Func<Task>>
 
     private TModel? DiscardOldestListEntryWhenCramped(IList<TModel> innerList)
     {
-        // Both checks return nothing to dispose; removal happens only at 50 or more entries.
+        // Both checks return nothing to dispose; removal happens only above 50 entries.
         if (innerList.Count <= 0)
         {
             return default;
         }
 
-        if (innerList.Count < MaxEntriesBeforeDiscard)
+        if (innerList.Count <= MaxEntriesBeforeDiscard)
         {
             return default;
         }
