@@ -71,12 +71,11 @@ public class LoggingHttpMessageHandler : DelegatingHandler
             // Reads the whole body as a string before sending; large uploads are held in memory
             // once here.
             var content = await request.Content.ReadAsStringAsync();
-            message.AppendLine("\nContent:");
-            message.AppendLine(content);
+            _logger.Debug($"[{requestId}] HTTP Request Content:\n{content}");
         }
 
-        // Requests log at Info, responses at Debug, so with Info as the minimum level only the
-        // request half is written.
+        // Request lines and headers log at Info, request bodies and responses at Debug, so with
+        // Info as the minimum level only the request line and headers are written.
         _logger.Info(message.ToString());
     }
 
