@@ -32,6 +32,7 @@ public abstract class OneHubService<TService> : AsyncQueue<Func<Task>> where TSe
 
     private readonly AsyncPolicy _retryPolicy;
     private OneHubServiceConnectionState _connectionState;
+    private IDisposable? _grpcStatusSubscription;
 
     protected TService Service { get; private set; }
     protected CancellationToken ConnectionToken => _oneHubConnectionService.ConnectionToken;
@@ -59,7 +60,7 @@ public abstract class OneHubService<TService> : AsyncQueue<Func<Task>> where TSe
 
         // StartWith(false) lets CombineLatest emit before the permission stream has produced a
         // value; without it no state would be handled until then.
-        _oneHubConnectionService.GrpcInvokerChanged
+        _grpcStatusSubscription = _oneHubConnectionService.GrpcInvokerChanged
             .CombineLatest(
                 _oneHubConnectionService.HasGrpcPermission
                     .StartWith(false)
@@ -146,7 +147,7 @@ public abstract class OneHubService<TService> : AsyncQueue<Func<Task>> where TSe
                 {
                     return Service != null
                         ? action(Service, cancelToken)
-                        : null!;
+                        : Task.FromResult(default(T)!);
                 }, ConnectionToken);
         }
         catch (OperationCanceledException)
@@ -400,9 +401,22 @@ public abstract class OneHubService<TService> : AsyncQueue<Func<Task>> where TSe
 
         if (disposing)
         {
+            _grpcStatusSubscription?.Dispose();
+            using (_subscriptionLock.EnterScope())
+            {
+                foreach (var sub in _activeSubscriptions)
+                {
+                    sub.Cts.Cancel();
+                    var cts = sub.Cts;
+                    sub.Task.ContinueWith(_ => cts.Dispose(), TaskScheduler.Default);
+                }
+                _activeSubscriptions.Clear();
+            }
+            _isConnectedChangedSubject.Dispose();
             _semaphore.Dispose();
         }
 
         _disposed = true;
+        base.Dispose(disposing);
     }
 }
