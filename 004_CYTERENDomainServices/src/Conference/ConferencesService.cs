@@ -96,9 +96,9 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
             }
 
             var offset = Offset;
-            // Each call asks for 20 items by descending start time. With 20 items held, the next
-            // call uses offset 20.
-            var conferences = await _oneHubConferenceService.GetConferencesAsync(offset, OneHubConferenceOrderBy.StartTime, Common.OneHubOrderDirection.Descending, 20);
+            // Each call asks for RequestCount items by descending start time. With RequestCount
+            // items held, the next call uses offset RequestCount.
+            var conferences = await _oneHubConferenceService.GetConferencesAsync(offset, OneHubConferenceOrderBy.StartTime, Common.OneHubOrderDirection.Descending, RequestCount);
 
             _conferences.AddRange(conferences);
         }
@@ -117,12 +117,13 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
     {
         if (isGranted)
         {
-            // Fire-and-forget: a failed reload is not observed here.
-            _ = LoadAsync(true);
+            // Fire-and-forget: a failed reload is logged.
+            _ = LoadAsync(true).ContinueWith(t => _logger.Error(t.Exception), CancellationToken.None,
+                TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.Default);
         }
         else
         {
-            CleanUpData();
+            _ = CleanUpDataAsync();
         }
     }
 
@@ -140,11 +141,12 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
         if (servicesConnectionStatus.Connected)
         {
             // Any state other than Connected clears the list, not only Disconnected.
-            _ = LoadAsync(true);
+            _ = LoadAsync(true).ContinueWith(t => _logger.Error(t.Exception), CancellationToken.None,
+                TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.Default);
         }
         else
         {
-            CleanUpData();
+            _ = CleanUpDataAsync();
         }
     }
 
@@ -188,11 +190,15 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
             return;
         }
 
-        var conference = new OneHubConference(e.Conference);
-
         await _semaphore.WaitAsync();
         try
         {
+            if (_conferences.Items.Any(cached => cached.Id == conferenceId))
+            {
+                return;
+            }
+
+            var conference = new OneHubConference(e.Conference);
             _conferences.Edit(innerList =>
             {
                 // New conferences go to the head, matching the descending start-time order of
@@ -397,7 +403,7 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
         // exceed it.
         var count = conferences.Count;
 
-        if (count < MaxEntriesBeforeDiscard)
+        if (count <= MaxEntriesBeforeDiscard)
         {
             return;
         }
@@ -421,12 +427,25 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
         // The snapshot is taken before Clear, so the removed entries can still be disposed
         // afterwards.
         var databaseEntries = _conferences.Items;
-        // Runs without the semaphore, so it can interleave with a load or insert in progress.
+        // Callers hold the semaphore, so it does not interleave with a load or insert in progress.
         _conferences.Clear();
 
         foreach (var databaseEntry in databaseEntries)
         {
             databaseEntry.Dispose();
+        }
+    }
+
+    private async Task CleanUpDataAsync()
+    {
+        await _semaphore.WaitAsync();
+        try
+        {
+            CleanUpData();
+        }
+        finally
+        {
+            _semaphore.Release();
         }
     }
 
@@ -436,10 +455,10 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
         {
             if (disposing)
             {
-                // The semaphore is disposed before the subscriptions. An event arriving in between
-                // can hit a disposed semaphore.
-                _semaphore?.Dispose();
+                // The subscriptions are removed before the semaphore is disposed, so no new event
+                // reaches a disposed semaphore.
                 _cleanUp?.Dispose();
+                _semaphore?.Dispose();
             }
 
             _disposed = true;
