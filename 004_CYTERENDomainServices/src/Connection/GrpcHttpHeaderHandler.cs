@@ -39,9 +39,9 @@ public class GrpcHttpHeaderHandler : DelegatingHandler
         }
         catch (OperationCanceledException _)
         {
-            // A cancelled request is reported as an empty 200 response instead of throwing, so
-            // callers cannot tell it apart from success by status code.
-            return new HttpResponseMessage(HttpStatusCode.OK);
+            // A cancelled request is passed on to the caller, so
+            // callers can tell it apart from success.
+            throw;
         }
     }
 }
