@@ -268,6 +268,8 @@ public class OneHubConnectionService : IOneHubConnectionService
         else if (connection is { IsConnected: false })
         {
             _logger.Debug("Disconnect");
+            // Cancel first so a running recovery ends and releases the lock.
+            await ResetConnectionTokenAsync();
             await RunExclusive(() => DisconnectAsync(OneHubServiceConnectionState.Disconnected));
         }
     }
