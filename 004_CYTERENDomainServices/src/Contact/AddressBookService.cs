@@ -93,14 +93,18 @@ namespace CYTEREN.Domain.Services.Contact
             _logger.Trace(reload ? "Enqueue reload list" : "Enqueue load list");
 
             CancellationToken token;
+            CancellationTokenSource tokenSource = new();
             lock (_lock)
             {
-                CancellationTokenSource tokenSource = new();
+                if (reload)
+                {
+                    _tokenSources.ForEach(x => x.Cancel());
+                }
                 token = tokenSource.Token;
                 _tokenSources.Add(tokenSource);
             }
 
-            Enqueue(async () =>
+            Func<Task> load = async () =>
             {
                 // A load enqueued before the last ClearCache was cancelled here, so a stale page
                 // never runs against the newly cleared list.
@@ -118,7 +122,12 @@ namespace CYTEREN.Domain.Services.Contact
                         _addressBookFilter = addressBookFilter;
                     }
 
+                    IReadOnlyList<OneHubContact> removed = _contacts.Items;
                     _contacts.Clear();
+                    foreach (OneHubContact contact in removed)
+                    {
+                        contact.Dispose();
+                    }
                 }
 
                 // If no filter has ever been given, the default applies: all folders, no search
@@ -153,6 +162,24 @@ namespace CYTEREN.Domain.Services.Contact
                 // return the same contact; only ids not already in the list are added.
                 HashSet<string> existingIds = _contacts.Items.Select(c => c.Id).ToHashSet();
                 _contacts.AddRange(contacts.Where(c => !existingIds.Contains(c.Id)));
+            };
+
+            Enqueue(async () =>
+            {
+                try
+                {
+                    await load();
+                }
+                finally
+                {
+                    lock (_lock)
+                    {
+                        if (_tokenSources.Remove(tokenSource))
+                        {
+                            tokenSource.Dispose();
+                        }
+                    }
+                }
             });
         }
 
