@@ -557,6 +557,7 @@ public class OneHubFavoriteService : OneHubService<FavoriteServiceClient>, IOneH
             favoriteGroup.Favorites.Remove(favorite);
             _favorites.Remove(favoriteId);
             _favoriteToGroup.Remove(favoriteId);
+            favorite.Dispose();
         });
     }
 
