@@ -195,7 +195,7 @@ public class OneHubFaxService : OneHubService<FaxServiceClient>, IOneHubFaxServi
             // Streaming call made on Service directly rather than through ExecuteWithRetryAsync,
             // so a failure here is not retried and falls to the catch, which returns an empty
             // string.
-            var stream = Service.SendFax();
+            using var stream = Service.SendFax();
 
             foreach (var faxFileChunk in faxFileChunks)
             {
@@ -233,7 +233,7 @@ public class OneHubFaxService : OneHubService<FaxServiceClient>, IOneHubFaxServi
             // All chunks are buffered in memory first, so no file is created when the download
             // stream fails partway.
             var faxFileChunks = new List<byte[]>();
-            var stream = Service.DownloadFaxFile(new DownloadFaxFileRequest { FaxId = new FaxId { Id = id } });
+            using var stream = Service.DownloadFaxFile(new DownloadFaxFileRequest { FaxId = new FaxId { Id = id } });
 
             await foreach (var data in stream.ResponseStream.ReadAllAsync())
             {
