@@ -90,6 +90,7 @@ public class OneHubFmcPhoneService : OneHubService<FmcPhoneService.FmcPhoneServi
         catch (Exception e)
         {
             Logger.Error(e);
+            throw;
         }
     }
 
@@ -127,6 +128,7 @@ public class OneHubFmcPhoneService : OneHubService<FmcPhoneService.FmcPhoneServi
         catch (Exception e)
         {
             Logger.Error(e);
+            throw;
         }
     }
 
@@ -306,9 +308,9 @@ public class OneHubFmcPhoneService : OneHubService<FmcPhoneService.FmcPhoneServi
             if (await GetCachedFmcPhoneAsync(fmcPhoneId) != null)
             {
                 Logger.Warn("Fmc phone " + fmcPhoneId + " already cached");
-                // Returns rather than continues, so once an already cached id is met, the
-                // remaining phones in this same created event are not added either.
-                return;
+                // Skips only this already cached id; the remaining phones in this same created
+                // event are still added.
+                continue;
             }
 
             var oHFmcPhone = new Models.OneHubFmcPhone(fmcPhone);
