@@ -24,6 +24,8 @@ namespace CYTEREN.Domain.Services.Headsets
     {
         private readonly IOneHubMeService _oneHubMeService;
         private IHeadsets _headsets;
+        private IDisposable _presenceSubscription;
+        private IDisposable _connectionSubscription;
 
         public IObservable<HeadsetActionEvent> HeadsetActionPressed => _headsetActionPressed.AsObservable();
         private readonly ReplaySubject<HeadsetActionEvent> _headsetActionPressed = new(1);
@@ -50,12 +52,12 @@ namespace CYTEREN.Domain.Services.Headsets
             
             _oneHubMeService = oneHubMeService ?? Locator.Current.GetService<IOneHubMeService>();
             oneHubPresenceService ??= Locator.Current.GetService<IOneHubPresenceService>();
-            oneHubPresenceService.UserPresenceStateChanged.Subscribe(OnPresenceStateChanged);
+            _presenceSubscription = oneHubPresenceService.UserPresenceStateChanged.Subscribe(OnPresenceStateChanged);
 
             oneHubConnectionService ??= Locator.Current.GetService<IOneHubConnectionService>();
             // Only the connected flag is passed on, so other changes in the connection state still
             // cause repeated calls.
-            oneHubConnectionService.ServicesConnectionStatusChanged.Select(connectionState => connectionState.Connected).Subscribe(HandleConnectionState);
+            _connectionSubscription = oneHubConnectionService.ServicesConnectionStatusChanged.Select(connectionState => connectionState.Connected).Subscribe(HandleConnectionState);
         }
 
         public void InitializeHeadsetSdks()
@@ -132,6 +134,10 @@ namespace CYTEREN.Domain.Services.Headsets
         
         public void Dispose()
         {
+            _presenceSubscription?.Dispose();
+            _presenceSubscription = null;
+            _connectionSubscription?.Dispose();
+            _connectionSubscription = null;
             _headsets?.Dispose();
             _headsets = null;
         }
