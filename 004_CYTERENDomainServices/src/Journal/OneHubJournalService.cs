@@ -184,7 +184,7 @@ namespace CYTEREN.Domain.Services.Journal
         public async Task EditJournalEntryCommentAsync(string id, string comment)
         {
             ValidateUtils.EnsureNotNullOrEmpty(id, nameof(id));
-            ValidateUtils.EnsureNotNullOrEmpty(id, nameof(comment));
+            ValidateUtils.EnsureNotNullOrEmpty(comment, nameof(comment));
 
             try
             {
