@@ -191,7 +191,7 @@ public class OneHubMeService : OneHubService<MeServiceClient>, IOneHubMeService
     {
       // The avatar is streamed directly, without the retry wrapper, because a client stream cannot
       // be replayed. Any failure is logged and swallowed.
-      var stream = Service.UpdateAvatar();
+      using var stream = Service.UpdateAvatar();
       // The avatar is sent in 1024-byte chunks. For example, 2500 bytes go out as chunks of 1024,
       // 1024 and 452. Empty data sends no chunk and only completes the stream.
       for (var chunkOffset = 0; chunkOffset < avatarData.Length; chunkOffset += Size)
@@ -206,9 +206,9 @@ public class OneHubMeService : OneHubService<MeServiceClient>, IOneHubMeService
         });
       }
 
-      // The response of the client stream is not awaited, so server-side rejection is not observed
-      // here.
+      // The response of the client stream is awaited, so server-side rejection is logged here.
       await stream.RequestStream.CompleteAsync();
+      await stream.ResponseAsync;
     }
     catch (Exception e)
     {
