@@ -30,8 +30,8 @@ public class OneHubModule
 
   /// <summary>
   /// Replay size 1 hands a late subscriber the last value that actually changed. For a flag still
-  /// at its default false, nothing was ever pushed, so such a subscriber gets nothing until the
-  /// first real change.
+  /// at its default false, the constructor still pushes it once, so such a subscriber receives the
+  /// initial state.
   /// </summary>
   private readonly ReplaySubject<string?> _nameChanged = new(1);
   private readonly ReplaySubject<bool> _isActiveChanged = new(1);
@@ -41,12 +41,15 @@ public class OneHubModule
   internal OneHubModule(Jalvotro.Onehub.Api.V1.Module.Module module)
   {
     Id = module.ModuleId.Id;
-    // The setters only emit on a real change, so fields starting at false stay silent when the
-    // server also reports false.
+    // The setters only emit on a real change, so the flags are assigned and pushed directly here
+    // to announce their initial state even when the server reports false.
     SetName(module.Name);
-    SetIsActive(module.Active);
-    SetVisible(module.Visible);
-    SetReadOnly(module.ReadOnly);
+    IsActive = module.Active;
+    _isActiveChanged.OnNext(IsActive);
+    Visible = module.Visible;
+    _visibleChanged.OnNext(Visible);
+    ReadOnly = module.ReadOnly;
+    _readOnlyChanged.OnNext(ReadOnly);
   }
 
   internal void Update(Jalvotro.Onehub.Api.V1.Module.Module module)
