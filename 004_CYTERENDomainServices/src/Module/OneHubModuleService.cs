@@ -328,13 +328,21 @@ public class OneHubModuleService
 
 
 
-            // An empty result leaves the cache as it is. Modules that are no longer on the server
+            // An empty result clears the cache. Otherwise modules that are no longer on the server
             // are not removed here.
             if (result is null || result.Modules.Count <= 0)
 
             {
 
                 Logger.Debug("No modules returned");
+
+                if (result is not null)
+
+                {
+
+                    await ExecuteLockedAsync(() => _modules.Clear());
+
+                }
 
                 return;
 
