@@ -134,6 +134,8 @@ public partial class NeonService : INeonService
 
                 WindowUtils.TryActivateWindow(neonProcess.MainWindowHandle);
 
+                neonProcess.Dispose();
+
                 return;
 
             }
@@ -241,6 +243,8 @@ public partial class NeonService : INeonService
 
     {
 
+        lock (_neonLauncherStatusChanged)
+        {
         // Repeated statuses are suppressed, so observers see each transition only once.
         if (_neonLauncherStatus == neonLauncherStatus) return;
 
@@ -248,6 +252,7 @@ public partial class NeonService : INeonService
         _neonLauncherStatus = neonLauncherStatus;
 
         _neonLauncherStatusChanged.OnNext(neonLauncherStatus);
+        }
 
     }
 
@@ -514,6 +519,8 @@ public partial class NeonService : INeonService
                 // Runs whether the process exits or the wait fails, so the status always ends as
                 // Inactive.
                 SetLauncherStatus(NeonLauncherStatus.Inactive);
+
+                process.Dispose();
 
             }
 
