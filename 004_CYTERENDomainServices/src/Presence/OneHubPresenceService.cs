@@ -46,6 +46,7 @@ namespace CYTEREN.Domain.Services.Presence
         /// finally block.
         /// </summary>
         private readonly ConcurrentDictionary<string, Lazy<Task<OneHubPresenceState>>> _inflightSingleSubscriptions;
+        private readonly object _refCountLock = new object();
 
         public OneHubPresenceService(
             IOneHubConnectionService oneHubConnectionService = null,
@@ -700,7 +701,8 @@ namespace CYTEREN.Domain.Services.Presence
         {
             try
             {
-                // Fast-path cache hit — no lock needed, ConcurrentDictionary is thread-safe
+                // Fast-path cache hit — locked so it cannot interleave with the last unsubscribe
+                lock (_refCountLock)
                 if (cache.TryGetValue(id, out var cached))
                 {
                     var refCount = cached.IncrementRefCount();
@@ -758,6 +760,7 @@ namespace CYTEREN.Domain.Services.Presence
                 }, LazyThreadSafetyMode.ExecutionAndPublication)).Value.ConfigureAwait(false);
 
                 // Retrieve the shared result by reading from the cache directly
+                lock (_refCountLock)
                 if (cache.TryGetValue(id, out var presenceState))
                 {
                     var refCount = presenceState.IncrementRefCount();
@@ -798,16 +801,17 @@ namespace CYTEREN.Domain.Services.Presence
             Action<TDomain> logInitialState)
             where TDomain : OneHubPresenceState
         {
+            var result = new List<TDomain>();
             try
             {
                 // With resubscribe set, every id is treated as a miss, and the states returned are
                 // the existing cached objects.
-                var result = new List<TDomain>();
                 var missedIds = new List<string>();
 
                 var logPrefix = resubscribe ? "Resubscribe" : "Subscribe";
                 foreach (var id in ids)
                 {
+                    lock (_refCountLock)
                     if (!resubscribe && cache.TryGetValue(id, out var cached))
                     {
                         var refCount = cached.IncrementRefCount();
@@ -844,14 +848,19 @@ namespace CYTEREN.Domain.Services.Presence
                     // GetOrAdd keeps any object that already exists, so a resubscribe does not
                     // replace the instance that listeners hold. The initial values from this
                     // response are not applied to it.
-                    var state = cache.GetOrAdd(id, _ => convert(grpcState));
+                    TDomain state;
+                    long refCount = 0;
+                    lock (_refCountLock)
+                    {
+                        state = cache.GetOrAdd(id, _ => convert(grpcState));
+                        if (!resubscribe) refCount = state.IncrementRefCount();
+                    }
                     result.Add(state);
 
                     // References are added only for new subscriptions, so a resubscribe leaves the
                     // counts unchanged.
                     if (!resubscribe)
                     {
-                        var refCount = state.IncrementRefCount();
                         Logger.Trace($"Cache and return presence state for {logLabel} {id} -> {refCount}");
                         logInitialState(state);
                     }
@@ -862,9 +871,15 @@ namespace CYTEREN.Domain.Services.Presence
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                if (!resubscribe)
+                {
+                    foreach (var state in result)
+                    {
+                        state.DecrementRefCount();
+                    }
+                }
             }
-            // Any exception discards partial results, including references already added to cache
-            // hits.
+            // Any exception discards partial results and releases the references already added.
             return new List<TDomain>();
         }
 
@@ -889,6 +904,7 @@ namespace CYTEREN.Domain.Services.Presence
 
                 foreach (var id in ids)
                 {
+                    lock (_refCountLock)
                     if (cache.TryGetValue(id, out var cached))
                     {
                         var refCount = cached.DecrementRefCount();
