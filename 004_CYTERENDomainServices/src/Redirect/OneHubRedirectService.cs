@@ -234,9 +234,9 @@ public class OneHubRedirectService
                 (service, cancelToken) => service.GetRedirectsAsync(new GetRedirectsRequest(),
                     cancellationToken: cancelToken).ResponseAsync
             );
-            // A null or empty answer returns early and leaves the old cache in place rather than
-            // clearing it.
-            if (response is not {Redirects.Count: > 0})
+            // A null answer returns early and leaves the old cache in place; an empty answer
+            // clears it.
+            if (response is null)
             {
                 Logger.Debug("No redirects returned");
                 return;
