@@ -556,7 +556,7 @@ public sealed class SearchService : AsyncQueue<Func<Task>>, ISearchService
     {
       token.ThrowIfCancellationRequested();
       // The page index increments after the call, so the first request is page 0.
-      tempContactList = await _oneHubContactService.GetContactsAsync(PageSize, page++, searchTerm, "",
+      tempContactList = await _oneHubContactService.GetContactsAsync(PageSize, page++ * PageSize, searchTerm, "",
         OneHubContactDisplayType.Name, OneHubOrderDirection.Ascending);  // Ordering mandatory otherwise no search results
       if (tempContactList.Count == 0)
       {
@@ -600,10 +600,11 @@ public sealed class SearchService : AsyncQueue<Func<Task>>, ISearchService
           _searchResults.Clear();
           _searchResults.Dispose();
           _cancellationTokenSource = null;
+          _disposed = true;
         }
       }
-      // The flag is set after the lock is released, so a Search call racing with Dispose can still
-      // enter before it is set.
+      // The flag is set under the lock above, so a Search call racing with Dispose sees it; here it
+      // is also set when not disposing.
       _disposed = true;
     }
     // The base Dispose is called on every call, even when this instance was already disposed.
