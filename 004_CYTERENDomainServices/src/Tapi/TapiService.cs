@@ -163,7 +163,7 @@ public class TapiService : TspClientApi, ITapiService
                         {
                             // A participant without a stored subscription is not removed from TAPI
                             // either.
-                            if (!_disposableSubscriptions.TryGetValue(participant.CallParticipantId, out var subscription))
+                            if (!_disposableSubscriptions.TryRemove(participant.CallParticipantId, out var subscription))
                             {
                                 return;
                             }
@@ -185,9 +185,8 @@ public class TapiService : TspClientApi, ITapiService
                 try
                 {
                     // Disposing the group subscription also ends its participant tracking; the
-                    // entry stays in the dictionary, so a group coming back with the same id is
-                    // not tracked again.
-                    if (_disposableSubscriptions.TryGetValue(callGroup.CallGroupId, out var subscription))
+                    // entry is removed, so a group coming back with the same id is tracked again.
+                    if (_disposableSubscriptions.TryRemove(callGroup.CallGroupId, out var subscription))
                     {
                         subscription.Dispose();
                     }
