@@ -47,7 +47,7 @@ public class OneHubTranscriptionSession : IDisposable
     {
         // Repeating the same state neither resets the update time nor publishes, so the
         // five-minute limit counts from the last real change.
-        if (transcriptionState == TranscriptionState) return;
+        if (transcriptionState == TranscriptionState && _lastUpdate != DateTime.MinValue) return;
         SetLastUpdate();
         TranscriptionState = transcriptionState;
         _transcriptionStateChanged.OnNext(transcriptionState);
@@ -70,6 +70,7 @@ public class OneHubTranscriptionSession : IDisposable
         }
 
         _disposed = true;
+        _transcriptionStateChanged.OnCompleted();
     }
 
     public void Dispose()
