@@ -38,10 +38,10 @@ public class OneHubTranscriptionService : OneHubService<TranscriptionService.Tra
             List<OneHubTranscriptionSnippet> snippets = new List<OneHubTranscriptionSnippet>();
             foreach (Streamer streamer in transcriptionResult.Streamers)
                 participants.Add(new OneHubTranscriptionParticipant { StreamId = streamer.StreamId.Id });
-            // Assumes Summary is present; if it is null the exception is caught below and the
-            // whole result becomes empty content.
-            foreach (string keyword in transcriptionResult.Summary.Keywords)
-                keywords.Add(keyword);
+            // Summary may be absent; the keywords and summary text are then left empty.
+            if (transcriptionResult.Summary != null)
+                foreach (string keyword in transcriptionResult.Summary.Keywords)
+                    keywords.Add(keyword);
             foreach (TranscriptionSnippet message in transcriptionResult.Messages)
                 snippets.Add(new OneHubTranscriptionSnippet { StreamId = message.StreamId.Id, Text = message.Snippet });
             return new OneHubTranscriptionContent
@@ -50,7 +50,7 @@ public class OneHubTranscriptionService : OneHubService<TranscriptionService.Tra
                 Participants = participants,
                 Snippets = snippets,
                 Title = transcriptionResult.Title,
-                Summary = transcriptionResult.Summary.Text,
+                Summary = transcriptionResult.Summary?.Text ?? string.Empty,
                 Keywords = keywords
             };
 
