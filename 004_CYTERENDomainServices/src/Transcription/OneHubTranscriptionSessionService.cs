@@ -320,7 +320,8 @@ public class OneHubTranscriptionSessionService : OneHubService<TranscriptionSess
             else
             {
                 Logger.Debug($"Transcription {transcriptionSession.SessionId}, title: {transcription.Title}, summary: {transcription.Summary}");
-                // Participants is nullable in the content model; a null list throws here.
+                // Participants is nullable in the content model; a null list is skipped here.
+                if (transcription.Participants != null)
                 foreach (var participant in transcription.Participants)
                 {
                     Logger.Debug($"Participant: {participant.Name}, {participant.PhoneNumber}, {participant.UserId}");
