@@ -125,7 +125,7 @@ public class OneHubUserService : OneHubService<UserService>, IOneHubUserService
                 // batch can therefore add fewer users than the server sent.
                 users.AddRange(
                     response.Users.Where(user => !string.IsNullOrEmpty(user.UserId?.Id))
-                            .Select(user => OneHubUtils.ConvertFromGrpcUser(user))
+                            .Select(user => AddOrUpdate(user.UserId.Id, user))
                             .WhereNotNull()
                             .ToList());
                 // Walks every user gathered so far, so earlier batches pass through CacheUser
@@ -211,7 +211,7 @@ public class OneHubUserService : OneHubService<UserService>, IOneHubUserService
             var avatarChunks = new List<byte[]>();
             // The picture arrives as a server stream. Its chunks are joined in arrival order, so
             // chunks of 4, 4 and 2 bytes give a 10-byte array.
-            var responseReader = Service.GetAvatar(new GetAvatarRequest { UserId = OneHubUtils.ConvertToGrpcUserId(userId) });
+            using var responseReader = Service.GetAvatar(new GetAvatarRequest { UserId = OneHubUtils.ConvertToGrpcUserId(userId) });
             await foreach (var response in responseReader.ResponseStream.ReadAllAsync())
             {
                 avatarChunks.Add(response.AvatarChunk.Data.ToByteArray());
