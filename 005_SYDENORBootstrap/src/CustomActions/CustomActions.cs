@@ -105,7 +105,7 @@ namespace SYDENOR.Bootstrap.CustomActions
         {
             try
             {
-                var sc = new ServiceController("spooler");
+                using var sc = new ServiceController("spooler");
                 if (sc.Status == ServiceControllerStatus.Stopped ||
                     sc.Status == ServiceControllerStatus.StopPending)
                 {
@@ -165,6 +165,8 @@ namespace SYDENOR.Bootstrap.CustomActions
             try
             {
                 var srcMsiLogFile = session["MsiLogFileLocation"];
+                if (String.IsNullOrEmpty(srcMsiLogFile))
+                    return ActionResult.Success;
 
                 var fileName = Path.GetFileName(srcMsiLogFile);
                 var destFolder = Environment.GetFolderPath(
@@ -174,7 +176,7 @@ namespace SYDENOR.Bootstrap.CustomActions
                 if (!System.IO.Directory.Exists(destFolder))
                     System.IO.Directory.CreateDirectory(destFolder);
 
-                File.Copy(srcMsiLogFile, destMsiLogFile);
+                File.Copy(srcMsiLogFile, destMsiLogFile, true);
             }
             catch (Exception ex)
             {
