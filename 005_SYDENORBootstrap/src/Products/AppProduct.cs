@@ -49,7 +49,7 @@ namespace SYDENOR.Bootstrap.Products
                         OnProcess = OnProcessApp()
                     },
                     new Dir("neonapp", new Files(_featureApp, @"../../NeonApp/*.*")),
-                    new File(_featureApp, "../../lib/lyncsdk/lync2013.tlb/", new TypeLib
+                    new File(_featureApp, "../../lib/lyncsdk/lync2013.tlb", new TypeLib
                     {
                         Id = new System.Nullable<Guid>(new Guid("{B9AA1F11-F480-4054-A84E-B5D9277E40A8}")),
                         Advertise = true,
