@@ -510,7 +510,7 @@ namespace SolvaRia.TspClient
             {
                 try
                 {
-                    var sc = new ServiceController(serviceName);
+                    using var sc = new ServiceController(serviceName);
 
                     var timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
