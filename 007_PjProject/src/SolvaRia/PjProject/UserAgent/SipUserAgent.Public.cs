@@ -633,7 +633,7 @@ public sealed class SipUserAgent : SipUserAgentBase,
         _sipRecordingCompletedEventSubject.OnNext(
             new SipRecordingCompletedEvent(
                 context.SipCall,
-                context.FileName,
+                string.IsNullOrEmpty(context.FileName) ? file : context.FileName,
                 context.CustomContext,
                 rxFile,
                 txFile,
