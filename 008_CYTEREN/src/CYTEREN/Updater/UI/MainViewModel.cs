@@ -132,11 +132,9 @@ namespace CYTEREN.Updater.UI
         {
             ChangeState(State.Installing);
 
-            // Await is async void, so this line does not wait for the install call to finish and
-            // its failures are only logged; the info request below may run before the install
+            // The install call is awaited, so the info request below runs after the install
             // completes.
-            _updateClient.InstallUpdateAsync(new Empty())
-                .Await();
+            await _updateClient.InstallUpdateAsync(new Empty());
 
             var response = await _updateClient.GetInstallationInfoAsync(new Empty());
             // Any exit code other than zero counts as an error, for example an exit code of 1
@@ -157,7 +155,7 @@ namespace CYTEREN.Updater.UI
                 Process.Start(appExePath);
 
                 // The updater shuts down right after starting the app and does not wait for it.
-                System.Windows.Application.Current.Shutdown();
+                System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Application.Current.Shutdown);
             });
         }
 
@@ -205,7 +203,7 @@ namespace CYTEREN.Updater.UI
             var downloadFinished = false;
             var errorOccured = false;
 
-            var call = _updateClient.SubscribeDownloadProgressEvents(new Empty());
+            using var call = _updateClient.SubscribeDownloadProgressEvents(new Empty());
 
             await foreach (var response in call.ResponseStream.ReadAllAsync())
             {
