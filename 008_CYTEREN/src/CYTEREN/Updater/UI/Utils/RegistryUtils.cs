@@ -19,8 +19,8 @@ namespace CYTEREN.Updater.UI.Utils
 #pragma warning disable CA1416
                 // Opens the 64-bit view explicitly, so a 32-bit process does not read the
                 // redirected WOW6432Node branch.
-                var view = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-                var registryKey = view.OpenSubKey(@"SOFTWARE\CYTEREN\Updater");
+                using var view = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+                using var registryKey = view.OpenSubKey(@"SOFTWARE\CYTEREN\Updater");
 #pragma warning restore CA1416
 
                 if (registryKey == null)
