@@ -201,15 +201,20 @@ namespace SolvaRia.BusyLight
                         Logger.Error(e);
                         // On a failed setup the controller is dropped, so every later action
                         // returns early until use is switched off and on again.
+                        var failedController = _busyLightController;
                         _busyLightController = null;
                         _isBusyLightAttached = false;
+                        if (null != failedController)
+                        {
+                            failedController.OnBusylightChanged -= OnBusyLightControllerBusyLightChanged;
+                            failedController.Terminate();
+                        }
                     }
 
                     //do the immediate action depending on current mode
                     await CheckForAttachedDeviceAsync();
-                    // Turns the light off after switching on; CurrentBusyLightMode is not
-                    // reapplied here.
-                    await LightOffAsync();
+                    // Shows the stored CurrentBusyLightMode after switching on.
+                    await SetModeAsync(CurrentBusyLightMode, true);
                 }
                 else
                 {

@@ -69,22 +69,38 @@ public sealed class BusyLightServiceTests(DomainServicesFixture fixture) : IAsyn
         Assert.Equal(expected, Calls.TakeLast(expected.Length));
     }
 
+    /// <summary>Switches the light on: it turns off, then shows the mode stored while it was not in use.</summary>
     private static async Task UseLightAsync()
     {
         Light.UseKuandoBusyLight = true;
-        await ShownAsync(LightOff);
+        await Until(() => Calls.Count >= 2);
+        Assert.Equal(Call("Off"), Calls[0]);
         KuandoSDK.ClearCalls();
     }
 
     [Fact]
-    public async Task UseOnTurnsTheLightOffAndUseOffClosesTheController()
+    public async Task UseOnShowsTheStoredModeAndUseOffClosesTheController()
     {
-        Light.UseKuandoBusyLight = true;
-        Assert.True(Light.UseKuandoBusyLight);
-        await ShownAsync(LightOff);
+        await UseSoftPhoneAsync();
+        try
+        {
+            var me = Get<IOneHubMeService>();
+            await UseLightAsync();
+            await me.SetDoNotDisturbAsync(true);
+            await me.SetDoNotDisturbAsync(false);
+            await EndedWithAsync(Call("Off"), Call("Light", BusylightColor.Green, "Free"));
 
-        Light.UseKuandoBusyLight = false;
-        await ShownAsync([.. LightOff, .. LightOff, Call("Terminate")]);
+            Light.UseKuandoBusyLight = false;
+            await EndedWithAsync([.. LightOff, Call("Terminate")]);
+            KuandoSDK.ClearCalls();
+            Light.UseKuandoBusyLight = true;
+            Assert.True(Light.UseKuandoBusyLight);
+            await ShownAsync(Call("Off"), Call("Light", BusylightColor.Green, "Free"));
+        }
+        finally
+        {
+            await StopUsingSoftPhoneAsync();
+        }
     }
 
     /// <summary>
