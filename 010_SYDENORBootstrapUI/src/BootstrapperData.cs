@@ -569,7 +569,7 @@ namespace SYDENOR.Bootstrap.UI
 					// back to the INSTALLUPDATER variable and the package's own state.
 					if (isAppInstalled)
 					{
-						bundlePackage.RequestedInstallState = this.InstallUpdater == 1 ? RequestState.Present : RequestState.Absent;
+						bundlePackage.RequestedInstallState = this.InstallUpdater == 1 ? RequestState.Present : shouldRemove ? RequestState.Absent : RequestState.None;
 						this._bootstrapperApplication.Engine.Log(
 							LogLevel.Standard,
 							$"Requested state of updater package ({bundlePackage.Package}) set to {bundlePackage.RequestedInstallState}");
@@ -587,7 +587,7 @@ namespace SYDENOR.Bootstrap.UI
                     // decide.
                     if (isAppInstalled)
                     {
-                        bundlePackage.RequestedInstallState = shouldInstallGhostScript ? RequestState.Present : RequestState.Absent;
+                        bundlePackage.RequestedInstallState = shouldInstallGhostScript ? RequestState.Present : wantsFaxPrinter ? RequestState.None : RequestState.Absent;
                         this._bootstrapperApplication.Engine.Log(
                             LogLevel.Standard,
                             $"Requested state of Ghostscript package ({bundlePackage.Package}) set to {bundlePackage.RequestedInstallState} " +
@@ -607,7 +607,7 @@ namespace SYDENOR.Bootstrap.UI
                     var shouldInstallDocPrintPro = wantsFaxPrinter && !hasSufficientVersion;
                     if (isAppInstalled)
                     {
-                        bundlePackage.RequestedInstallState = shouldInstallDocPrintPro ? RequestState.Present : RequestState.Absent;
+                        bundlePackage.RequestedInstallState = shouldInstallDocPrintPro ? RequestState.Present : wantsFaxPrinter ? RequestState.None : RequestState.Absent;
                         this._bootstrapperApplication.Engine.Log(
                             LogLevel.Standard,
                             $"Requested state of eDocPrintPro package ({bundlePackage.Package}) set to {bundlePackage.RequestedInstallState} " +
@@ -763,7 +763,8 @@ namespace SYDENOR.Bootstrap.UI
 
 			// A forced request from preselection wins over the action-based defaults. Packages
 			// that are not present keep the engine's choice.
-			if (package.RequestedInstallState.HasValue)
+			// A package kept as it is (None) is still removed when the bundle is uninstalled.
+			if (package.RequestedInstallState.HasValue && !(package.RequestedInstallState == RequestState.None && this.PlannedAction == LaunchAction.Uninstall))
 			{
 				e.State = package.RequestedInstallState.Value;
 				return;
