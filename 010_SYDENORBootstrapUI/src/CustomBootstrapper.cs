@@ -89,11 +89,14 @@ namespace SYDENOR.Bootstrap.UI
                 else
                 {
                     // No window was made, either for an uninstall or because creating the view
-                    // failed; detection runs and the engine quits without planning anything here.
+                    // failed; the requested action runs here without an interface.
                     try
                     {
+                        var silentViewModel = new SilentViewModel(_bootstrapperData, Command.Action);
                         Engine.Detect();
                         Engine.CloseSplashScreen();
+                        await silentViewModel.ExecuteAsync();
+                        LogPresentError();
                         Engine.Quit(_bootstrapperData.Result);
                     }
                     catch (Exception ex)
@@ -237,13 +240,13 @@ namespace SYDENOR.Bootstrap.UI
 
             try
             {
-                var mainViewModel = new MainViewModel(bootstrapperData);
                 if (Command.Action != LaunchAction.Uninstall)
                 {
+                    var mainViewModel = new MainViewModel(bootstrapperData);
                     window = new MainView(mainViewModel);
-                    // Closing the window quits with 0 whatever the result, so an apply that has
-                    // not finished is not waited for.
-                    window.Closed += (_, _) => { Engine.Quit(0); };
+                    // Closing the window ends the message loop so Run logs and quits with the
+                    // current result; an apply that has not finished is not waited for.
+                    window.Closed += (_, _) => { window.Dispatcher.InvokeShutdown(); };
                 }
             }
             catch (Exception ex)
