@@ -181,8 +181,9 @@ public class UcLyncClient : LyncClient
 
             await InvokeOnStateChangedHandlersIfRequiredAsync();
         }
-        catch (Exception)
+        catch (Exception exception)
         {
+            _logger.Warn(exception, "Updating the connection state failed.");
         }
     }
 
