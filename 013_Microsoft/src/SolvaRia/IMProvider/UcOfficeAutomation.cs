@@ -170,8 +170,13 @@ public class UcOfficeAutomation : IAutomation
         {
             case AutomationModalities.uiaConversationModeAudio:
             case AutomationModalities.uiaConversationModeVideo:
-                // Only the first number is called; First throws when the list is empty.
-                phoneNumber = phoneNumbers.First();
+                // Only the first number is called; nothing is called when the list is empty.
+                phoneNumber = phoneNumbers.FirstOrDefault();
+                if (phoneNumber == null)
+                {
+                    break;
+                }
+
                 _logger.Info("Place call to: " + phoneNumber);
                 _officeIntegration.PlaceCall(phoneNumber);
                 break;
