@@ -11,6 +11,7 @@ public class UcOfficeBitmap : IStream
 {
     private STATSTG _statStG;
     private byte[] _byteArray;
+    private int _position;
 
     internal UcOfficeBitmap(object image)
     {
@@ -37,8 +38,8 @@ public class UcOfficeBitmap : IStream
     }
 
     /// <summary>
-    /// Always copies from offset 0, since there is no read position; cb must fit both the caller's
-    /// buffer and the stored bytes.
+    /// Copies from the current read position and advances it; cb must fit the caller's buffer,
+    /// and fewer bytes are returned when the stored bytes run out.
     /// </summary>
     public void Read(byte[] pv, int cb, nint pcbRead)
     {
@@ -52,14 +53,12 @@ public class UcOfficeBitmap : IStream
             throw new IndexOutOfRangeException();
         }
 
-        if (cb > _byteArray.Length)
-        {
-            throw new IndexOutOfRangeException();
-        }
+        int count = Math.Min(cb, _byteArray.Length - _position);
 
-        Buffer.BlockCopy(_byteArray, 0, pv, 0, cb);
+        Buffer.BlockCopy(_byteArray, _position, pv, 0, count);
+        _position += count;
         // Writes the count to pcbRead without a null check, so callers must pass a valid pointer.
-        Marshal.WriteInt32(pcbRead, cb);
+        Marshal.WriteInt32(pcbRead, count);
     }
 
     public void Revert()
