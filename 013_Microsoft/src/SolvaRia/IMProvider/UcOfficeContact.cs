@@ -231,15 +231,23 @@ namespace SolvaRia.IMProvider
         internal void AddSubscription() => Interlocked.Increment(ref _subscriptionCounter);
 
         /// <summary>
-        /// The check and the decrement are separate steps, so concurrent callers can both pass the
-        /// check.
+        /// The decrement is retried through compare-and-exchange, so concurrent callers never take
+        /// the counter below zero.
         /// </summary>
         internal void RemoveSubscription()
         {
             if (!IsSubscribed)
                 return;
 
-            int subscriptionCounter = Interlocked.Decrement(ref _subscriptionCounter);
+            int current, subscriptionCounter;
+            do
+            {
+                current = Volatile.Read(ref _subscriptionCounter);
+                if (current <= 0)
+                    return;
+                subscriptionCounter = current - 1;
+            }
+            while (Interlocked.CompareExchange(ref _subscriptionCounter, subscriptionCounter, current) != current);
             UnSubscriptionTimestamp = DateTime.Now;
             // Logs only the transition to no subscribers.
             if (subscriptionCounter == 0)
