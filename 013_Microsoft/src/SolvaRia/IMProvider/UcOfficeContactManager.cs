@@ -194,9 +194,10 @@ namespace SolvaRia.IMProvider
 				if (!contactUri.Contains("@")) // don't support telephone numbers yet
 					return null;
 
-				// A blacklisted address returns null here without checking its age; entries only
-				// expire when TryGetContact sees them from a lookup.
-				if (_eMailLookupBlackList.ContainsKey(contactUri))
+				// A blacklisted address returns null here while its entry is younger than the lookup's
+				// 60 minutes; older entries fall through so the lookup can expire and retry them.
+				if (_eMailLookupBlackList.TryGetValue(contactUri, out DateTime blacklistTimestamp)
+					&& (DateTime.Now - blacklistTimestamp).TotalMinutes < 60)
 					return null;
 
 				// first check the sip uri cach
@@ -306,6 +307,14 @@ namespace SolvaRia.IMProvider
 			_logger.Trace(jabberId ?? "");
 			if (TryGetCachedOfficeContact(jabberId, out UcOfficeContact officeContact))
 			{
+				if (isOwnContact)
+				{
+					lock (_lock)
+					{
+						_ownOfficeContact = officeContact;
+					}
+				}
+
 				return officeContact;
 			}
 
@@ -341,9 +350,9 @@ namespace SolvaRia.IMProvider
 
 				contact.Update(ucOfficeUser, true);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				// ignored
+				_logger.Error(ex.Message);
 			}
 		}
 
@@ -366,9 +375,9 @@ namespace SolvaRia.IMProvider
 				SendSearchProviderStateChanged(SearchProviderStatusType.ucProviderStatusSyncInProgress);
 				SendSearchProviderStateChanged(SearchProviderStatusType.ucProviderStatusSyncSucceeded);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				// ignored
+				_logger.Error(ex.Message);
 			}
 		}
 
@@ -377,9 +386,13 @@ namespace SolvaRia.IMProvider
 		/// </summary>
 		internal void UpdateUcOfficeContact(IUcOfficeUser ucOfficeUser)
 		{
-			if (!_cachedContactsById.TryGetValue(ucOfficeUser.Id, out UcOfficeContact? officeContact))
+			UcOfficeContact? officeContact;
+			lock (_lock)
 			{
-				return;
+				if (!_cachedContactsById.TryGetValue(ucOfficeUser.Id, out officeContact))
+				{
+					return;
+				}
 			}
 
 			officeContact.Update(ucOfficeUser, false);
@@ -469,7 +482,13 @@ namespace SolvaRia.IMProvider
 			IUcOfficeUser? ucOfficeUser;
 			// Addresses seen as Jabber IDs of earlier contacts are searched by Jabber ID, anything
 			// else by email.
-			if (_knownJabberIds.Contains(verifiedLookupValue))
+			bool isKnownJabberId;
+			lock (_lock)
+			{
+				isKnownJabberId = _knownJabberIds.Contains(verifiedLookupValue);
+			}
+
+			if (isKnownJabberId)
 			{
 				_logger.Trace("Lookup " + verifiedLookupValue + " by jabber id");
 				ucOfficeUser =
@@ -527,7 +546,11 @@ namespace SolvaRia.IMProvider
 
 			lock (_lock)
 			{
-				_cachedContacts.Add(officeContact);
+				if (!_cachedContacts.Contains(officeContact))
+				{
+					_cachedContacts.Add(officeContact);
+				}
+
 				if (!string.IsNullOrEmpty(officeContact.Id))
 				{
 					_cachedContactsById[officeContact.Id] = officeContact;
@@ -568,7 +591,14 @@ namespace SolvaRia.IMProvider
 		/// </summary>
 		private async void OnCleanUpTimerElapsed(object? sender)
 		{
-			await RemoveUnsubscribedContactsAsync();
+			try
+			{
+				await RemoveUnsubscribedContactsAsync();
+			}
+			catch (Exception ex)
+			{
+				_logger.Error(ex.Message);
+			}
 		}
 
 		private async Task RemoveUnsubscribedContactsAsync()
@@ -599,6 +629,11 @@ namespace SolvaRia.IMProvider
 					_logger.Trace("Remove timed out search result from cache: " + contactToRemove.Name);
 					_cachedContacts.Remove(contactToRemove);
 
+					if (!string.IsNullOrEmpty(contactToRemove.Id))
+					{
+						_cachedContactsById.Remove(contactToRemove.Id);
+					}
+
 					if (!string.IsNullOrEmpty(contactToRemove.Uri))
 					{
 						_cachedContactsBySipUri.Remove(contactToRemove.Uri);
@@ -627,8 +662,14 @@ namespace SolvaRia.IMProvider
 
 		private async Task RefreshSearchRequestsAsync()
 		{
-			// Iterates the list without the lock; the awaited calls inside do not modify it.
-			foreach (UcOfficeContact officeContact in _cachedContacts)
+			// Iterates a copy taken under the lock, since the list may change during the awaits.
+			List<UcOfficeContact> contacts;
+			lock (_lock)
+			{
+				contacts = new List<UcOfficeContact>(_cachedContacts);
+			}
+
+			foreach (UcOfficeContact officeContact in contacts)
 			{
 				await RefreshContactSearchResultAsync(officeContact);
 			}
