@@ -76,11 +76,11 @@ namespace SolvaRia.IMProvider
 			{
 				AddContact(contact);
 
-				// A contact of another type ends the loop, so later contacts in the array are not
-				// added.
+				// A contact of another type skips the rest of this iteration; later contacts in
+				// the array are still added.
 				if (contact is not UcOfficeContact officeContact)
 				{
-					return;
+					continue;
 				}
 
 				// AddContact already counted a subscription for this contact, so this adds a
