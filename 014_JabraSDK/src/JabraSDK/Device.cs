@@ -59,7 +59,7 @@ namespace JabraSDK
                 _leftEarbudStatusDelegate = LeftEarBudStatusEvent;
                 Helpers.NativeProvider.RegisterLeftEarbudStatus((ushort)DeviceId, _leftEarbudStatusDelegate);
             }
-            remove { }
+            remove { LeftEarbudStatusInput -= value; }
         }
 
         event EventHandler<LinkQualityEventArgs> _linkQualityInput;
@@ -735,7 +735,16 @@ namespace JabraSDK
         /// <summary>
         /// Gets the connected device bluetooth device id.
         /// </summary>
-        public virtual string GetConnectedDeviceName { get { return Marshal.PtrToStringAnsi(Helpers.NativeProvider.GetConnectedBtDeviceName((ushort)DeviceId)); } }
+        public virtual string GetConnectedDeviceName
+        {
+            get
+            {
+                var native = Helpers.NativeProvider.GetConnectedBtDeviceName((ushort)DeviceId);
+                var ret = Marshal.PtrToStringAnsi(native);
+                Helpers.NativeProvider.FreeString(native);
+                return ret;
+            }
+        }
 
         /// <summary>
         /// Gets a value indicating whether pairing list is supported.
