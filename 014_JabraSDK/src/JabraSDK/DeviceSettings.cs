@@ -294,13 +294,14 @@ namespace JabraSDK
             ButtonTakeOverEvent buttonTakeOverEvent = new ButtonTakeOverEvent();
             IntPtr buttonTakeOverEventPtr = IntPtr.Zero;
             IntPtr eventInfoPtr = IntPtr.Zero;
+            ButtonTakeOverEventInfo[] buttonTakeOverEventInfos = null;
             try
             {
 
                 if (configurableButtons != null && configurableButtons.Any())
                 {
                     buttonTakeOverEventPtr = Marshal.AllocHGlobal(Marshal.SizeOf<ButtonTakeOverEvent>());
-                    ButtonTakeOverEventInfo[] buttonTakeOverEventInfos = new ButtonTakeOverEventInfo[configurableButtons.Count];
+                    buttonTakeOverEventInfos = new ButtonTakeOverEventInfo[configurableButtons.Count];
                     eventInfoPtr = Marshal.AllocHGlobal(Marshal.SizeOf<ButtonTakeOverEventInfo>() * configurableButtons.Count);
                     int intEventInfoPtr = Marshal.SizeOf<ButtonTakeOverEventInfo>();
                     for (int i = 0; i < configurableButtons.Count; i++)
@@ -310,13 +311,16 @@ namespace JabraSDK
                         if (configurableButtons[i].Actions != null && configurableButtons[i].Actions.Count > 0)
                         {
                             buttonTakeOverEventInfos[i].ButtonEventTypeSize = configurableButtons[i].Actions.Count;
-                            ButtonTakeOverEventType buttonTakeOverEventType = new ButtonTakeOverEventType();
-                            // Only the first action's key is sent for each button, although the
-                            // count written above is the full action count.
-                            buttonTakeOverEventType.Key = (ushort)configurableButtons[i].Actions.ElementAt(0).Key;
-
-                            buttonTakeOverEventInfos[i].buttonTakeOverEventType = Marshal.AllocHGlobal(Marshal.SizeOf<ButtonTakeOverEventType>());
-                            Marshal.StructureToPtr(buttonTakeOverEventType, buttonTakeOverEventInfos[i].buttonTakeOverEventType, false);
+                            int eventTypeSize = Marshal.SizeOf<ButtonTakeOverEventType>();
+                            // One event type is written per action, matching the count written
+                            // above.
+                            buttonTakeOverEventInfos[i].buttonTakeOverEventType = Marshal.AllocHGlobal(eventTypeSize * configurableButtons[i].Actions.Count);
+                            for (int j = 0; j < configurableButtons[i].Actions.Count; j++)
+                            {
+                                ButtonTakeOverEventType buttonTakeOverEventType = new ButtonTakeOverEventType();
+                                buttonTakeOverEventType.Key = (ushort)configurableButtons[i].Actions.ElementAt(j).Key;
+                                Marshal.StructureToPtr(buttonTakeOverEventType, buttonTakeOverEventInfos[i].buttonTakeOverEventType + j * eventTypeSize, false);
+                            }
 
                             // Buttons without actions are not written into the native array, so
                             // those slots keep whatever the unmanaged block already held.
@@ -340,6 +344,13 @@ namespace JabraSDK
             }
             finally
             {
+                if (buttonTakeOverEventInfos != null)
+                {
+                    foreach (ButtonTakeOverEventInfo eventInfo in buttonTakeOverEventInfos)
+                    {
+                        Marshal.FreeHGlobal(eventInfo.buttonTakeOverEventType);
+                    }
+                }
                 Marshal.FreeHGlobal(eventInfoPtr);
                 Marshal.FreeHGlobal(buttonTakeOverEventPtr);
             }
@@ -432,6 +443,7 @@ namespace JabraSDK
                 }
             }
 
+            Helpers.NativeProvider.FreePairingList(pairingListPtr);
             return pairedDevices;
         }
 
