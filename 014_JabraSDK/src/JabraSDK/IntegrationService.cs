@@ -67,7 +67,7 @@ namespace JabraSDK
 
             if (clientVersion == null)
             {
-                throw new ArgumentNullException("Client version cannot be null", "ClientVersion");
+                throw new ArgumentNullException("ClientVersion", "Client version cannot be null");
             }
 
             if (connected)
