@@ -46,9 +46,16 @@ namespace JabraSDK
 
 		public override int GetHashCode()
 		{
-			// EqualityComparer<byte[]>.Default hashes the array by reference, while Equals
-			// compares contents.
-			return -1984154133 + EqualityComparer<byte[]>.Default.GetHashCode(Address);
+			// The hash is computed from the array contents, matching Equals.
+			unchecked
+			{
+				int hash = -1984154133;
+				foreach (byte b in Address)
+				{
+					hash = hash * 31 + b;
+				}
+				return hash;
+			}
 		}
 	}
 }
