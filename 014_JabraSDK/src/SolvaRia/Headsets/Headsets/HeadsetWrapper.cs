@@ -107,9 +107,8 @@ namespace SolvaRia.Headsets.Headsets
             if (_yealinkDeviceServiceWrapper is not null)
                 connectedHeadsets.AddRange(_yealinkDeviceServiceWrapper.GetConnectedHeadsets());
 
-            // HID handsets are always appended. When Gigaset is disabled the cached list may still
-            // hold devices from earlier, because teardown disposes them but does not clear the
-            // list.
+            // HID handsets are always appended. When Gigaset is disabled, teardown disposes the
+            // devices and clears the list.
             connectedHeadsets.AddRange(GetConnectedHandsets());
             return connectedHeadsets;
         }
@@ -623,13 +622,15 @@ namespace SolvaRia.Headsets.Headsets
         #region HID devices handling
 
         /// <summary>
-        /// A successful search replaces the cached list. Any exception is swallowed without
-        /// logging, and the list keeps its previous content.
+        /// The previous devices are released first, then a successful search replaces the cached
+        /// list. Any exception is logged.
         /// </summary>
         private void InitializeHidDevices()
         {
             try
             {
+                UnInitializeHidDevices();
+
                 // Find supported devices
                 _cachedHandsetDevices = HidUtils.SearchSupportedHidDevices();
 
@@ -641,13 +642,14 @@ namespace SolvaRia.Headsets.Headsets
                     device.HangupEventReceived += OnEndCallPressed;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.Error(e);
             }
         }
 
         /// <summary>
-        /// Devices are disposed but kept in the list, so a later Initialize replaces them. If an
+        /// Devices are disposed and the list is cleared. If an
         /// exception occurs, the devices after the failing one are neither unsubscribed nor
         /// disposed.
         /// </summary>
@@ -663,9 +665,12 @@ namespace SolvaRia.Headsets.Headsets
 
                     device.Dispose();
                 }
+
+                _cachedHandsetDevices = new();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.Error(e);
             }
         }
 
