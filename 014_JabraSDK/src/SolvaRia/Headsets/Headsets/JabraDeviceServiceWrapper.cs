@@ -208,12 +208,12 @@ namespace SolvaRia.Headsets.Headsets
                 }
 
 
-                // Cuts the message at the last '}', which drops that brace and anything after it.
-                // For "a{b}c" the logged text is "a{b".
+                // Cuts the message after the last '}', which keeps that brace and drops anything after it.
+                // For "a{b}c" the logged text is "a{b}".
                 var jsonEnd = logMessage.LastIndexOf('}');
                 if (jsonEnd != -1)
                 {
-                    logMessage = logMessage.Remove(jsonEnd);
+                    logMessage = logMessage.Remove(jsonEnd + 1);
                 }
 
                 Logger.Trace(logMessage ?? "");
