@@ -503,11 +503,14 @@ namespace SolvaRia.Headsets.Headsets
         }
 
         /// <summary>
-        /// Unlocks only when no ringer, hook or busy light state is active. Clearing _deviceService
+        /// Clears the cached ringer, hook and busy light state and releases the lock. Clearing _deviceService
         /// stops any further events from being raised to the service.
         /// </summary>
         public void Dispose()
         {
+            IsBusylightOn = false;
+            IsRinging = false;
+            IsOffHook = false;
             LockReleaseIfUnused();
             _deviceService = null;
         }
