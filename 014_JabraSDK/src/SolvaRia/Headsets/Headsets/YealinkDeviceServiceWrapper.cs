@@ -187,19 +187,20 @@ public class YealinkDeviceServiceWrapper : AsyncQueue<Func<Task>>, IDisposable
 
                 try
                 {
-                    // Returning here skips setting _disposed, so a later Dispose call goes through
-                    // this block again.
-                    if (this._deviceService == null)
-                        return;
-                    this._deviceService.FirstScanDone -= this.OnFirstScanDone;
-                    this._deviceService.DeviceAdded -= this.OnDeviceAdded;
-                    this._deviceService.DeviceRemoved -= this.OnDeviceRemoved;
-                    this._deviceService.RawButtonInput -= this.OnRawButtonInput;
-                    this._deviceService.TranslatedButtonInput -= this.OnTranslatedButtonInput;
-                    // Handlers are detached before Uninitialize, so no SDK callback reaches this
-                    // object while it is being torn down.
-                    this._deviceService.Uninitialize();
-                    this._deviceService = null;
+                    // Without a device service there is nothing to detach or uninitialize.
+                    if (this._deviceService != null)
+                    {
+                        this._deviceService.FirstScanDone -= this.OnFirstScanDone;
+                        this._deviceService.DeviceAdded -= this.OnDeviceAdded;
+                        this._deviceService.DeviceRemoved -= this.OnDeviceRemoved;
+                        this._deviceService.RawButtonInput -= this.OnRawButtonInput;
+                        this._deviceService.TranslatedButtonInput -= this.OnTranslatedButtonInput;
+                        this._deviceService.SoftPhoneFocusChangeInput -= this.OnSoftPhoneFocusChangeInput;
+                        // Handlers are detached before Uninitialize, so no SDK callback reaches this
+                        // object while it is being torn down.
+                        this._deviceService.Uninitialize();
+                        this._deviceService = null;
+                    }
                 }
                 catch (Exception e)
                 {
