@@ -183,11 +183,12 @@ public class DeferredItemsControl : ItemsControl
 
 	private DeferredMaterializationManager EnsureManager()
 	{
-		// Switching to the global queue disposes any local manager, so a control never feeds two
-		// queues.
+		// Switching to the global queue lets any local manager run the actions still waiting in its
+		// queue and then dispose itself, so a control never feeds two queues.
 		if (UseGlobalQueue)
 		{
-			_localManager?.Dispose();
+			var previous = _localManager;
+			previous?.Enqueue(previous.Dispose);
 			_localManager = null;
 			// The global manager is shared per dispatcher. MaxPerTick and the time budget passed
 			// here come from whichever control calls it.
@@ -198,7 +199,7 @@ public class DeferredItemsControl : ItemsControl
 			{ TimeBudgetPerTickMs = TimeBudgetPerTickMs };
 		else
 		{
-			_localManager.MaxPerTick = MaxPerTick;
+			_localManager.MaxPerTick = Math.Max(1, MaxPerTick);
 			_localManager.TimeBudgetPerTickMs = TimeBudgetPerTickMs;
 		}
 		return _localManager;
