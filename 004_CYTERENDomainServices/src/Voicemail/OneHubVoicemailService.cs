@@ -217,7 +217,7 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
             var voiceMailFileChunks = new List<byte[]>();
             // The server streams this call, so it goes straight through Service without the retry
             // wrapper. A broken stream fails the whole download.
-            var response = Service.DownloadVoicemailFile(new DownloadVoicemailRequest
+            using var response = Service.DownloadVoicemailFile(new DownloadVoicemailRequest
             {
                 VoicemailId = new VoicemailId
                 {
