@@ -40,16 +40,19 @@ namespace CYTEREN.Domain.Services.Group.Models
         public bool ReadOnly { get; set; }
 
         /// <summary>
-        /// The setters run against default field values. A false flag or a null name therefore
-        /// equals the current value, and nothing is emitted for it until it later changes.
+        /// The flags are assigned and pushed directly, so their initial state is emitted even when
+        /// it equals the default false.
         /// </summary>
         internal OneHubGroupMembership(string? id, string? name, bool isLoggedOn, bool visible, bool readOnly)
         {
             Id = id;
             SetName(name);
-            SetIsLoggedOn(isLoggedOn);
-            SetVisible(visible);
-            SetReadOnly(readOnly);
+            IsLoggedOn = isLoggedOn;
+            _isLoggedOnChanged.OnNext(isLoggedOn);
+            Visible = visible;
+            _visibleChanged.OnNext(visible);
+            ReadOnly = readOnly;
+            _readOnlyChanged.OnNext(readOnly);
         }
 
         internal void SetName(string? name)
