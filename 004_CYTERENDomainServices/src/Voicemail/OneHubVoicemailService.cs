@@ -503,9 +503,8 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
             var result = await ExecuteWithRetryAsync(async (service, cancellationToken) =>
                 await service.GetMailboxesAsync(new Empty(), cancellationToken: cancellationToken));
             
-            // When the server returns no mailboxes the existing cache is kept as it is, not
-            // cleared.
-            if(result is not { Mailboxes.Count: > 0 }) {
+            // A null answer keeps the existing cache; an empty answer clears it.
+            if(result is null) {
                 Logger.Debug("No mailboxes returned");
                 return;
             }
