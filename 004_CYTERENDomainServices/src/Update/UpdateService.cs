@@ -130,7 +130,8 @@ namespace CYTEREN.Domain.Services.Update
 
             // The path is fixed under Program Files, so a different install location makes this
             // fail.
-            if (ProcessUtils.TryOpenProcess(Path.Combine(programFilesPath, "CYTEREN\\Updater\\CYTEREN.Updater.UI.exe"), args.ToArray()) == null)
+            using var updater = ProcessUtils.TryOpenProcess(Path.Combine(programFilesPath, "CYTEREN\\Updater\\CYTEREN.Updater.UI.exe"), args.ToArray());
+            if (updater == null)
                 return false;
 
             ChangeState(UpdateState.InitializedUpdate);
