@@ -25,7 +25,7 @@ internal sealed class OutlookBrowser(int port) : IBrowser
         listener.Start();
 
         // Open the default browser using the auth url
-        Process.Start(new ProcessStartInfo(options.StartUrl) { UseShellExecute = true });
+        Process.Start(new ProcessStartInfo(options.StartUrl) { UseShellExecute = true })?.Dispose();
 
         try
         {
