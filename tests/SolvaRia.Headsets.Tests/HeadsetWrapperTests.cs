@@ -96,6 +96,20 @@ public class HeadsetWrapperTests : HeadsetTestBase
     }
 
     [Fact]
+    public void SwitchingJabraOffReleasesTheHeadsetLock()
+    {
+        Headsets.SetDnD(true);
+        Eventually(() => Jabra.IsBusylightOn);
+        Assert.True(Jabra.IsLocked);
+
+        Headsets.SetSupportedHeadsets(new SupportedHeadsets { EnableJabra = false });
+        Assert.False(Jabra.IsLocked);
+
+        Headsets.SetSupportedHeadsets(new SupportedHeadsets());
+        Eventually(() => Headsets.GetConnectedHeadsets().Count() == 4);
+    }
+
+    [Fact]
     public void CallStateReachesEveryHeadset()
     {
         Headsets.SetRinging(3, "0301234", "Ann");

@@ -27,7 +27,9 @@ public class UcOfficeIntegrationTests : IDisposable
     {
         public readonly List<string> Searches = [];
 
-        public override void PlaceCall(string phoneNumber) { }
+        public readonly List<string> Calls = [];
+
+        public override void PlaceCall(string phoneNumber) { lock (Calls) Calls.Add(phoneNumber); }
         public override void ShowChatSession(string jabberId) { }
         public override Task CreateMultiUserChatSessionAsync(string subject, List<string> jabberIds) => Task.CompletedTask;
 
@@ -41,7 +43,8 @@ public class UcOfficeIntegrationTests : IDisposable
         public override Task UnsubscribeOfficeUserAsync(string id) => Task.CompletedTask;
     }
 
-    private readonly Integration _integration = new(new User("2", "bob@chat.example", "Bob", "bob@corp.example"));
+    private readonly Integration _integration = new(new User("2", "bob@chat.example", "Bob", "bob@corp.example"),
+        new User("1", "me@chat.example", "Me", "me@corp.example"));
 
     public void Dispose() => _integration.Dispose();
 
@@ -71,5 +74,28 @@ public class UcOfficeIntegrationTests : IDisposable
 
         Assert.Equal(availability, Info(bob, "ucPresenceAvailability"));
         Assert.Equal(activity, Info(bob, "ucPresenceActivity"));
+    }
+
+    [Fact]
+    public async Task AudioCallToAContactWithoutANumberPlacesNothing()
+    {
+        Assert.NotNull(await LookupAsync(Client(_integration), "sip:bob@corp.example"));
+        dynamic automation = ((dynamic)_integration).GetInterface(OfficeVersion, Uc("OIInterface.oiInterfaceIAutomation"));
+
+        automation.StartConversation(Uc("AutomationModalities.uiaConversationModeAudio"), new[] { "sip:bob@corp.example" },
+            (dynamic)UcArray("AutomationModalitySettings"), Array.Empty<object>());
+
+        Assert.Empty(_integration.Calls);
+    }
+
+    [Fact]
+    public async Task OwnContactLookedUpBeforeSignInBecomesTheSelfContact()
+    {
+        var client = Client(_integration);
+        var me = await LookupAsync(client, "sip:me@corp.example");
+
+        await _integration.UpdateConnectionStateAsync(true, true);
+
+        Assert.Same(me, client.ContactManager.GetSelfContact());
     }
 }
