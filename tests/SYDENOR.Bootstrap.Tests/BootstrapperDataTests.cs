@@ -25,6 +25,23 @@ public class BootstrapperDataTests
         Assert.Equal((InstallationState.Applied, 0), (applied.InstallationState, applied.Result));
     }
 
+    [Theory]
+    [InlineData(LaunchAction.Modify, RequestState.None)]
+    [InlineData(LaunchAction.Uninstall, RequestState.Absent)]
+    public void APackageKeptOnModifyIsStillRemovedOnUninstall(LaunchAction action, RequestState planned)
+    {
+        var data = Data();
+        data.BundlePackages.Add(new BundlePackage(new System.Xml.Linq.XElement("WixPackageProperties",
+            new System.Xml.Linq.XAttribute("Package", "Updater"), new System.Xml.Linq.XAttribute("DisplayName", "CYTEREN Updater")))
+            { State = PackageState.Present, RequestedInstallState = RequestState.None });
+        data.PlannedAction = action;
+
+        var e = new PlanPackageBeginEventArgs("Updater", RequestState.Present);
+        data.OnPlanPackageBegin(e);
+
+        Assert.Equal(planned, e.State);
+    }
+
     /// <summary>The manifest of a bundle without packages, which Burn writes beside the assembly.</summary>
     static BootstrapperDataTests() => File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "BootstrapperApplicationData.xml"),
         "<BootstrapperApplicationData xmlns='http://schemas.microsoft.com/wix/2010/BootstrapperApplicationData'><WixBundleProperties DisplayName='CYTEREN' /></BootstrapperApplicationData>");

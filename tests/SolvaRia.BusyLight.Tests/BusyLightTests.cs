@@ -182,4 +182,15 @@ public sealed class BusyLightTests : IDisposable
         Assert.Equal(["Off", "Light", "Off", "Light", "Alert", "Off", "Light", "Terminate", "Off", "Light"],
             KuandoSDK.Calls.Select(call => call.Method));
     }
+
+    [Fact]
+    public async Task SwitchingUseOnShowsTheStoredMode()
+    {
+        await _light.SetModeAsync(BusyLightMode.BusyLightBusy);
+        KuandoSDK.Attach(_device);
+        _light.UseBusyLight = true;
+        await DrainAsync();
+
+        Assert.Equal([Call("Off"), Call("Light", BusylightColor.Red, "Busy")], KuandoSDK.Calls);
+    }
 }
