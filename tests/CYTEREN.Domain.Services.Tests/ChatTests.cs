@@ -1,3 +1,4 @@
+using System.Globalization;
 using CYTEREN.Domain.Models.Events;
 using CYTEREN.Domain.Services.Authentication;
 using CYTEREN.Domain.Services.Chat;
@@ -239,6 +240,22 @@ public class ChatTests(DomainServicesFixture fixture)
     }
 
     [Fact]
+    public void PresetAddedRightAfterStartKeepsTheStoredOnes()
+    {
+        var presets = Get<IChatStatusPresetsService>();
+        var stored = "stored " + Guid.NewGuid();
+        var added = "added " + Guid.NewGuid();
+        presets.AddChatStatusPreset(XmppPresenceState.DoNotDisturb, stored);
+
+        new ChatStatusPresetsService().AddChatStatusPreset(XmppPresenceState.Away, added);
+        var file = File.ReadAllText(CommonUtils.GetCombinedSettingsPath("chatstatuspresets.xml"));
+        Assert.Contains(stored, file);
+        Assert.Contains(added, file);
+
+        presets.RemoveChatStatusPreset(Items(presets.Connect()).Single(p => p.Message == stored));
+    }
+
+    [Fact]
     public void ArchiveRepliesAreParsedIntoCollectionsAndMessages()
     {
         var list = (IqCollectionListPacket)new ListIqProvider().parse(Parser("""
@@ -252,10 +269,27 @@ public class ChatTests(DomainServicesFixture fixture)
         var chat = (IqChatPacket)new ChatIqProvider().parse(Parser("""
             <chat xmlns='urn:xmpp:archive' with='bob@127.0.0.1' start='2025-05-05T08:00:00Z'>
             <from secs='0'><body>hi</body><messageid>m1</messageid></from><to secs='70'><body>a &lt;b&gt;</body><messageid>m2</messageid></to>
+            <from secs='80'><messageid>m3</messageid></from>
             <set xmlns='http://jabber.org/protocol/rsm'><first index='0'>0</first><last>1</last><count>2</count></set></chat>
             """), 0, null);
         Assert.Equal([(false, 0, "hi", "m1"), (true, 70, "a <b>", "m2")], chat.Messages.Select(m => (m.Outbound, m.Seconds, m.Body, m.MessageId)));
         Assert.Equal(2, chat.Set.Count);
+    }
+
+    [Fact]
+    public void ArchiveListRequestWritesTheGregorianYearInAnyCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            var request = new IqCollectionListRequest("", new DateTime(2025, 5, 5, 8, 0, 0, DateTimeKind.Utc), DateTime.MaxValue, 0);
+            Assert.Contains("start='2025-05-05T08:00:00.000Z'", request.toString());
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

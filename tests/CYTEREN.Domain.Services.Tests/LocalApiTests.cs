@@ -172,6 +172,26 @@ public class LocalApiTests(DomainServicesFixture fixture) : IAsyncLifetime
     }
 
     [Fact]
+    public async Task ContactSearchKeepsTheMatchesOfAnEarlierResolverWhenALaterOneFindsNone()
+    {
+        var first = AddIn.Connect().Knows(AddIn.Contact("Kurt", "Kramer", "+49 30 7770001"));
+        var api = first.Api;
+        OperationContext.Current = new OperationContext(new AddIn());
+        api.RegisterResolverCallback("Teams");
+        api.ResolverReady(true);
+        try
+        {
+            Assert.Equal("Kramer", (await api.FindContactsByNameAsync("kurt", default))!.Single().LastName);
+        }
+        finally
+        {
+            api.UnRegisterResolverCallback();
+            OperationContext.Current = new OperationContext(first);
+            api.UnRegisterResolverCallback();
+        }
+    }
+
+    [Fact]
     public void CalendarStateChangesWhenTheBusiestStateOfAllCalendarsDoes()
     {
         var api = AddIn.Connect().Api;

@@ -98,6 +98,33 @@ public class MeetingsTests(DomainServicesFixture fixture) : IAsyncLifetime
     }
 
     [Fact]
+    public async Task TranscriptPollingCarriesOnWhenOneCallsTranscriptCannotBeRead()
+    {
+        var calls = Get<IOneHubCallService>();
+        var sessions = Get<IOneHubTranscriptionSessionService>();
+        var (first, second) = (Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"));
+        var connected = Task.WhenAll(
+            WaitForAsync(calls.CallUpdated, c => c.Id == first && c.CallState == OneHubCallState.Connected),
+            WaitForAsync(calls.CallUpdated, c => c.Id == second && c.CallState == OneHubCallState.Connected));
+        await calls.PlaceCallAsync("+4930555997", first);
+        await calls.PlaceCallAsync("+4930555998", second);
+        await connected;
+        var unreadable = await sessions.StartTranscriptionAsync(first);
+        var readable = await sessions.StartTranscriptionAsync(second);
+
+        // The first call's transcript is gone from the server, so reading it fails.
+        fixture.Server.Act(s =>
+        {
+            var transcriptions = s.Account("u-alice").Transcriptions;
+            transcriptions.Remove(transcriptions.Single(t => t.SessionId?.Id == unreadable.SessionId));
+        });
+        var ready = WaitForAsync(sessions.TranscriptionReady, t => t.SessionId == readable.SessionId);
+        await calls.HangupCallAsync(first);
+        await calls.HangupCallAsync(second);
+        await ready;
+    }
+
+    [Fact]
     public async Task TranscriptionContentSnippetsAndSummaryTasksAreRead()
     {
         var content = await Get<IOneHubTranscriptionService>().GetTranscriptionContent("ai-1");

@@ -1,3 +1,4 @@
+using System.Reactive.Linq;
 using Jalvotro.Onehub.Api.V1.Types;
 using CYTEREN.Domain.Services.Capability;
 using CYTEREN.Domain.Services.Capability.Models;
@@ -108,6 +109,18 @@ public class SettingsTests(DomainServicesFixture fixture) : IAsyncLifetime
 
         await modules.DeactivateModuleAsync("m-recording");
         Assert.True(list.Items.Single(m => m.Id == "m-recording").IsActive);
+    }
+
+    [Fact]
+    public async Task ModuleTellsItsInitialStateToALateSubscriber()
+    {
+        using var list = Get<IOneHubModuleService>().Connect().AsObservableList();
+        var listed = WaitForAsync(list.CountChanged, n => n == 3);
+        fixture.Server.Grant("u-alice", "fkey_module_key");
+        await listed;
+        var queue = list.Items.Single(m => m.Id == "m-queue");
+        Assert.False(await queue.IsActiveChanged.FirstAsync().Timeout(TimeSpan.FromSeconds(5)));
+        Assert.False(await queue.ReadOnlyChanged.FirstAsync().Timeout(TimeSpan.FromSeconds(5)));
     }
 
     [Fact]
