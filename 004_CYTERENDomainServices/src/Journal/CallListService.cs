@@ -319,7 +319,7 @@ public class CallListService : ListService<OneHubJournalEntry, CallListFilter>, 
         }
         else
         {
-            if (!ListFilter.GroupId.Equals("NON_GROUP") && !string.IsNullOrEmpty(ListFilter.GroupId))
+            if (!ListFilter.GroupId.Equals(GroupFilter.GroupIdDefaultOwn) && !string.IsNullOrEmpty(ListFilter.GroupId))
             {
                 return false;
             }

@@ -630,9 +630,9 @@ public class OneHubMeService : OneHubService<MeServiceClient>, IOneHubMeService
       if (signalPhoneNumbers.All(x => !x.Enabled))
       {
         // NOTE: add an enabled default entry when no number is configured.
-        var personalUseCase = OneHubSignalPhoneNumber.Default();
-        personalUseCase.SetEnable(true);
-        signalPhoneNumbers.Add(personalUseCase);
+        var defaultSignalPhoneNumber = OneHubSignalPhoneNumber.Default();
+        defaultSignalPhoneNumber.SetEnable(true);
+        signalPhoneNumbers.Add(defaultSignalPhoneNumber);
       }
       else
       {
@@ -776,8 +776,7 @@ public class OneHubMeService : OneHubService<MeServiceClient>, IOneHubMeService
     // NOTE: Avoid permission propagation when the same event wasn't effective
     if (_permissions.TryGetValue(permission, out var isGranted) && e.Granted == isGranted) return;
     
-    isGranted = e.Granted;
-    CacheAndPublishPermission(permission, isGranted, true);
+    CacheAndPublishPermission(permission, e.Granted, true);
   }
 
   /// <summary>
@@ -813,8 +812,7 @@ public class OneHubMeService : OneHubService<MeServiceClient>, IOneHubMeService
 
   private void LogPermissions(IEnumerable<string> permissions)
   {
-    var collector = "Permissions:\n" + string.Join("\n", permissions.Select(p => $"- {p}"));
-    Logger.Debug(collector);
+    Logger.Debug("Permissions:\n" + string.Join("\n", permissions.Select(p => $"- {p}")));
   }
 
   #endregion

@@ -477,13 +477,13 @@ public class OneHubModuleService
 
     {
 
-        var activeModule = await GetCachedModuleAsync(moduleId);
+        var cachedModule = await GetCachedModuleAsync(moduleId);
 
-        if (activeModule is null) return;
+        if (cachedModule is null) return;
 
         // The module is found and then removed under two separate locks, so another edit can run
         // in between.
-        await ExecuteLockedAsync(() => { return _modules.Remove(activeModule); });
+        await ExecuteLockedAsync(() => { return _modules.Remove(cachedModule); });
 
     }
 

@@ -299,9 +299,7 @@ public partial class NeonService : INeonService
 
     {
 
-        var neonLauncherPath = GetNeonLauncherPath();
-
-        return File.Exists(neonLauncherPath);
+        return File.Exists(GetNeonLauncherPath());
 
     }
 
@@ -309,7 +307,7 @@ public partial class NeonService : INeonService
 
     /// <summary>
 
-    /// GetMeetingLink.
+    /// GetMeetingUrl.
 
     /// </summary>
 
@@ -354,7 +352,7 @@ public partial class NeonService : INeonService
 
         // Password and display name are URL-encoded, but the token and meeting id are inserted as
         // they are.
-        var meetigPasswordEncode = WebUtility.UrlEncode(joinPassword);
+        var meetingPasswordEncode = WebUtility.UrlEncode(joinPassword);
 
         var displayNameEncode = WebUtility.UrlEncode(displayName);
 
@@ -366,7 +364,7 @@ public partial class NeonService : INeonService
 
         {
 
-            linkUri = $"{joinMeetingHost}/?token={neonToken}&meetingId={meetingId}&displayName={displayNameEncode}&joinPassword={meetigPasswordEncode}&skipLobby={skipLobby}&muteMicrophone={muteMicrophone}&muteCamera={muteCamera}";
+            linkUri = $"{joinMeetingHost}/?token={neonToken}&meetingId={meetingId}&displayName={displayNameEncode}&joinPassword={meetingPasswordEncode}&skipLobby={skipLobby}&muteMicrophone={muteMicrophone}&muteCamera={muteCamera}";
 
         }
 
@@ -374,7 +372,7 @@ public partial class NeonService : INeonService
 
         {
 
-            linkUri = $"{joinMeetingHost}/?meetingId={meetingId}&displayName={displayNameEncode}&joinPassword={meetigPasswordEncode}&skipLobby={skipLobby}&muteMicrophone={muteMicrophone}&muteCamera={muteCamera}";
+            linkUri = $"{joinMeetingHost}/?meetingId={meetingId}&displayName={displayNameEncode}&joinPassword={meetingPasswordEncode}&skipLobby={skipLobby}&muteMicrophone={muteMicrophone}&muteCamera={muteCamera}";
 
         }
 
@@ -403,9 +401,7 @@ public partial class NeonService : INeonService
 
         // process parameter
 
-        var meetingParameter = "--url=\"" + meetingUrl + "\"";
-
-        return meetingParameter;
+        return "--url=\"" + meetingUrl + "\"";
 
     }
 

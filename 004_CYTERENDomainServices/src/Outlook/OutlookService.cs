@@ -540,17 +540,17 @@ public sealed class OutlookService : IOutlookService, IDisposable {
 			return;
 		}
 		try {
-			ContactFolderCollectionResponse? response = await _graphClient.Me.ContactFolders.GetAsync(_ => {
-				_.QueryParameters.Expand = ["childFolders"];
+			ContactFolderCollectionResponse? response = await _graphClient.Me.ContactFolders.GetAsync(request => {
+				request.QueryParameters.Expand = ["childFolders"];
 			});
 			if (response?.Value is { } folders) {
 				List<ContactFolderEx> contactFolders = [];
-				foreach (ContactFolder contactFolderEx in folders) {
-					contactFolders.Add(new ContactFolderEx(contactFolderEx));
-					if (contactFolderEx.ChildFolders is { Count: > 0 } childFolders) {
+				foreach (ContactFolder contactFolder in folders) {
+					contactFolders.Add(new ContactFolderEx(contactFolder));
+					if (contactFolder.ChildFolders is { Count: > 0 } childFolders) {
 						// Only one level of child folders is expanded; each child carries its
 						// parent's display name.
-						contactFolders.AddRange(childFolders.Select(contactFolder => new ContactFolderEx(contactFolder, contactFolderEx.DisplayName)));
+						contactFolders.AddRange(childFolders.Select(childFolder => new ContactFolderEx(childFolder, contactFolder.DisplayName)));
 					}
 				}
 				_cachedContactFolders.Edit(list => {

@@ -171,12 +171,9 @@ namespace CYTEREN.Domain.Services.Presence
                 });
         }
 
-        /// <summary>
-        /// The parameter holds group ids even though it is named userIds.
-        /// </summary>
-        public async Task<List<OneHubGroupPresenceState>> SubscribeGroupPresenceStatesAsync(List<string> userIds)
+        public async Task<List<OneHubGroupPresenceState>> SubscribeGroupPresenceStatesAsync(List<string> groupIds)
         {
-            return await SubscribeGroupPresenceStatesAsync(userIds, resubscribe: false);
+            return await SubscribeGroupPresenceStatesAsync(groupIds, resubscribe: false);
         }
 
         private async Task ReSubscribeGroupPresenceStatesAsync()

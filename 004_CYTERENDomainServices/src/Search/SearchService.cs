@@ -23,7 +23,6 @@ using CYTEREN.Domain.Services.User.Models;
 using CYTEREN.Domain.Utils;
 using CYTEREN.Domain.WCF.Services.Interfaces;
 using static SolvaRia.Utils.Utils.NLogConfigurator;
-using Monitor = System.Threading.Lock;
 
 namespace CYTEREN.Domain.Services.Search;
 
@@ -51,7 +50,7 @@ public sealed class SearchService : AsyncQueue<Func<Task>>, ISearchService
   /// <summary>
   /// Lock for <see cref="_cancellationTokenSource" />.
   /// </summary>
-  private readonly Monitor _lock = new();
+  private readonly Lock _lock = new();
 
   /// <summary>
   /// User service.

@@ -75,9 +75,9 @@ public class OneHubSipDeviceService( IOneHubConnectionService oneHubConnectionSe
          _sipDeviceConfigChangedSubject.OnNext( new OneHubSipDeviceConfig( networkHost, response.SipDeviceConfig.SipUserId.Id, response.SipDeviceConfig.Password, response.SipDeviceConfig.Realm, response.SipDeviceConfig.Port ) );
          return SoftPhoneName;
       }
-      catch( Exception uriEx )
+      catch( Exception ex )
       {
-         Logger.Error( uriEx );
+         Logger.Error( ex );
       }
 
       return null;

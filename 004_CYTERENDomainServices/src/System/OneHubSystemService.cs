@@ -110,18 +110,18 @@ public class OneHubSystemService : OneHubService<SystemService.SystemServiceClie
         {
             Logger.Trace("Try cache server version");
 
-            var client = await ExecuteWithRetryAsync(async (service, cancelToken) =>
+            var response = await ExecuteWithRetryAsync(async (service, cancelToken) =>
                 await service.GetServerVersionAsync(new Empty(), cancellationToken: cancelToken).ResponseAsync).
                 ConfigureAwait(false);
 
             // A missing version leaves ServerVersion unchanged rather than clearing it.
-            if (client?.Version == null)
+            if (response?.Version == null)
             {
                 Logger.Debug("Version");
                 return;
             }
 
-            var serverVersion = client.Version.ParseVersion();
+            var serverVersion = response.Version.ParseVersion();
 
             await ExecuteLockedAsync(() => ServerVersion = serverVersion);
 
@@ -139,11 +139,11 @@ public class OneHubSystemService : OneHubService<SystemService.SystemServiceClie
         {
             Logger.Trace("Try cache server version");
 
-            var client = await ExecuteWithRetryAsync(async (service, cancelToken) =>
+            var response = await ExecuteWithRetryAsync(async (service, cancelToken) =>
                 await service.GetWebServerConfigurationAsync(new Empty(), cancellationToken: cancelToken).ResponseAsync).
                 ConfigureAwait(false);
 
-            if (client == null)
+            if (response == null)
             {
                 Logger.Debug("Response was null");
                 return;
@@ -152,9 +152,9 @@ public class OneHubSystemService : OneHubService<SystemService.SystemServiceClie
             // A custom web port from authentication overrides the server's port, but the protocol
             // still follows the server's HTTPS flag.
             var port = _authenticationService.CustomWebPort ??
-                       (client.HttpsActive ? client.HttpsPort : client.HttpPort);
+                       (response.HttpsActive ? response.HttpsPort : response.HttpPort);
 
-            var protocol = client.HttpsActive ? "https:" : "http:";
+            var protocol = response.HttpsActive ? "https:" : "http:";
 
             // Convert.ToInt32 throws OverflowException for a port above int.MaxValue; the catch
             // below then leaves WebServerConfig unchanged.
@@ -223,9 +223,9 @@ public class OneHubSystemService : OneHubService<SystemService.SystemServiceClie
         List<InternalNumberBlock> federationInternalNumberBlocks,
         List<OneHubNumberRange> numberRanges)
     {
-        var maxLengthA = AppendToNumberRanges(localInternalNumberBlocks, numberRanges, fromFederation: false);
-        var maxLengthB = AppendToNumberRanges(federationInternalNumberBlocks, numberRanges, fromFederation: true);
-        var maxLength = Math.Max(maxLengthA, maxLengthB);
+        var localMaxLength = AppendToNumberRanges(localInternalNumberBlocks, numberRanges, fromFederation: false);
+        var federationMaxLength = AppendToNumberRanges(federationInternalNumberBlocks, numberRanges, fromFederation: true);
+        var maxLength = Math.Max(localMaxLength, federationMaxLength);
 
         // Uses the range count rather than maxLength, so blocks whose computed length is zero
         // still count as configured.

@@ -74,10 +74,9 @@ public class TapiService : TspClientApi, ITapiService
         }
 
         Tracking.TrackMetrics("PlaceCall", "TAPI");
-        var phoneNumberSource = PhoneNumberSource.IsFromTapi;
         // Fire-and-forget, so the TAPI callback returns at once; failures of the phone call are
         // not reported back here.
-        Task.Run(async () => await _phoneService.PlaceCallWithPhoneAsync(phoneNumber, string.Empty, phoneNumberSource, requestedClientCallId));
+        Task.Run(async () => await _phoneService.PlaceCallWithPhoneAsync(phoneNumber, string.Empty, PhoneNumberSource.IsFromTapi, requestedClientCallId));
     }
 
     protected override void OnAcceptCall(string clientCallId)
@@ -102,14 +101,12 @@ public class TapiService : TspClientApi, ITapiService
 
     protected override void OnForwardCall(string clientCallId, string phoneNumber)
     {
-        var phoneNumberSource = PhoneNumberSource.IsFromTapi;
-        Task.Run(async () => await _phoneService.ForwardAsync(clientCallId, phoneNumber, phoneNumberSource));
+        Task.Run(async () => await _phoneService.ForwardAsync(clientCallId, phoneNumber, PhoneNumberSource.IsFromTapi));
     }
 
     protected override void OnAttendedTransferCall(string clientCallId, string phoneNumber)
     {
-        var phoneNumberSource = PhoneNumberSource.IsFromTapi;
-        Task.Run(async () => await _phoneService.PlaceConsultationCallAsync(phoneNumber, clientCallId, phoneNumberSource));
+        Task.Run(async () => await _phoneService.PlaceConsultationCallAsync(phoneNumber, clientCallId, PhoneNumberSource.IsFromTapi));
     }
 
     protected override void OnPlayDtmf(string clientCallId, string digits)

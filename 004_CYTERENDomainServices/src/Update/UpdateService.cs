@@ -24,7 +24,7 @@ using NLog;
 using ReactiveUI;
 using CYTEREN.Utils;
 using SolvaRia.Utils.Utils;
-using LogManager = SolvaRia.Utils.Utils.NLogConfigurator;
+using NLogConfigurator = SolvaRia.Utils.Utils.NLogConfigurator;
 
 namespace CYTEREN.Domain.Services.Update
 {
@@ -47,7 +47,7 @@ namespace CYTEREN.Domain.Services.Update
             _authenticationService = ValidateUtils.EnsureService(authenticationService);
             oneHubConnectionService = ValidateUtils.EnsureService(oneHubConnectionService);
             oneHubSystemService = ValidateUtils.EnsureService(oneHubSystemService);
-            _logger = LogManager.GetLogger4CurrentClass();
+            _logger = NLogConfigurator.GetLogger4CurrentClass();
             _isAutoUpdateCheckEnabled = isAutoUpdateCheckEnabled;
             _autoUpdateCheckSkipVersion = autoUpdateCheckSkipVersion;
             _isUpdaterServiceInstalled = IsUpdaterServiceInstalled();
@@ -227,9 +227,9 @@ namespace CYTEREN.Domain.Services.Update
             bool isNetProgramm = _authenticationService.NetworkHost == "tel.example";
             // An explicit channel wins; Stable or any unlisted value keeps the default URL. The
             // host check only applies when the channel does not parse.
-            if (Enum.TryParse(appChannel, true, out ReleaseChannel base64Channel))
+            if (Enum.TryParse(appChannel, true, out ReleaseChannel releaseChannel))
             {
-                switch (base64Channel)
+                switch (releaseChannel)
                 {
                     case ReleaseChannel.Internal:
                         appCastUrl = "https://updates.example/clients/Windows/internal/appcast.xml";

@@ -96,8 +96,8 @@ public class OneHubUserService : OneHubService<UserService>, IOneHubUserService
             // A limit of 0 means all users are fetched
             var getAll = limit == 0;
 
-            var retry = true;
-            while (retry)
+            var fetchNextBatch = true;
+            while (fetchNextBatch)
             {
                 // With limit 120 the batches are 50, 50 and then 20. With limit 0 every batch asks
                 // for 50 until a short or empty batch arrives.
@@ -141,7 +141,7 @@ public class OneHubUserService : OneHubService<UserService>, IOneHubUserService
                  */
                 if ((!getAll && users.Count >= limit) || response.Users.Count < actualLimit)
                 {
-                    retry = false;
+                    fetchNextBatch = false;
                 }
                 else
                 {

@@ -24,7 +24,7 @@ public class VipService : IVipService
     private const string XmlRoot = "Vips";
 
     private readonly IOneHubUserIdLookupService _oneHubUserIdLookupService;
-    private readonly IEntityDetailsFactory _userPresenceFactory;
+    private readonly IEntityDetailsFactory _entityDetailsFactory;
     private readonly Logger _logger = NLogConfigurator.GetLogger4CurrentClass();
     private readonly SourceList<string> _vipUserIds = new();
     private readonly Lock _loadLock = new();
@@ -32,10 +32,10 @@ public class VipService : IVipService
     public VipService(
         IOneHubConnectionService? oneHubConnectionService = null,
         IOneHubUserIdLookupService? oneHubUserIdLookupService = null,
-        IEntityDetailsFactory? userPresenceFactory = null)
+        IEntityDetailsFactory? entityDetailsFactory = null)
     {
         _oneHubUserIdLookupService = ValidateUtils.EnsureService(oneHubUserIdLookupService);
-        _userPresenceFactory = ValidateUtils.EnsureService(userPresenceFactory);
+        _entityDetailsFactory = ValidateUtils.EnsureService(entityDetailsFactory);
         oneHubConnectionService = ValidateUtils.EnsureService(oneHubConnectionService);
 
         // DistinctUntilChanged stops repeated connected signals from reloading the file and
@@ -102,7 +102,7 @@ public class VipService : IVipService
     {
         // Stored ids may be in an older format, so a direct lookup is tried first and resolution
         // only on failure.
-        var userDetails = await _userPresenceFactory.CreateUserDetailsByUserIdAsync(userId); // works with userId
+        var userDetails = await _entityDetailsFactory.CreateUserDetailsByUserIdAsync(userId); // works with userId
         if (userDetails != null)
         {
             return userDetails;
@@ -118,7 +118,7 @@ public class VipService : IVipService
         // ... and update stored vip
         ReplaceVip(userId, mappedUserId);
 
-        return await _userPresenceFactory.CreateUserDetailsByUserIdAsync(mappedUserId); // works with oneHubUserId
+        return await _entityDetailsFactory.CreateUserDetailsByUserIdAsync(mappedUserId); // works with oneHubUserId
     }
 
     private async Task<string?> ResolveUserIdAsync(string id)
@@ -202,7 +202,7 @@ public class VipService : IVipService
     private void LoadVipUserIds()
     {
         var settingsPath = CommonUtils.GetCombinedSettingsPath(FileName);
-        var vipUserIds = XmlUtils.LoadXmlFile<List<string>>(settingsPath,(string?)null, XmlRoot)
+        var vipUserIds = XmlUtils.LoadXmlFile<List<string>>(settingsPath, null, XmlRoot)
             ?.Where((userId) => !string.IsNullOrEmpty(userId)).ToList();
 
         // A missing or unreadable file leaves the current list as it is rather than clearing it.

@@ -467,8 +467,7 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
         {
             // The using disposes the gRPC call when the loop ends or the token is cancelled.
             using var stream = service.SubscribeVoicemailEvents(new Empty(), cancellationToken: cancellationToken);
-            var responseStream = stream.ResponseStream.ReadAllAsync(cancellationToken);
-            await foreach (var response in responseStream)
+            await foreach (var response in stream.ResponseStream.ReadAllAsync(cancellationToken))
             {
                 // Event cases other than these three are ignored.
                 switch (response.VoicemailEventCase)
@@ -562,7 +561,7 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
         _voiceMailMovedSubject.OnNext((voiceMailId, (OneHubVoicemailFolder)e.NewFolder));
     }
     
-    private OneHubVoicemailEntry? ConvertToGrpVoicemailEntry(Jalvotro.Onehub.Api.V1.Types.Voicemail voiceMail)
+    private OneHubVoicemailEntry? ConvertFromGrpcVoicemail(Jalvotro.Onehub.Api.V1.Types.Voicemail voiceMail)
     {
         var localParticipant = voiceMail.LocalParticipant.ConvertToGrpcParticipant();
         var remoteParticipant = voiceMail.RemoteParticipant.ConvertToGrpcParticipant();

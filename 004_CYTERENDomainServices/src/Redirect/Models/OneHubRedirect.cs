@@ -159,32 +159,32 @@ public class OneHubRedirect
 
     private void SetRedirectTarget(RedirectTarget redirectTarget)
     {
-        var redirectTargetVm = new OneHubRedirectTarget((OneHubRedirectTargetType)redirectTarget.RedirectTargetCase, redirectTarget.PhoneNumber,
+        var newRedirectTarget = new OneHubRedirectTarget((OneHubRedirectTargetType)redirectTarget.RedirectTargetCase, redirectTarget.PhoneNumber,
             redirectTarget.Mailbox is not null ? new OneHubMailbox(redirectTarget.Mailbox.MailboxId.Id, redirectTarget.Mailbox.Name) : null);
         
         // Record struct equality compares type, number and mailbox by value, so re-applying an
         // identical target publishes nothing.
-        if (redirectTargetVm == RedirectTarget)
+        if (newRedirectTarget == RedirectTarget)
         {
             return;
         }
         
-        RedirectTarget = redirectTargetVm;
-        _redirectTargetChanged.OnNext(redirectTargetVm);
+        RedirectTarget = newRedirectTarget;
+        _redirectTargetChanged.OnNext(newRedirectTarget);
     }
 
     private void SetTimeout(Duration timeout)
     {
         // A Duration of 5 seconds becomes a TimeSpan of 00:00:05; the first call publishes unless
         // the timeout is zero, which equals the default.
-        var timeouted = timeout.ToTimeSpan();
-        if (timeouted == Timeout)
+        var newTimeout = timeout.ToTimeSpan();
+        if (newTimeout == Timeout)
         {
             return;
         }
 
-        Timeout = timeouted;
-        _timeoutChanged.OnNext(timeouted);
+        Timeout = newTimeout;
+        _timeoutChanged.OnNext(newTimeout);
     }
 
     private void SetLastDestinationPhoneNumber(string lastDestinationNumber)
