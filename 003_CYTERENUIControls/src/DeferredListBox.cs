@@ -217,8 +217,7 @@ public class DeferredListBox : ListBox
                 Path = new PropertyPath(nameof(AnimationDuration))
             });
 
-        var template = new DataTemplate { VisualTree = factory };
-        return template;
+        return new DataTemplate { VisualTree = factory };
     }
 
     /// <summary>

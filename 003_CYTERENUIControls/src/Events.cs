@@ -165,7 +165,7 @@ public class SelectionHelper : IDisposable
 			return false;
 		//--------------------
 
-		if ((DependencyObject)VisualTreeHelper.GetParent((DependencyObject)source) is Button)
+		if (VisualTreeHelper.GetParent((DependencyObject)source) is Button)
 			return false;
 		//--------------------
 

@@ -413,8 +413,8 @@ namespace CYTEREN.UI.Controls
             UpdateCellOccupancy(gridExFrame, false, false);
 
             var targetRowPositive = rowPositive + 1;
-            var gridRowEndDraggable = gridExFrame.Row + gridExFrame.Height - 1;
-            var gridColumnEndWidth = gridExFrame.Column + gridExFrame.Width - 1;
+            var gridRowEnd = gridExFrame.Row + gridExFrame.Height - 1;
+            var gridColumnEnd = gridExFrame.Column + gridExFrame.Width - 1;
 
             // A value of -1 means no change. Only non-negative results below are copied into the
             // drag info.
@@ -432,7 +432,7 @@ namespace CYTEREN.UI.Controls
                     resizeHeightAndTop =
                         GetResizedRowHeightTop(gridExFrame, targetRowPositive);
                     resizedColumnAndWidth = new PositionLength(-1,
-                        GetResizedWidthRight(gridExFrame, columnPositive, gridColumnEndWidth));
+                        GetResizedWidthRight(gridExFrame, columnPositive, gridColumnEnd));
                     break;
                 case HitType.UL:
                     resizeHeightAndTop =
@@ -441,13 +441,13 @@ namespace CYTEREN.UI.Controls
                     break;
                 case HitType.LR:
                     resizeHeightAndTop = new PositionLength(-1,
-                        GetResizedHeightBottom(gridExFrame, rowPositive, gridRowEndDraggable));
+                        GetResizedHeightBottom(gridExFrame, rowPositive, gridRowEnd));
                     resizedColumnAndWidth = new PositionLength(-1,
-                        GetResizedWidthRight(gridExFrame, columnPositive, gridColumnEndWidth));
+                        GetResizedWidthRight(gridExFrame, columnPositive, gridColumnEnd));
                     break;
                 case HitType.LL:
                     resizeHeightAndTop = new PositionLength(-1,
-                        GetResizedHeightBottom(gridExFrame, rowPositive, gridRowEndDraggable));
+                        GetResizedHeightBottom(gridExFrame, rowPositive, gridRowEnd));
                     resizedColumnAndWidth = GetResizedColumnWidthLeft(gridExFrame, targetColumn);
                     break;
                 case HitType.L:
@@ -455,11 +455,11 @@ namespace CYTEREN.UI.Controls
                     break;
                 case HitType.R:
                     resizedColumnAndWidth = new PositionLength(-1,
-                        GetResizedWidthRight(gridExFrame, columnPositive, gridColumnEndWidth));
+                        GetResizedWidthRight(gridExFrame, columnPositive, gridColumnEnd));
                     break;
                 case HitType.B:
                     resizeHeightAndTop = new PositionLength(-1,
-                        GetResizedHeightBottom(gridExFrame, rowPositive, gridRowEndDraggable));
+                        GetResizedHeightBottom(gridExFrame, rowPositive, gridRowEnd));
                     break;
                 case HitType.T:
                     resizeHeightAndTop =
@@ -693,25 +693,25 @@ namespace CYTEREN.UI.Controls
         {
             if (targetRow < gridExFrame.Row)
             {
-                var gridRow = gridExFrame.Row - targetRow;
-                var draggedRow = targetRow;
-                return GetResizedRowHeightTopPositive(gridExFrame, gridRow, draggedRow);
+                var draggedHeight = gridExFrame.Row - targetRow;
+                var gridRow = targetRow;
+                return GetResizedRowHeightTopPositive(gridExFrame, draggedHeight, gridRow);
             }
 
             if (targetRow > gridExFrame.Row)
             {
-                var gridRow = targetRow - gridExFrame.Row;
-                var draggedRow = targetRow;
-                return GetResizedRowHeightTopNegative(gridExFrame, gridRow, draggedRow);
+                var draggedHeight = targetRow - gridExFrame.Row;
+                var gridRow = targetRow;
+                return GetResizedRowHeightTopNegative(gridExFrame, draggedHeight, gridRow);
             }
 
             return new PositionLength(-1, -1);
         }
 
         /// <summary>
-        /// The first int is the block height and the second is its top row; the arguments line up
-        /// by position, not by name. The height grows by the number of distinct rows that were
-        /// found free. Example: height 3 with 2 free rows above gives 5.
+        /// The first int is the block height and the second is its top row. The height grows by the
+        /// number of distinct rows that were found free. Example: height 3 with 2 free rows above
+        /// gives 5.
         /// </summary>
         private PositionLength GetResizedRowHeightTopPositive(IGridExFrame gridExFrame,
             int draggedHeight, int gridRow)

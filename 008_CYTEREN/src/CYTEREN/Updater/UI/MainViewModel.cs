@@ -181,8 +181,7 @@ namespace CYTEREN.Updater.UI
                 ReleaseChannel = appChannel
             };
 
-            var response = await _updateClient.GetUpdateMetadataAsync(request);
-            return response;
+            return await _updateClient.GetUpdateMetadataAsync(request);
         }
 
         private async Task DownloadUpdateAsync()

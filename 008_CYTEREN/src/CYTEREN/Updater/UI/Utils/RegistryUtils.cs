@@ -30,8 +30,7 @@ namespace CYTEREN.Updater.UI.Utils
 
                 // The cast throws if the value is not a DWORD; the catch below then logs it and
                 // returns 0.
-                var value = (int)(registryKey.GetValue(name) ?? 0);
-                return value;
+                return (int)(registryKey.GetValue(name) ?? 0);
             }
             catch (Exception ex)
             {

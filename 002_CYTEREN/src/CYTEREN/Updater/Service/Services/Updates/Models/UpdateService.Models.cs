@@ -65,11 +65,11 @@ public class UpdateHandler : XMLAppCast
 
         foreach (var item in Items)
         {
-            var item1 = new UpdateItem(item);
-            item1.ParseServerVersion(GetItem(xDocument, item.Version));
+            var updateItem = new UpdateItem(item);
+            updateItem.ParseServerVersion(GetItem(xDocument, item.Version));
 
-            if (!string.IsNullOrEmpty(item1.MinServerVersion) && !string.IsNullOrEmpty(item1.MaxServerVersion))
-                updateItems.Add(item1);
+            if (!string.IsNullOrEmpty(updateItem.MinServerVersion) && !string.IsNullOrEmpty(updateItem.MaxServerVersion))
+                updateItems.Add(updateItem);
         }
 
         Items.Clear();
