@@ -446,8 +446,7 @@ namespace SYDENOR.Bootstrap.UI
 
 		private void ParseCmdLineArgs(out List<string> addFeatures, out List<string> removeFeatures)
 		{
-			var command = this.Command;
-			var commandLineArgs = command.GetCommandLineArgs();
+			var commandLineArgs = this.Command.GetCommandLineArgs();
 			addFeatures = new List<string>();
 			removeFeatures = new List<string>();
 			foreach (var arg in commandLineArgs)
@@ -476,7 +475,7 @@ namespace SYDENOR.Bootstrap.UI
 				var featureName = feature.Feature;
 				// Feature names must match exactly. Package names below match by prefix.
 				var shouldInstall = addFeatures.Contains(featureName);
-				var shouldRoRemove = removeFeatures.Contains(featureName);
+				var shouldRemove = removeFeatures.Contains(featureName);
 
 				FeatureState location;
 				// ADDLOCAL wins over REMOVE when a feature is in both lists.
@@ -484,7 +483,7 @@ namespace SYDENOR.Bootstrap.UI
 				{
 					location = FeatureState.Local;
 				}
-				else if (shouldRoRemove)
+				else if (shouldRemove)
 				{
 					location = FeatureState.Absent;
 				}

@@ -51,7 +51,7 @@ namespace SYDENOR.Bootstrap.Products
                     new Dir("neonapp", new Files(_featureApp, @"../../NeonApp/*.*")),
                     new File(_featureApp, "../../lib/lyncsdk/lync2013.tlb", new TypeLib
                     {
-                        Id = new System.Nullable<Guid>(new Guid("{B9AA1F11-F480-4054-A84E-B5D9277E40A8}")),
+                        Id = new Guid("{B9AA1F11-F480-4054-A84E-B5D9277E40A8}"),
                         Advertise = true,
                         Description = "Unified Collaboration API 1.0 Type Library",
                         Language = 0,
@@ -128,7 +128,7 @@ namespace SYDENOR.Bootstrap.Products
             project.Media.Clear(); // automatically created via attributes
             project.DefaultFeature = _featureApp;
             project.Version = VersionUtils.AppVersion;
-            project.UpgradeCode = new System.Nullable<Guid>(new Guid("18ba1d40-0697-44e4-9388-11afc931cf2c"));
+            project.UpgradeCode = new Guid(Constants.UpgradeCodeApp);
             project.InstallScope = InstallScope.perMachine;
             project.InstallPrivileges = InstallPrivileges.elevated;
             project.Platform = Platform.x64;

@@ -42,7 +42,7 @@ namespace SYDENOR.Bootstrap.Products
 
             // The upgrade code must stay the same across releases, or MajorUpgrade will not find
             // and replace older installs.
-            project.UpgradeCode = new Guid("bf07f77c-76e9-4131-8cf1-d988888a5998");
+            project.UpgradeCode = new Guid(Constants.UpgradeCodeFaxPrinter);
             project.InstallScope = InstallScope.perMachine;
             project.InstallPrivileges = InstallPrivileges.elevated;
             project.Platform = Platform.x64;

@@ -17,10 +17,10 @@ namespace SYDENOR.Bootstrap.Products
             // Any failure, such as the export missing on older Windows, falls through to false.
             try
             {
-                IsWow64Process2(Process.GetCurrentProcess().Handle, out var nativeMachine, out var processMachine);
+                IsWow64Process2(Process.GetCurrentProcess().Handle, out var processMachine, out var nativeMachine);
 
                 // The value compared comes from the second out parameter of the declaration below.
-                return processMachine == 0xAA64; // IMAGE_FILE_MACHINE_ARM64
+                return nativeMachine == 0xAA64; // IMAGE_FILE_MACHINE_ARM64
             }
             catch (Exception)
             {

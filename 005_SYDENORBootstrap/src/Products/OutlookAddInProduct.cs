@@ -56,7 +56,7 @@ namespace SYDENOR.Bootstrap.Products
 
             // Kept separate from the fax printer's upgrade code so that each product upgrades only
             // itself.
-            project.UpgradeCode = new Guid("3bd736d3-208c-4353-92d9-c3dbaf7fb352");
+            project.UpgradeCode = new Guid(Constants.UpgradeCodeOutlookAddIn);
             project.InstallScope = InstallScope.perMachine;
             project.InstallPrivileges = InstallPrivileges.elevated;
             project.Platform = Platform.x64; 

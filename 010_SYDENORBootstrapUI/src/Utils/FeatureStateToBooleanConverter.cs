@@ -24,8 +24,7 @@ public class FeatureStateToBooleanConverter : IValueConverter
     {
         if (value is bool)
         {
-            var b = (bool)value;
-            return b ? FeatureState.Local : FeatureState.Absent;
+            return (bool)value ? FeatureState.Local : FeatureState.Absent;
         }
 
         return FeatureState.Unknown;

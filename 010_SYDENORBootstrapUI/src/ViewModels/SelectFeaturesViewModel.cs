@@ -79,13 +79,9 @@ public class SelectFeaturesViewModel : ISetupContent
         IsFaxPrinterSelectable = !bootstrapperData.IsArm64;
         IsOutlookAddInSelectable = !bootstrapperData.IsArm64;
         
-        var mainViewModel1 = mainViewModel;
-        
         // Reaching this page without a chosen action means a fresh install, so the action is set
         // to Install here.
-        var launchAction = mainViewModel1.PreLaunchAction ?? LaunchAction.Install;
-        
-        mainViewModel1.PreLaunchAction = launchAction;
+        mainViewModel.PreLaunchAction = mainViewModel.PreLaunchAction ?? LaunchAction.Install;
     }
 
     private void ChangePackageRequestedStateDuringModify(string packageName, bool installPackage)

@@ -56,7 +56,7 @@ public class SilentViewModel
             
         _bootstrapperData.PlanAction(_launchAction);
 
-        await WaitUnitFinishedAsync();
+        await WaitUntilFinishedAsync();
     }
 
     private void OnDetectComplete(object sender, DetectCompleteEventArgs e)
@@ -75,7 +75,7 @@ public class SilentViewModel
         }
     }        
         
-    private async Task WaitUnitFinishedAsync()
+    private async Task WaitUntilFinishedAsync()
     {
         while (!_isFinished)
         {
