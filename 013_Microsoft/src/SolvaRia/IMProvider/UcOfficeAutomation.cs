@@ -181,8 +181,7 @@ public class UcOfficeAutomation : IAutomation
                 _officeIntegration.PlaceCall(phoneNumber);
                 break;
             case AutomationModalities.uiaConversationModeInstantMessage:
-                var jabberIdCount = jabberIds.Count;
-                switch (jabberIdCount)
+                switch (jabberIds.Count)
                 {
                     // Two or more jabber ids start a group chat; zero ids do nothing.
                     case > 1:

@@ -366,10 +366,9 @@ namespace SolvaRia.IMProvider
         {
             // Instant messaging both ways; the sharing capabilities meant (application and data sharing as
             // attendee) are what the enum names rendering shared content.
-            ContactCapabilities capabilities = ContactCapabilities.ucContactCanRenderAppShare |
+            return ContactCapabilities.ucContactCanRenderAppShare |
                 ContactCapabilities.ucContactCanCaptureInstantMessage |
                 ContactCapabilities.ucContactCanRenderInstantMessage;
-            return capabilities;
         }
 
         /// <summary>
@@ -381,13 +380,12 @@ namespace SolvaRia.IMProvider
             if (ucOfficeUser.DoNotDisturb)
                 return ContactAvailability.ucAvailabilityDoNotDisturb;
 
-            var availability = ucOfficeUser.TelephonyAvailability switch
+            return ucOfficeUser.TelephonyAvailability switch
             {
                 TelephonyAvailability.Busy => ContactAvailability.ucAvailabilityBusy,
                 TelephonyAvailability.Available => ContactAvailability.ucAvailabilityFree,
                 _ => ContactAvailability.ucAvailabilityOffline,
             };
-            return availability;
         }
 
         /// <summary>
@@ -395,14 +393,13 @@ namespace SolvaRia.IMProvider
         /// </summary>
         private string GetPresenceTypeToken(IUcOfficeUser ucOfficeUser)
         {
-            var type = ucOfficeUser.ChatAvailability switch
+            return ucOfficeUser.ChatAvailability switch
             {
                 ChatAvailability.Available => "Free",
                 ChatAvailability.Away => "Away",
                 ChatAvailability.DoNotDisturb => "DoNotDisturb",
                 _ => "Offline",
             };
-            return type;
         }
     }
 }

@@ -78,8 +78,7 @@ namespace SolvaRia.IMProvider
 			// oiLyncClientFeature, oiSearchableAddressBookFeature and oiIMFeature. To support team mode
 			// we need to report this as EndUserMyselfTeamMode. Once the session is started we can degrade
 			// to a lower feature if the policy or server does not support IM
-			const OIFeature os = OIFeature.EndUserMyselfTeamMode | OIFeature.EndUserMyself | OIFeature.oiLyncClientFeature | OIFeature.oiSearchableAddressBookFeature | OIFeature.oiIMFeature;
-			return os;
+			return OIFeature.EndUserMyselfTeamMode | OIFeature.EndUserMyself | OIFeature.oiLyncClientFeature | OIFeature.oiSearchableAddressBookFeature | OIFeature.oiIMFeature;
 		}
 
 		public string GetAuthenticationInfo(string version)

@@ -464,8 +464,8 @@ public sealed class SipUserAgent : SipUserAgentBase,
     public override void OnMwi(string? mwiInfo)
     {
         Logger.Debug(mwiInfo ?? string.Empty);
-        var (isWaiting, count) = Parser.ParseMwiInfo(mwiInfo);
-        _sipMwiEventSubject.OnNext(new SipMwiEvent(isWaiting, count));
+        var (newMessages, oldMessages) = Parser.ParseMwiInfo(mwiInfo);
+        _sipMwiEventSubject.OnNext(new SipMwiEvent(newMessages, oldMessages));
     }
 
     public override void OnSipBlfState(SipBlfStatus blfStatus)

@@ -94,9 +94,7 @@ public class UcOfficeContactInformationDictionary : ContactInformationDictionary
     /// </summary>
     internal void AddValue(ContactInformationType key, object? val)
     {
-        bool containedKey = _dictionary.ContainsKey(key);
-
-        if (containedKey)
+        if (_dictionary.ContainsKey(key))
         {
             return;
         }

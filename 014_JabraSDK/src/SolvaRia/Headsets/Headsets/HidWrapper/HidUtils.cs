@@ -238,7 +238,7 @@ public static class HidUtils
         SpDeviceInterfaceDetailData deviceInterfaceDetailData = new();
 
         Guid systemHidGuid = new();
-        int lastDevice = 0;
+        int lastError = 0;
         int memberIndex = 0;
 
         // Gets the GUID for the HID class.
@@ -268,11 +268,11 @@ public static class HidUtils
                    ref systemHidGuid,
                    (uint)memberIndex++,
                    ref deviceInterfaceData)
-               || (lastDevice = GetLastWin32Error()) != ErrorNoMoreItems)
+               || (lastError = GetLastWin32Error()) != ErrorNoMoreItems)
         {
-            // lastDevice keeps the last failure code for good. It is only set when the enumeration
+            // lastError keeps the last failure code for good. It is only set when the enumeration
             // call fails, so after one failed index every later interface is skipped too.
-            if (lastDevice != 0)
+            if (lastError != 0)
             {
                 continue;
             }

@@ -9,8 +9,7 @@ internal class HeadsetDevice : HidDevice
 
     protected override void HandleInputReport(byte[] inputReport)
     {
-        string convertedReport = ConvertInputReport(inputReport);
-        switch (convertedReport)
+        switch (ConvertInputReport(inputReport))
         {
             // Here the whole input report is converted, so these six-digit codes match only when
             // the report is exactly three bytes long.
