@@ -185,9 +185,9 @@ namespace CYTEREN.Domain.Services.Authentication
 
                 CanChangePassword = !string.IsNullOrEmpty(_oAuthConfigReader.PasswordChangeUrl);
 
-                var result1 = await OAuthFlowLoginAsync(true, _loginCancellationTokenSource.Token).ConfigureAwait(false);
+                var silentLoginResult = await OAuthFlowLoginAsync(true, _loginCancellationTokenSource.Token).ConfigureAwait(false);
 
-                if (result1 == ConnectionStateCode.Ok)
+                if (silentLoginResult == ConnectionStateCode.Ok)
                 {
                     _logger.Info("Silent login succeeded");
                     return new ConnectionStatus(ConnectionState.Connected);
@@ -208,9 +208,9 @@ namespace CYTEREN.Domain.Services.Authentication
                     return new ConnectionStatus(ConnectionState.Disconnected, ConnectionStateCode.Unauthenticated);
                 }
 
-                var result2 = await OAuthFlowLoginAsync(false, _loginCancellationTokenSource.Token).ConfigureAwait(false);
+                var browserLoginResult = await OAuthFlowLoginAsync(false, _loginCancellationTokenSource.Token).ConfigureAwait(false);
 
-                if (result2 == ConnectionStateCode.Ok)
+                if (browserLoginResult == ConnectionStateCode.Ok)
                 {
                     _logger.Info("Browser login succeeded");
                     return new ConnectionStatus(ConnectionState.Connected);
@@ -221,7 +221,7 @@ namespace CYTEREN.Domain.Services.Authentication
                 ClearConnectionSettings();
                 PublishConnection(false);
 
-                return new ConnectionStatus(ConnectionState.Failed, result2);
+                return new ConnectionStatus(ConnectionState.Failed, browserLoginResult);
             }
             catch (TaskCanceledException ex)
             {
@@ -444,14 +444,14 @@ namespace CYTEREN.Domain.Services.Authentication
                 // The extra query parameter is appended to the prepared start URL, which already
                 // has a query string, hence the leading ampersand.
                 ProcessUtils.TryOpenProcess(state.StartUrl + "&disable_remember_me=true")?.Dispose();
-                var result1 = await ReceiveSignInCallback(state, cancellationToken).ConfigureAwait(false);
-                if (result1.IsError)
+                var loginResult = await ReceiveSignInCallback(state, cancellationToken).ConfigureAwait(false);
+                if (loginResult.IsError)
                 {
-                    _logger.Error(result1.Error + ", " + result1.ErrorDescription);
+                    _logger.Error(loginResult.Error + ", " + loginResult.ErrorDescription);
                     return ConnectionStateCode.Unauthenticated;
                 }
 
-                HandleTokenResponse(result1.AccessToken, result1.RefreshToken, result1.AccessTokenExpiration);
+                HandleTokenResponse(loginResult.AccessToken, loginResult.RefreshToken, loginResult.AccessTokenExpiration);
                 return ConnectionStateCode.Ok;
             }
             catch (TaskCanceledException)
@@ -771,8 +771,8 @@ namespace CYTEREN.Domain.Services.Authentication
 
         private static string GetServerBaseUrl(string host, int port)
         {
-            var orderOffset = port == 0 ? "" : $":{port}";
-            return $"https://{host}{orderOffset}/";
+            var portSuffix = port == 0 ? "" : $":{port}";
+            return $"https://{host}{portSuffix}/";
         }
 
         #endregion Login helper functions

@@ -255,8 +255,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
 
                 foreach (var cg in callGroups.Where(callGroup => callGroup.CallState == OneHubCallState.Parked))
                 {
-                    var cp = cg.CallParticipants;
-                    parkedCallParticipants.AddRange(cp.Select(callParticipant => callParticipant.CallParticipantId));
+                    parkedCallParticipants.AddRange(cg.CallParticipants.Select(callParticipant => callParticipant.CallParticipantId));
                 }
 
                 return parkedCallParticipants;
@@ -1504,8 +1503,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
         {
             lock (_lock)
             {
-                var callGroup = _callGroupSourceList.Items.FirstOrDefault(cg => cg.CallGroupId == callGroupId);
-                return callGroup;
+                return _callGroupSourceList.Items.FirstOrDefault(cg => cg.CallGroupId == callGroupId);
             }
         }
 
@@ -1513,8 +1511,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
         {
             lock (_lock)
             {
-                var callGroup = _callGroupSourceList.Items.FirstOrDefault(cg => cg.CallParticipantIds.Contains(callParticipantId));
-                return callGroup;
+                return _callGroupSourceList.Items.FirstOrDefault(cg => cg.CallParticipantIds.Contains(callParticipantId));
             }
         }
 
@@ -1522,8 +1519,7 @@ namespace CYTEREN.Domain.Services.Call.Phone
         {
             lock (_lock)
             {
-                var callGroup = _callGroupSourceList.Items.FirstOrDefault(cg => cg.CallIds.Contains(callId));
-                return callGroup;
+                return _callGroupSourceList.Items.FirstOrDefault(cg => cg.CallIds.Contains(callId));
             }
         }
 

@@ -117,9 +117,9 @@ namespace CYTEREN.Domain.Services.Call.Phone
         {
             // Clear obsolete data
             callGroup.SipCallIds.Clear();
-            foreach (var cp0 in callGroup.CallParticipants)
+            foreach (var callParticipant in callGroup.CallParticipants)
             {
-                callGroup.SipCallIds.UnionWith(cp0.SipCallIdsFromUciCall);
+                callGroup.SipCallIds.UnionWith(callParticipant.SipCallIdsFromUciCall);
             }
 
             // An empty group is marked Disconnected, and nothing else is recalculated for it.
