@@ -804,10 +804,10 @@ namespace CYTEREN.Domain.Services.Call
               oneHubCall =>
               {
                   // Write changed participant parameters into the call object
-                  oneHubCall.LocalParticipant = OneHubUtils.ConvertToGrpcParticipant(e.LocalParticipant);
+                  oneHubCall.LocalParticipant = OneHubUtils.ConvertFromGrpcParticipant(e.LocalParticipant);
                   // Both participants are replaced as a whole, so any field the event leaves empty
                   // overwrites what was cached.
-                  oneHubCall.RemoteParticipant = OneHubUtils.ConvertToGrpcParticipant(e.RemoteParticipant);
+                  oneHubCall.RemoteParticipant = OneHubUtils.ConvertFromGrpcParticipant(e.RemoteParticipant);
                   oneHubCall.AvatarHash = e.AvatarHash;
                   oneHubCall.DoorLineCamUrl = e.DoorLineCamUrl;
                   oneHubCall.DoorLineDtmfCode = e.DoorLineDtmfCode;
@@ -1040,8 +1040,8 @@ namespace CYTEREN.Domain.Services.Call
                   oneHubCall.GroupId = call.GroupId.Id;
                   oneHubCall.ConnectedTimestamp = TimeUtils.ConvertFromGrpcTimestamp(call.ConnectedTimestamp);
                   oneHubCall.IsInternalCall = call.IsInternalCall;
-                  oneHubCall.LocalParticipant = OneHubUtils.ConvertToGrpcParticipant(call.LocalParticipant);
-                  oneHubCall.RemoteParticipant = OneHubUtils.ConvertToGrpcParticipant(call.RemoteParticipant);
+                  oneHubCall.LocalParticipant = OneHubUtils.ConvertFromGrpcParticipant(call.LocalParticipant);
+                  oneHubCall.RemoteParticipant = OneHubUtils.ConvertFromGrpcParticipant(call.RemoteParticipant);
                   oneHubCall.AvatarHash = call.AvatarHash;
                   oneHubCall.SipCallIds = call.SipCallIds.ToHashSet();
                   oneHubCall.ChannelNames = call.ChannelNames.ToHashSet();
@@ -1066,8 +1066,8 @@ namespace CYTEREN.Domain.Services.Call
                 GroupId = call.GroupId.Id,
                 ConnectedTimestamp = TimeUtils.ConvertFromGrpcTimestamp(call.ConnectedTimestamp),
                 IsInternalCall = call.IsInternalCall,
-                LocalParticipant = OneHubUtils.ConvertToGrpcParticipant(call.LocalParticipant),
-                RemoteParticipant = OneHubUtils.ConvertToGrpcParticipant(call.RemoteParticipant),
+                LocalParticipant = OneHubUtils.ConvertFromGrpcParticipant(call.LocalParticipant),
+                RemoteParticipant = OneHubUtils.ConvertFromGrpcParticipant(call.RemoteParticipant),
                 AvatarHash = call.AvatarHash,
                 ForwardType = (OneHubForwardType)(call.ForwardingDetails?.ForwardType ?? default),
                 ForwarderName = call.ForwardingDetails?.ForwarderName,

@@ -120,8 +120,8 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
 
             entries.AddRange(result.Voicemails.Select(voiceMail =>
             {
-                var localParticipant = voiceMail.LocalParticipant.ConvertToGrpcParticipant();
-                var remoteParticipant = voiceMail.RemoteParticipant.ConvertToGrpcParticipant();
+                var localParticipant = voiceMail.LocalParticipant.ConvertFromGrpcParticipant();
+                var remoteParticipant = voiceMail.RemoteParticipant.ConvertFromGrpcParticipant();
                 
                 // The nested initializers set Number on the participant objects the constructor
                 // already built; they do not replace those objects. The numbers come from the raw
@@ -532,8 +532,8 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
         var voiceMail = e.Voicemail;
         Logger.Debug("Voice mail of id " + voiceMail.VoicemailId.Id + " created");
 
-        var localParticipant = voiceMail.LocalParticipant.ConvertToGrpcParticipant();
-        var remoteParticipant = voiceMail.RemoteParticipant.ConvertToGrpcParticipant();
+        var localParticipant = voiceMail.LocalParticipant.ConvertFromGrpcParticipant();
+        var remoteParticipant = voiceMail.RemoteParticipant.ConvertFromGrpcParticipant();
         var entry = new OneHubVoicemailEntry(voiceMail, localParticipant, remoteParticipant);
         // Numbers are normalised in the same way as in GetVoiceMailsAsync, so entries from events
         // and entries from queries match.
@@ -563,8 +563,8 @@ public class OneHubVoicemailService : OneHubService<VoiceMailServiceClient>, IOn
     
     private OneHubVoicemailEntry? ConvertFromGrpcVoicemail(Jalvotro.Onehub.Api.V1.Types.Voicemail voiceMail)
     {
-        var localParticipant = voiceMail.LocalParticipant.ConvertToGrpcParticipant();
-        var remoteParticipant = voiceMail.RemoteParticipant.ConvertToGrpcParticipant();
+        var localParticipant = voiceMail.LocalParticipant.ConvertFromGrpcParticipant();
+        var remoteParticipant = voiceMail.RemoteParticipant.ConvertFromGrpcParticipant();
         
         return new OneHubVoicemailEntry(voiceMail, localParticipant, remoteParticipant)
         {

@@ -412,8 +412,8 @@ public static class OneHubUtils
             journalEntry.VoicemailId?.Id,
             (OneHubCallDirection)journalEntry.CallDirection,
             (OneHubJournalEntryAnswerType)journalEntry.AnswerType,
-            ConvertToGrpcParticipant(journalEntry.LocalParticipant),
-            ConvertToGrpcParticipant(journalEntry.RemoteParticipant),
+            ConvertFromGrpcParticipant(journalEntry.LocalParticipant),
+            ConvertFromGrpcParticipant(journalEntry.RemoteParticipant),
             journalEntry.GroupCallInfo?.GroupName,
             journalEntry.GroupCallInfo?.GroupCallAnsweredBy,
             journalEntry.StartTime.ConvertFromGrpcTimestamp(),
@@ -460,8 +460,8 @@ public static class OneHubUtils
         string id = fax.FaxId.Id;
         return new OneHubFaxEntry(id,
             fax.GroupFaxInfo?.GroupId.Id,
-            ConvertToGrpcParticipant(fax.LocalParticipant),
-            ConvertToGrpcParticipant(fax.RemoteParticipant),
+            ConvertFromGrpcParticipant(fax.LocalParticipant),
+            ConvertFromGrpcParticipant(fax.RemoteParticipant),
             (OneHubFaxFolder)fax.Folder,
             fax.FaxTime.ConvertFromGrpcTimestamp(),
             fax.Partial,
@@ -469,14 +469,14 @@ public static class OneHubUtils
         );
     }
 
-    internal static OneHubParticipant ConvertToGrpcParticipant(this LocalParticipant localParticipant)
+    internal static OneHubParticipant ConvertFromGrpcParticipant(this LocalParticipant localParticipant)
     {
         // A local participant has no user id, so null is passed; only remote participants carry
         // one.
         return new OneHubParticipant(localParticipant.Name, localParticipant.Number, null);
     }
 
-    internal static OneHubParticipant ConvertToGrpcParticipant(this RemoteParticipant remoteParticipant)
+    internal static OneHubParticipant ConvertFromGrpcParticipant(this RemoteParticipant remoteParticipant)
     {
         return new OneHubParticipant(remoteParticipant.Name, remoteParticipant.Number, remoteParticipant.UserId?.Id);
     }

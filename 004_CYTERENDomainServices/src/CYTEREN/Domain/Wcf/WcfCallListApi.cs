@@ -2,6 +2,7 @@ using NLog;
 using CYTEREN.Domain.Services.Call.Models;
 using CYTEREN.Domain.Services.Call.Phone.Interfaces;
 using CYTEREN.Domain.Services.Call.Phone.Models;
+using CYTEREN.Domain.Services.Group.Models;
 using CYTEREN.Domain.Services.Journal;
 using CYTEREN.Domain.Services.Journal.Models;
 using CYTEREN.Domain.WCF.Model;
@@ -55,7 +56,7 @@ public sealed class WcfCallListApi : CallListApi, IDisposable
         var dateTo = DateTime.Now.AddDays(1);
         // An empty group id asks for all calls; "NON_GROUP" restricts the query to calls without a
         // group.
-        var groupId = showGroupCalls ? string.Empty : "NON_GROUP";
+        var groupId = showGroupCalls ? string.Empty : GroupFilter.GroupIdDefaultOwn;
         const int loadBatchSize = 20;
         var offset = 0;
         var hasMoreEntries = true;
