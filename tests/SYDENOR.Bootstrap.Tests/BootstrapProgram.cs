@@ -21,7 +21,7 @@ public sealed class BootstrapProgram : IDisposable
     public BootstrapProgram()
     {
         Copy(Path.Combine(Root, "tests/SYDENOR.Bootstrap.Tests/SampleRun"), _folder);
-        Copy(Path.Combine(Root, "005_SYDENORBootstrap/Resources"), Path.Combine(WorkingFolder, "Resources"));
+        Copy(Path.Combine(Root, "SYDENOR.Bootstrap/Resources"), Path.Combine(WorkingFolder, "Resources"));
     }
 
     public string WorkingFolder => Path.Combine(_folder, "installer/SYDENOR.Bootstrap");
@@ -32,7 +32,7 @@ public sealed class BootstrapProgram : IDisposable
 
     public BootstrapProgram Run()
     {
-        var exe = Path.Combine(Root, "005_SYDENORBootstrap/bin", Metadata("Configuration"), "net48/SYDENOR.Bootstrap.exe");
+        var exe = Path.Combine(Root, "SYDENOR.Bootstrap/bin", Metadata("Configuration"), "net48/SYDENOR.Bootstrap.exe");
         var info = new ProcessStartInfo("mono", [exe])
         {
             WorkingDirectory = WorkingFolder,
