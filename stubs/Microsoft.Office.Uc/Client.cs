@@ -1,7 +1,7 @@
 // Stand-in for Office's Microsoft.Office.Uc type library (outside code, not served): the client,
 // self, settings and integration interfaces that 013's wrappers implement, with the members they
 // implement. Written from 013's wrappers; no DispIds or GUIDs are taken from the type library.
-// Compiled into 013's assembly (see 013_Microsoft/SolvaRia.IMProvider.csproj), beside the
+// Compiled into 013's assembly (see SolvaRia.IMProvider/SolvaRia.IMProvider.csproj), beside the
 // Microsoft.Office.Uc types 013 declares itself, which these use.
 
 namespace Microsoft.Office.Uc;

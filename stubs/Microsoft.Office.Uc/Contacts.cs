@@ -1,7 +1,7 @@
 // Stand-in for Office's Microsoft.Office.Uc type library (outside code, not served): the contact,
 // contact manager, subscription, group and dictionary interfaces that 013's wrappers implement,
 // with the members they implement. Written from 013's wrappers; no DispIds or GUIDs are taken from
-// the type library. Compiled into 013's assembly (see 013_Microsoft/SolvaRia.IMProvider.csproj).
+// the type library. Compiled into 013's assembly (see SolvaRia.IMProvider/SolvaRia.IMProvider.csproj).
 using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 

@@ -1,6 +1,6 @@
 // Stand-in for Office's Microsoft.Office.Uc type library (outside code, not served): the event data
 // interfaces of the events that 013's wrappers raise or declare, with the members 013 fills.
-// Compiled into 013's assembly (see 013_Microsoft/SolvaRia.IMProvider.csproj).
+// Compiled into 013's assembly (see SolvaRia.IMProvider/SolvaRia.IMProvider.csproj).
 namespace Microsoft.Office.Uc;
 
 public interface ClientStateChangedEventData
