@@ -84,6 +84,32 @@ public class ConnectionTests(DomainServicesFixture fixture)
     }
 
     [Fact]
+    public async Task RefreshWithARevokedRefreshTokenEndsAtOnceAsUnauthenticated()
+    {
+        var authentication = new AuthenticationService(Get<IHttpClientFactoryService>(), agentName: "revoked");
+        Assert.Equal(ConnectionState.Connected, (await fixture.SignInAsync(authentication, Password)).State);
+        try
+        {
+            // The server revokes the session (as after a sign-out elsewhere): its refresh is refused with invalid_grant.
+            using (var http = Get<IHttpClientFactoryService>().CreateHttpClient(10))
+            {
+                var revoke = await http.PostAsync($"{fixture.Server.Address}/revoke",
+                    new FormUrlEncodedContent(new Dictionary<string, string> { ["client_id"] = "windows-app", ["token"] = authentication.RefreshToken }));
+                Assert.True(revoke.IsSuccessStatusCode);
+            }
+
+            // The timer's refresh (after about 80% of the access token's seconds) reports at once, without retries.
+            Assert.Equal(ConnectionStateCode.Unauthenticated, await WaitForAsync(authentication.RefreshedExpiredToken, _ => true, AccessTokenSeconds * 3));
+            Assert.False(authentication.IsConnected);
+        }
+        finally
+        {
+            await authentication.LogoutAsync(revokeToken: false, deleteToken: true).WaitAsync(TimeSpan.FromSeconds(5));
+        }
+        Assert.False(authentication.HasCachedOAuthToken());
+    }
+
+    [Fact]
     public async Task FailedStreamReconnectsTheServices()
     {
         var connection = Get<IOneHubConnectionService>();
