@@ -44,8 +44,7 @@ public class CertificateValidationService : ICertificateValidationService
 
   public bool JavaCertValidate(X509Certificate[] chain, string authType)
   {
-    using var converted = chain is { Length: > 0 } ? Convert(chain[0]) : null;
-    if (chain is { Length: > 0 } && Validate(converted, string.Empty, "xmpp"))
+    if (JavaHostnameValidate(chain, string.Empty))
       return true;
 
     _logger.Error("Cert not validated for auth type " + authType);
@@ -54,8 +53,11 @@ public class CertificateValidationService : ICertificateValidationService
 
   public bool JavaHostnameValidate(X509Certificate[] chain, string host)
   {
-    using var converted = chain is { Length: > 0 } ? Convert(chain[0]) : null;
-    return chain is { Length: > 0 } && Validate(converted, host, "xmpp");
+    if (chain is not { Length: > 0 })
+      return false;
+
+    using var converted = Convert(chain[0]);
+    return Validate(converted, host, "xmpp");
   }
 
   public bool SipCertValidate(string? rawPem, string host)
