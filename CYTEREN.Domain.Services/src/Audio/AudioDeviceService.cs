@@ -112,7 +112,7 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
         Logger.Trace($"Default device changed {flow}, {role}, {defaultDeviceId}");
         // All default entries of this flow are rebuilt, not only the role that changed, because
         // one endpoint can hold both roles.
-        lock (_defaultDevicesSyncRoot) UpdateDefaultDevices(flow);
+        UpdateDefaultDevices(flow);
         NotifyDeviceChangedDebounced();
     }
 
@@ -198,8 +198,8 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
                     Logger.Error(ex);
                 }
 
-            lock (_defaultDevicesSyncRoot) UpdateDefaultDevices(DataFlow.Capture);
-            lock (_defaultDevicesSyncRoot) UpdateDefaultDevices(DataFlow.Render);
+            UpdateDefaultDevices(DataFlow.Capture);
+            UpdateDefaultDevices(DataFlow.Render);
         }
         catch (Exception ex)
         {
@@ -209,32 +209,35 @@ public sealed class AudioDeviceService : IAudioDeviceService, IMMNotificationCli
 
     private void UpdateDefaultDevices(DataFlow flow)
     {
-        // Old default entries are removed first; otherwise a former default would keep its
-        // "_Default" entry and its roles.
-        RemoveOldDefaultDevices(flow);
-
-        var defaultDeviceId = GetDefaultDeviceId(flow, Role.Multimedia);
-        var communicationDeviceId = GetDefaultDeviceId(flow, Role.Communications);
-        // A HashSet is used because the multimedia and communication defaults are often the same
-        // endpoint, which then gets one entry with both roles.
-        var deviceIds = new HashSet<string>();
-        if (!string.IsNullOrEmpty(defaultDeviceId)) deviceIds.Add(defaultDeviceId);
-
-        if (!string.IsNullOrEmpty(communicationDeviceId)) deviceIds.Add(communicationDeviceId);
-
-        foreach (var deviceId in deviceIds)
+        lock (_defaultDevicesSyncRoot)
         {
-            var mmDevice = _mmDeviceEnumerator?.GetDevice(deviceId);
-            if (mmDevice == null) continue;
+            // Old default entries are removed first; otherwise a former default would keep its
+            // "_Default" entry and its roles.
+            RemoveOldDefaultDevices(flow);
 
-            var roles = new List<Role>();
-            if (deviceId == defaultDeviceId) roles.Add(Role.Multimedia);
+            var defaultDeviceId = GetDefaultDeviceId(flow, Role.Multimedia);
+            var communicationDeviceId = GetDefaultDeviceId(flow, Role.Communications);
+            // A HashSet is used because the multimedia and communication defaults are often the same
+            // endpoint, which then gets one entry with both roles.
+            var deviceIds = new HashSet<string>();
+            if (!string.IsNullOrEmpty(defaultDeviceId)) deviceIds.Add(defaultDeviceId);
 
-            if (deviceId == communicationDeviceId) roles.Add(Role.Communications);
+            if (!string.IsNullOrEmpty(communicationDeviceId)) deviceIds.Add(communicationDeviceId);
 
-            var audioDevice = new AudioDevice(deviceId, mmDevice.FriendlyName, mmDevice.DeviceFriendlyName,
-                mmDevice.DataFlow, mmDevice.AudioMeterInformation, roles, $"{deviceId}_Default");
-            AddDeviceToCache(audioDevice);
+            foreach (var deviceId in deviceIds)
+            {
+                var mmDevice = _mmDeviceEnumerator?.GetDevice(deviceId);
+                if (mmDevice == null) continue;
+
+                var roles = new List<Role>();
+                if (deviceId == defaultDeviceId) roles.Add(Role.Multimedia);
+
+                if (deviceId == communicationDeviceId) roles.Add(Role.Communications);
+
+                var audioDevice = new AudioDevice(deviceId, mmDevice.FriendlyName, mmDevice.DeviceFriendlyName,
+                    mmDevice.DataFlow, mmDevice.AudioMeterInformation, roles, $"{deviceId}_Default");
+                AddDeviceToCache(audioDevice);
+            }
         }
     }
 
