@@ -8,6 +8,7 @@ using CYTEREN.Domain.Services.Connection;
 using CYTEREN.Domain.Services.Conference.Models;
 using CYTEREN.Domain.Services.Me;
 using CYTEREN.Domain.Utils;
+using CYTEREN.Utils.Extensions;
 
 namespace CYTEREN.Domain.Services.Conference;
 
@@ -118,8 +119,7 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
         if (isGranted)
         {
             // Fire-and-forget: a failed reload is logged.
-            _ = LoadAsync(true).ContinueWith(t => _logger.Error(t.Exception), CancellationToken.None,
-                TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.Default);
+            LoadAsync(true).Await();
         }
         else
         {
@@ -141,8 +141,7 @@ public class ConferencesService : AsyncQueue<Func<Task>>, IConferencesService
         if (servicesConnectionStatus.Connected)
         {
             // Any state other than Connected clears the list, not only Disconnected.
-            _ = LoadAsync(true).ContinueWith(t => _logger.Error(t.Exception), CancellationToken.None,
-                TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.Default);
+            LoadAsync(true).Await();
         }
         else
         {
