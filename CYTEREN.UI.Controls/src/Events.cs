@@ -138,8 +138,8 @@ public class SelectionHelper : IDisposable
 
 	/// <summary>
 	/// Returns whether the mouse event should be marked handled, and that same flag is passed to
-	/// Submit as closePopup. Left and right clicks return false before the Button checks, so only
-	/// the other buttons can ever reach them.
+	/// Submit as closePopup. Only a left click can be handled, and not when it lands on a Button or
+	/// RepeatButton of the item's template.
 	/// </summary>
 	private bool IsEventHandled(object source, MouseButton mouseButton)
 	{
@@ -148,8 +148,8 @@ public class SelectionHelper : IDisposable
 			return false;
 		//--------------------
 
-		// is left button
-		if (mouseButton == MouseButton.Left)
+		// is not left button
+		if (mouseButton != MouseButton.Left)
 			return false;
 		//--------------------
 
