@@ -50,6 +50,11 @@ public class HttpAndCertificateTests(DomainServicesFixture fixture)
             .Intercept(new TraceIdInterceptor());
         for (var i = 0; i < 2; i++)
             await Assert.ThrowsAsync<RpcException>(() => Get<IOneHubSystemProbeService>().IsServerReadyAsync(invoker, CancellationToken.None));
+        // Headers a caller reuses for several calls get one trace id per call, not the earlier calls' ones too.
+        var reused = new Metadata();
+        for (var i = 0; i < 2; i++)
+            await Assert.ThrowsAsync<RpcException>(() => new Jalvotro.Onehub.Api.V1.System.SystemService.SystemServiceClient(invoker)
+                .GetServerVersionAsync(new Google.Protobuf.WellKnownTypes.Empty(), reused).ResponseAsync);
 
         var traceIds = recorder.Sent.Select(headers =>
         {
@@ -60,7 +65,7 @@ public class HttpAndCertificateTests(DomainServicesFixture fixture)
             Assert.Equal(traceId[..16], Assert.Single(headers.GetValues("X-B3-SpanId")));
             return traceId;
         }).ToList();
-        Assert.Equal(2, traceIds.Distinct().Count());
+        Assert.Equal(4, traceIds.Distinct().Count());
     }
 
     [Fact]

@@ -154,9 +154,13 @@ public class TraceIdInterceptor : Interceptor
         where TRequest : class
         where TResponse : class
     {
-        // When the caller supplied headers, the entries are added to that same Metadata instance
-        // rather than a copy.
-        var headers = context.Options.Headers ?? new Metadata();
+        // The caller's headers are copied, so a Metadata reused for several calls never collects
+        // the trace IDs of earlier ones.
+        var headers = new Metadata();
+        foreach (var entry in context.Options.Headers ?? [])
+        {
+            headers.Add(entry);
+        }
         // The "N" format gives 32 hex digits with no dashes, the width B3 expects for a 128-bit
         // trace ID.
         string traceId = Guid.NewGuid().ToString("N");
