@@ -158,6 +158,28 @@ public class RecordsTests(DomainServicesFixture fixture) : IAsyncLifetime
     }
 
     [Fact]
+    public async Task FaxSentManuallyIsTheOneChosenNotTheOneAheadOfIt()
+    {
+        // A number with no digits is refused: that fax stays first in the queue, and the next one waits behind it.
+        var queue = Get<IFaxQueueService>();
+        var queued = Live(queue.Connect());
+        await QueueFaxAsync("Fax office", "Fax office");
+        var (pdf, report) = await QueueFaxAsync("040 777130", "+4940777130");
+        var faxes = await WaitForAsync(queued, q => q.Count == 2);
+        // The queue's own attempts are over once an item queued after them runs.
+        var idle = new TaskCompletionSource();
+        ((FaxQueueService)queue).Enqueue(() => { idle.SetResult(); return Task.CompletedTask; });
+        await idle.Task;
+        var chosen = faxes.Single(f => f.FaxNumber == "+4940777130").Id;
+        await queue.SendQueuedFaxManuallyAsync(chosen);
+        // Sent manually again while it is in flight, it goes on as it was.
+        await queue.SendQueuedFaxManuallyAsync(chosen);
+        Assert.Equal($"\"040 777130\";\"+4940777130\";\"{pdf}\";\"Sent\";\"0\";\"1/1\"", await ReportAsync(report));
+        await queue.DeleteQueuedFaxAsync(faxes.Single(f => f.FaxNumber == "Fax office").Id);
+        await WaitForAsync(queued, q => q.Count == 0);
+    }
+
+    [Fact]
     public async Task AudioRecordsAreListedDownloadedAddedByARecordedCallAndDeleted()
     {
         var audioRecords = Get<IAudioRecordService>();

@@ -113,7 +113,8 @@ public class FaxQueueService : AsyncQueue<Func<Task>>, IFaxQueueService
         lock (_faxLock)
         {
             var queuedFax = _faxQueue.Items.SingleOrDefault(q => q.Id.Equals(queuedFaxId));
-            if (queuedFax is null)
+            // The fax in flight keeps its id, by which its results are matched.
+            if (queuedFax is null || ReferenceEquals(queuedFax, _currentOutgoingFax))
             {
                 return;
             }
@@ -126,7 +127,7 @@ public class FaxQueueService : AsyncQueue<Func<Task>>, IFaxQueueService
                 return;
             }
         }
-        await TrySendQueuedFaxAsync(true);
+        await TrySendQueuedFaxAsync(queuedFaxId);
         SaveFaxQueue();
     }
 
@@ -188,7 +189,7 @@ public class FaxQueueService : AsyncQueue<Func<Task>>, IFaxQueueService
         SaveFaxQueue();
     }
 
-    private async Task TrySendQueuedFaxAsync(bool forceSend = false)
+    private async Task TrySendQueuedFaxAsync(string? forcedFaxId = null)
     {
         QueuedFax? faxToSend;
         lock (_faxLock)
@@ -199,14 +200,15 @@ public class FaxQueueService : AsyncQueue<Func<Task>>, IFaxQueueService
             }
             // Skips faxes whose file is gone and faxes marked Uncertain, so one bad entry cannot
             // block the queue; an Uncertain entry stays queued until sent manually or deleted.
-            faxToSend = _faxQueue.Items.FirstOrDefault(queuedFax => File.Exists(queuedFax.FilePath) && queuedFax.OutgoingFaxState != OneHubOutgoingFaxState.Uncertain);
+            // A manual send (forcedFaxId) looks only for the fax it was asked for.
+            faxToSend = _faxQueue.Items.FirstOrDefault(queuedFax => (forcedFaxId is null || queuedFax.Id == forcedFaxId) && File.Exists(queuedFax.FilePath) && queuedFax.OutgoingFaxState != OneHubOutgoingFaxState.Uncertain);
             if (faxToSend is null)
             {
                 return;
             }
             // A FaxId kept from an earlier run means the fax may already have gone out, so it is
-            // marked Uncertain rather than sent twice; only a manual send (forceSend) resends it.
-            if (!forceSend && !string.IsNullOrEmpty(faxToSend.FaxId))
+            // marked Uncertain rather than sent twice; only a manual send (forcedFaxId) resends it.
+            if (forcedFaxId is null && !string.IsNullOrEmpty(faxToSend.FaxId))
             {
                 _logger.Info($"The outgoing fax {faxToSend.FaxId} is already sent; fax is not sent automatically");
                 faxToSend.OutgoingFaxState = OneHubOutgoingFaxState.Uncertain;
