@@ -67,6 +67,11 @@ public sealed class AudioTests : IDisposable
         using var __ = player.PlaybackStatusChanged.Subscribe(statuses.Add);
         await player.PlayAsync(Shipped, "voicemail-1");
         await Get<INotificationPlayerService>().PlayAsync(Shipped);
+        // With no file played, stop, pause, resume and seek do nothing.
+        await player.StopAsync();
+        await player.PauseAsync();
+        Assert.False(await player.TryResumeAsync("voicemail-1"));
+        await player.ChangePositionAsync(1);
         Assert.Empty(statuses);
         Assert.False(player.IsPaused());
     }

@@ -83,8 +83,9 @@ public class AudioPlayerService : AudioPlayer, IAudioPlayerService
 
     public async Task StopAsync()
     {
-        // Throws if called before any PlayAsync, since _playbackStatus is still null.
-        Logger.Debug("Stop playing file with id " + _playbackStatus!.FileId);
+        // Before any file was played there is nothing to stop.
+        if (_playbackStatus == null) return;
+        Logger.Debug("Stop playing file with id " + _playbackStatus.FileId);
         if (!await StopInternalAsync()) Logger.Warn("Stop playing file with id " + _playbackStatus.FileId + " is not possible");
 
         lock (_lock)
@@ -100,7 +101,8 @@ public class AudioPlayerService : AudioPlayer, IAudioPlayerService
 
     public async Task PauseAsync()
     {
-        Logger.Debug("Pause playing file with id " + _playbackStatus!.FileId);
+        if (_playbackStatus == null) return;
+        Logger.Debug("Pause playing file with id " + _playbackStatus.FileId);
         if (!await PauseInternalAsync())
         {
             Logger.Warn("Pause playing file with id " + _playbackStatus.FileId + " is not possible");
@@ -116,13 +118,14 @@ public class AudioPlayerService : AudioPlayer, IAudioPlayerService
 
     public async Task<bool> TryResumeAsync(string fileId)
     {
-        Logger.Debug("Resume playing file with id " + _playbackStatus!.FileId);
+        if (_playbackStatus == null) return false;
+        Logger.Debug("Resume playing file with id " + _playbackStatus.FileId);
         if (string.IsNullOrEmpty(fileId)) return false;
         lock (_lock)
         {
             // Resume only continues the file currently loaded; any other id reports false so the
             // caller can start it anew.
-            if (_playbackStatus!.FileId != fileId) return false;
+            if (_playbackStatus.FileId != fileId) return false;
         }
 
         if (!await TryResumeInternalAsync())
@@ -139,7 +142,8 @@ public class AudioPlayerService : AudioPlayer, IAudioPlayerService
 
     public async Task ChangePositionAsync(double seconds)
     {
-        Logger.Debug("Change position of file with id " + _playbackStatus!.FileId);
+        if (_playbackStatus == null) return;
+        Logger.Debug("Change position of file with id " + _playbackStatus.FileId);
         if (!await TryChangePositionInternalAsync(seconds))
             return;
 
