@@ -91,10 +91,14 @@ namespace CYTEREN.Domain.Services.BusyLight
                 return Task.CompletedTask;
             }
 
-            BusyLightMode combinedBusyLightState = CombinedBusyLightState(_phoneAudioState, _telephonyUserState, _telephonyDnd);
-            Logger.Debug($"Combined busylight state: {combinedBusyLightState}");
-            // Queued, so that mode changes from presence and audio events never overlap on the light.
-            Enqueue(() => _busyLight.SetModeAsync(combinedBusyLightState));
+            // Queued, so that mode changes from presence and audio events never overlap on the light;
+            // the mode is worked out when its turn comes, so the last one set follows the latest state.
+            Enqueue(() =>
+            {
+                BusyLightMode combinedBusyLightState = CombinedBusyLightState(_phoneAudioState, _telephonyUserState, _telephonyDnd);
+                Logger.Debug($"Combined busylight state: {combinedBusyLightState}");
+                return _busyLight.SetModeAsync(combinedBusyLightState);
+            });
             return Task.CompletedTask;
         }
 
