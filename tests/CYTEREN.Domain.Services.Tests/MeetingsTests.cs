@@ -136,9 +136,9 @@ public class MeetingsTests(DomainServicesFixture fixture) : IAsyncLifetime
         var tasks = Get<IOneHubSummaryTaskService>();
         var task = Assert.Single(await tasks.GetSummaryTasks("t-1"));
         Assert.Equal(("task-1", "Order printer toner", false), (task.Id, task.Description, task.IsCompleted));
-        Assert.True((await tasks.UpdateSummaryTask("t-1", "task-1", true)).IsCompleted);
+        Assert.True((await tasks.UpdateSummaryTask("t-1", "task-1", true))!.IsCompleted);
         Assert.True(Assert.Single(await tasks.GetSummaryTasks("t-1")).IsCompleted);
-        Assert.False((await tasks.UpdateSummaryTask("t-1", "task-1", false)).IsCompleted);
+        Assert.False((await tasks.UpdateSummaryTask("t-1", "task-1", false))!.IsCompleted);
     }
 
     [Fact]
