@@ -207,8 +207,9 @@ public class FaxQueueService : AsyncQueue<Func<Task>>, IFaxQueueService
                 return;
             }
             // A FaxId kept from an earlier run means the fax may already have gone out, so it is
-            // marked Uncertain rather than sent twice; only a manual send (forcedFaxId) resends it.
-            if (forcedFaxId is null && !string.IsNullOrEmpty(faxToSend.FaxId))
+            // marked Uncertain rather than sent twice; only a manual send, which clears the id,
+            // resends it.
+            if (!string.IsNullOrEmpty(faxToSend.FaxId))
             {
                 _logger.Info($"The outgoing fax {faxToSend.FaxId} is already sent; fax is not sent automatically");
                 faxToSend.OutgoingFaxState = OneHubOutgoingFaxState.Uncertain;
